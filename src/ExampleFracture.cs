@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ExampleFracture : MonoBehaviour
+{
+    public GameObject[] asteroids;
+    public GameObject chonker;
+}

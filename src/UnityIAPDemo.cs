@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[AddComponentMenu("Unity IAP/UnityIAPDemo")]
+public class UnityIAPDemo : MonoBehaviour
+{
+}

@@ -1,5 +1,4 @@
 using Assets.Scripts;
-using Steamworks;
 using UnityEngine;
 using UnityEngine.UI;
 

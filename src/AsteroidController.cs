@@ -411,7 +411,7 @@ public class AsteroidController : MonoBehaviour
             ht.Add("Position", this.transform.position);
             GameManager.Instance.AudioManager.Play("EXPLOSION_Medium_Bright_Kickback_stereo", ht);
 
-            ExplosionsManager.Instance.Explode(this.gameObject, IsSand ? ExplosionsManager.ExplosionTypes.BackSand : ExplosionsManager.ExplosionTypes.BackRock, false, DyingPartParticle);
+            ExplosionsManager.Instance.Explode(this.gameObject, IsSand ? ExplosionsManager.ExplosionTypes.AsteroidsSand : ExplosionsManager.ExplosionTypes.AsteroidsStone, false, DyingPartParticle);
 
             // Sand fragments reuse the sand material. Null leaves the fragments with the rock's
             // own material.
@@ -442,7 +442,7 @@ public class AsteroidController : MonoBehaviour
     /// <summary>
     /// Damage path for external sources, with the same death rule as direct hits.
     /// </summary>
-    internal void ReduceEnergy(float amount, Vector3 position, int playerIndex, bool fromTurret)
+    internal void ReduceEnergy(float amount, Vector3 position, int playerIndex = -1, bool fromTurret = false)
     {
         Energy -= amount;
 

@@ -504,7 +504,7 @@ public class CameraController : MonoBehaviour
     /// Starts a slow-motion close-up. It is ignored on level 11, and also while another target is
     /// active or _targetTime has not been reset.
     /// </summary>
-    public void SetTargetInGame(GameObject target, bool isBoss)
+    public void SetTargetInGame(GameObject target, bool isBoss = false)
     {
         if (Globals.LevelIndex == 11)
         {

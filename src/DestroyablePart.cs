@@ -277,7 +277,7 @@ public class DestroyablePart : MonoBehaviour
             {
                 Globals.PlayerHUDRight.AddScore(10f, transform.position);
             }
-            ExplosionsManager.Instance.InstantiateRuinParts(gameObject, ruinPartScale, scaleFactor: PSScaleFactor);
+            ExplosionsManager.Instance.InstantiateRuinParts(gameObject, ruinPartScale, burnRuinScale: PSScaleFactor);
 
             if (ParentEnemyController != null)
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Facepunch.Steamworks;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -2706,7 +2706,7 @@ public class EnemyController : MonoBehaviour
                     partcicle.transform.localScale = Vector3.one * ExplosionScale;
                 }
                 ExplosionsManager.Instance.Explode(gameObject, ExplosionType, ExplodeIntoPieces, DyingPartParticle, ExplosionScale,
-                    ExplodeOwnPiecesScaleFactor: ExplodeOwnPiecesScaleFactor, ExplodeAddRuinParts: ExplodeAddRuinParts, RuinPartScale: RuinPartScale, EnemyIndex: EnemyIndex);
+                    ownPartscaleFactor: ExplodeOwnPiecesScaleFactor, addRuinParts: ExplodeAddRuinParts, ruinPartScale: RuinPartScale, enemyTypeIndex: EnemyIndex);
                 // A wreck that does not break apart is handed to physics, and Update's sinking
                 // code then moves it.
                 if (!ExplodeIntoPieces)
@@ -2882,7 +2882,7 @@ public class EnemyController : MonoBehaviour
     /// The hurt voice plays on every call, including hits absorbed by the shield. A raised shield
     /// absorbs the whole amount.
     /// </summary>
-    internal void ReduceEnergy(float amount, int playerIndex)
+    internal void ReduceEnergy(float amount, int playerIndex = -1)
     {
         if (SFXFunkHurt != null)
         {

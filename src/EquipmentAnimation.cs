@@ -14,7 +14,7 @@ public class EquipmentAnimation : MonoBehaviour
     /// Any combination of axes may be enabled, and each enabled one turns at speed degrees per
     /// second. Until this is called, nothing rotates.
     /// </summary>
-    public void Init(bool x, bool y, bool z, float speed)
+    public void Init(bool x, bool y, bool z, float speed = 10f)
     {
         this.x = x;
         this.y = y;

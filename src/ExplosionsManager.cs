@@ -68,7 +68,7 @@ public class ExplosionsManager : MonoBehaviour
     /// GalaxySpawner. A null target is logged and skipped. Any exception, such as one from a target
     /// without any collider, is caught and logged, so no parts are spawned.
     /// </summary>
-    public void InstantiateRuinParts(GameObject targetGo, float ruinPartScale, bool fromPlayer, float burnRuinScale)
+    public void InstantiateRuinParts(GameObject targetGo, float ruinPartScale, bool fromPlayer = false, float burnRuinScale = 1f)
     {
         try
         {
@@ -188,7 +188,7 @@ public class ExplosionsManager : MonoBehaviour
     /// Needs an Explosions entry for the given type, because FirstOrDefault otherwise yields an
     /// entry with no prefab. intoPieces also needs a non-null targetGO.
     /// </summary>
-    public void Explode(GameObject targetGO, ExplosionTypes explosionType, bool intoPieces, GameObject DyingPartParticle,  float factor = 1f, float trailFactor = 1f, bool scaleLocal = false, 
+    public void Explode(GameObject targetGO, ExplosionTypes explosionType, bool intoPieces = false, GameObject DyingPartParticle = null,  float factor = 1f, float trailFactor = 1f, bool scaleLocal = false, 
         bool addRuinParts = true, float ownPartscaleFactor = 1f, float ruinPartScale = 1f, int enemyTypeIndex = 0)
     {
         // A burnRuinScale of 0 suppresses all debris fires underwater. Insectoids burn at 0.3

@@ -8,7 +8,7 @@ public class GalaxyMarker : MonoBehaviour
     /// Shows the first player's progress for one planet. With no players or an index past the
     /// planet list, nothing changes; showEmpty turns off every marker collider.
     /// </summary>
-    public void Init(int index, bool showEmpty)
+    public void Init(int index, bool showEmpty = false)
     {
         try
         {

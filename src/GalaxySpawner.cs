@@ -1,4 +1,4 @@
-using LevelManager;
+using static LevelManager;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -195,7 +195,7 @@ public class GalaxySpawner : MonoBehaviour
         // The mission timetable also runs in the menu when MenuSwitch is 2.
         if ((GameManager.Instance.State == GameManager.States.MenuGame && GameManager.Instance.MenuSwitch == 2) || GameManager.Instance.State == GameManager.States.Game)
         {
-            if (Globals.GameMode == GameManager.GameModes.Missions)
+            if (Globals.GameMode == GameManager.GameModes.Story)
             {
                 if (!GameManager.Instance.Completed)
                 {
@@ -927,7 +927,7 @@ public class GalaxySpawner : MonoBehaviour
                 }
                 posX = this._lastSwarmX + UnityEngine.Random.Range(-Globals.XMax * 0.05f, Globals.XMax * 0.05f);
             }
-            else if (pattern == Patterns.SteerToPlayer)
+            else if (pattern == Patterns.LineHorizontal)
             {
                 // The positions cycle in 3-unit steps: index 4 gives -3, and index 10 wraps back
                 // to -15.

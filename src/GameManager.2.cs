@@ -399,7 +399,7 @@ public partial class GameManager : MonoBehaviour
     public void ChooseSaveSlot()
     {
         // Only story mode asks for a save slot. Every other mode starts right away.
-        if (Globals.GameMode == Globals.GameModes.Story)
+        if (Globals.GameMode == GameManager.GameModes.Story)
         {
             // Adventure select save slot
             Globals.SetGUI(Globals.GameDataPanel);

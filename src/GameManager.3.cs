@@ -302,7 +302,7 @@ public partial class GameManager : MonoBehaviour
             // and two TreasureGuards near the play-area edges, using ZMax in side-scroller mode
             // and XMax otherwise.
             if (canCheat && Keyboard.current[Key.T].wasPressedThisFrame && State == States.Game)
-                if (Globals.GameMode == GameModes.MainGame)
+                if (Globals.GameMode == GameModes.Story)
                 {
                     if (Globals.IsSideScroller)
                     {

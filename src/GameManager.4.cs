@@ -3,15 +3,11 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using MK.Glow;
 using UnityEngine.EventSystems;
 using BrileVo;
-using SALSA.RogoDigital;
-using Demo.Scripts.Runtime;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 using Enviro;
-using CreativeSpore.SmartColliders;
 
 public partial class GameManager : MonoBehaviour
 {
@@ -21,7 +17,7 @@ public partial class GameManager : MonoBehaviour
     /// overview planet, and 0 means the hangar. Which branch runs depends on State and the current
     /// MenuSwitch.
     /// </summary>
-    void SwitchBackground(Mesh planetMesh, Material planetMat, bool isAsterfield, GameObject landscape, bool toBigPlanet, bool toPlanet, bool inNebula, bool isUnderWater, int waterLevel, GameObject basis, bool changeMenuBackground = false)
+    void SwitchBackground(Mesh planetMesh, Material planetMat, bool isAsterfield, GameObject landscape = null, bool toBigPlanet = false, bool toPlanet = false, bool inNebula = false, bool isUnderWater = false, int waterLevel = 0, GameObject basis = null, bool changeMenuBackground = false)
     {
         _dateLastBackground = DateTime.Now;
         Globals.UnderWater = false;

@@ -194,7 +194,7 @@ public partial class GameManager : MonoBehaviour
         if (Lock < 4)
         {
             Globals.Players[Globals.ConfigurePlayerIndex].Color = Globals.ColorToFloat((Color)button.colors.normalColor);
-            Player1Panel.GetComponent<Image>().color = Globals.ColorFromFloat((float)Globals.Players[Globals.ConfigurePlayerIndex].Color);
+            Player1Panel.GetComponent<Image>().color = Globals.ColorFromFloat(Globals.Players[Globals.ConfigurePlayerIndex].Color);
             Globals.SetGUI(Globals.SelectControlPanel);
             ExitColorPanel();
         }
@@ -225,7 +225,7 @@ public partial class GameManager : MonoBehaviour
         SFXAudioSource.Play();
     }
 
-    public IEnumerator ShowHintFinger(GameObject parentGO, string hintText, int hintTime, bool downwards = false, float shiftX = 0)
+    public IEnumerator ShowHintFinger(GameObject parentGO, string hintText, int hintTime = 3, bool downwards = false, float shiftX = 0)
     {
         yield return new WaitForSeconds(hintTime);
     }

@@ -1,7 +1,5 @@
 using Assets.Scripts;
 using Enviro;
-using MK.Glow;
-using Steamworks.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +9,6 @@ using UnityEngine.Networking;
 using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityMeshSimplifier;
 
 public partial class GameManager : MonoBehaviour
 {
@@ -531,7 +528,7 @@ public partial class GameManager : MonoBehaviour
 		TextIridium.text = Globals.Players[0].Iridium.ToString();
 	}
 
-	public GameObject RefreshPlayerShip(int index,  bool expand = false)
+	public GameObject RefreshPlayerShip(int index,  bool kidMode = false)
 	{
 		try
 		{
@@ -540,7 +537,7 @@ public partial class GameManager : MonoBehaviour
 				if (HangarHumanShip != null) { Destroy(HangarHumanShip); }
 				// Both hangar ships are built from ConfigurePlayerIndex, not from their own index.
 				// They are placed 60 units apart and have control disabled so they stay in place.
-				HangarHumanShip = PlayerCreator.instance.InitPlayerShip(Globals.ConfigurePlayerIndex, false, false, false,false, expand);//regardless of  CampaignBlueprintMode
+				HangarHumanShip = PlayerCreator.instance.InitPlayerShip(Globals.ConfigurePlayerIndex, false, false, false,false, kidMode);//regardless of  CampaignBlueprintMode
 				HangarHumanShip.transform.position = new Vector3(0, 7, 0);
 				HangarHumanShip.GetComponent<PlayerControl>().enabled = false;
 				return HangarHumanShip;

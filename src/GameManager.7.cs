@@ -1,8 +1,4 @@
 using Assets.Scripts;
-using AudioHelm;
-using Enviro;
-using Facepunch.Steamworks;
-using MK.Glow;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,8 +8,6 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityStandardAssets.ImageEffects;
-using UnityStandardAssets.Water;
 using Random = UnityEngine.Random;
 
 //the gamemanager contets pretty much all game specific parameters

@@ -1,21 +1,16 @@
 using Assets.Scripts;
 using Enviro;
-using MK.Glow;
-using Pathfinding;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TMPro;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Valve.VR.InteractionSystem;
-using Game = Valve.VR.InteractionSystem.Game;
 using Mathf = UnityEngine.Mathf;
 using Random = UnityEngine.Random;
 using Rect = UnityEngine.Rect;
@@ -341,7 +336,7 @@ public partial class GameManager : MonoBehaviour
                         GalaxySpawner.Instance.LevelDatas[Globals.LevelIndex].StartCutScene);
 
                     // Water is switched on only for level index 9.
-                    SpaceManager.instance.SetWater(Globals.LevelIndex == 9, waterdrops: false, playerHeight: -50.5f);
+                    SpaceManager.instance.SetWater(Globals.LevelIndex == 9, isUnderSea: false, waterLevel: -50.5f);
                     SetEnviro(true,
                              GalaxySpawner.Instance.LevelDatas[Globals.LevelIndex].Weather,
                              EnviroEnvironment.Seasons.Summer,

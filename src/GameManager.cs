@@ -4,17 +4,13 @@ using System.Collections.Generic;
 using System.Linq;
 using CarterGames.Assets.AudioManager;
 using Enviro;
-using IngameDebugConsole;
-using JetBrains.Annotations;
 using BrileVo;
-using Michsky.UI.ModernUIPack;
 
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.Windows;
 using UnityStandardAssets.Utility;
 using Debug = UnityEngine.Debug;
 using Random = System.Random;

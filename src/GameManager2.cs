@@ -9,14 +9,10 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.LowLevel;
 using UnityEngine.Networking;
-using UnityEngine.PostProcessing;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
-using UnityEngine.XR;
 using Object = System.Object;
 
 #pragma warning disable 0109
@@ -266,6 +262,8 @@ public partial class GameManager : MonoBehaviour
         MusicPlayerManager.instance.EnableMusic(true);
         MusicPlayerManager.instance.PlayMusic(MusicPlayerManager.instance.MusicMenu, false);
     }
+
+    internal IEnumerator LateStart(float waitTime) { return ShowIntro(waitTime); }
 
     int _gimmick3 = 1;
     int _numberOfUpdatesToRunXFunction = 15;

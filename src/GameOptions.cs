@@ -1995,7 +1995,7 @@ public class GameOptions : MonoBehaviour
 
     #endregion
     #region "Options Forms"
-    public void ShowOptionsForm(int index)
+    public void ShowOptionsForm(int index = 0)
     {
         HideOptionForms();
         // A missing form is only logged. The next line still calls SetActive on it.

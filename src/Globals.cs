@@ -47,6 +47,34 @@ public static class Globals
 		Engines
 	}
 
+	// Part ids that start a weapon group (small weapons 101-106, big 151-155, satellites 903-905).
+	public enum WeaponId
+	{
+		Admantium = 104,
+		BlueLaser = 106,
+		Gauss = 151,
+		Pulse = 153,
+		ShieldPiercer = 903,
+		ShieldPiercerII = 904,
+		ShieldPiercerIII = 905
+	}
+
+	// Ids passed to PlayerHUD.ResourceChanged (1 is a secret key, 7 the secret prototype).
+	public enum FoundResourceId
+	{
+		Metal = 2,
+		Plasma = 3,
+		Titanium = 4,
+		Iridium = 5,
+		Admantium = 6
+	}
+
+	// Module numbers as stored in PlayerData.Modules.
+	public enum Modules
+	{
+		EnergyMaster = 14
+	}
+
 	public static int EnemyCountBorn;
 	public static int EnemyDestroyed;
 	public static int ItemsCollected;     
@@ -886,7 +914,7 @@ public static class Globals
 		}
 	}
 
-	internal static void SetReflections(GameObject shipGO, float baseIntensity, bool searchChildren)
+	internal static void SetReflections(GameObject shipGO, float baseIntensity = 1.5f, bool searchChildren = false)
 	{
 		if (QualityLevel > 0)
 		{
@@ -1208,7 +1236,7 @@ public static class Globals
 		}
 	}
 
-	public static void ExplodeWithForceAndDamage(Transform transform, int index, int damage)
+	public static void ExplodeWithForceAndDamage(Transform transform, int index, int damage = 8)
 	{
 		foreach (Transform obj in GalaxySpawner.Instance.transform)
 		{

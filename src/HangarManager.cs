@@ -1,7 +1,5 @@
-using Rewired;
 using UnityEngine;
 using UnityEngine.Rendering;
-using UnityEngine.VFX;
 
 public class HangarManager : MonoBehaviour
 {

@@ -259,7 +259,7 @@ public class ItemController : MonoBehaviour
 
             // Every metal grade adds 1 to OverallMetal, so the achievement unlocks from the 666th
             // metal item. Week totals count 1, 2 or 3 per grade.
-            if (itemType == ItemManager.ItemTypes.Metal) // Metal
+            if (itemType == ItemManager.ItemTypes.CrapMetal) // Metal
             {
                 player.OverallMetal++;
                 if(player.OverallMetal > 665)

@@ -45,7 +45,7 @@ public class ItemDropManager : MonoBehaviour
     /// mode always drops an endurance item. Other modes try secret keys first, then the special
     /// key, and roll loot only if no key dropped.
     /// </summary>
-    public void DoDropItem(Vector3 position, int typeIndex, int bornIndex)
+    public void DoDropItem(Vector3 position, int typeIndex = 0, int bornIndex = -1)
     {
         try
         {

@@ -84,7 +84,7 @@ public class ItemManager : MonoBehaviour
     /// A position of exactly zero falls back to plane-flattened coordinates. Any other position is
     /// used as given unless random is set. Random adds up to ±1 on the two plane axes.
     /// </summary>
-    internal void SpawnItem(ItemTypes itemType, Vector3 position, bool random)
+    internal void SpawnItem(ItemTypes itemType, Vector3 position, bool random = false)
     {
         GameObject go = null;
 

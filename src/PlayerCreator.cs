@@ -94,8 +94,9 @@ public class PlayerCreator : MonoBehaviour
     /// take the parts active on their first spaceship, seeding owned and active parts when they are
     /// missing. Returns null if any step throws.
     /// </summary>
-    public GameObject InitPlayerShip(int playerIndex, bool fullEquipped, bool ingame, bool randomize = false, bool isSidekick = false, bool expand = false)
+    public GameObject InitPlayerShip(int playerIndex, bool weaponController, bool enableControls, bool shipMode = false, bool enableShields = false, bool enableThrusterLights = false)
     {
+        bool fullEquipped = weaponController, ingame = enableControls, randomize = shipMode, isSidekick = enableShields, expand = enableThrusterLights;
         try
         {
             // _playerIndex is instance state that every Attach method and the Contains checks read

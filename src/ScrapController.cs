@@ -1,4 +1,3 @@
-using Enviro;
 using TMPro;
 using UnityEngine;
 
@@ -32,7 +31,7 @@ public class ScrapController : MonoBehaviour
 
         if (Globals.QualityLevel > 2 && GameManager.Instance.FPSCounter.m_CurrentFps > 60 && Random.Range(0, 2) == 0)
         {
-            Globals.SetReflections(gameObject, 1.25f, smooth: false);
+            Globals.SetReflections(gameObject, 1.25f, searchChildren: false);
         }
         // Int Random.Range excludes the max, so base life is 3 to QualityLevel + 3 seconds.
         _addLife = Random.Range(3, Globals.QualityLevel + 4);

@@ -249,14 +249,14 @@ public class SpacewormController : MonoBehaviour
             PlaySFXShoot(SFXBaseShot);
 
             StartCoroutine(WeaponManager.
-            Shoot(isEnemy: true, 
-            false, 0, 0, 1f, null, null, false, weaponType: Globals.WeaponTypes.Default, horizontalDirection: _lifeTimeOverall * 16f));
+            Shoot(target: true, 
+            false, 0, 0, 1f, null, null, false, weaponType: Globals.WeaponTypes.Default, xRotation: _lifeTimeOverall * 16f));
             // Gatling fire only happens when ShootPause is under 2 ms, never with the default
             // 1500.
             if(ShootPause < 2)
             {
               StartCoroutine(WeaponManager.
-              Shoot(isEnemy: true, 
+              Shoot(target: true, 
               false, 0, 0, 1f, null, null, false, weaponType: Globals.WeaponTypes.Gatling, 0f));
             }
           }
@@ -481,7 +481,7 @@ public class SpacewormController : MonoBehaviour
       if (IsHead)
       {
         ExplosionsManager.Instance.
-          Explode(gameObject, ExplosionsManager.ExplosionTypes.WormHead, spawnDyingPart: true, DyingPartParticle);
+          Explode(gameObject, ExplosionsManager.ExplosionTypes.WormHead, intoPieces: true, DyingPartParticle);
 
         Globals.DestroyedEnemiesCount++;
         Globals.QuestOfDayPanel.GetComponent<Assets.Scripts.QuestOfThe>()
@@ -489,7 +489,7 @@ public class SpacewormController : MonoBehaviour
       }else 
       {
         ExplosionsManager.Instance.
-          Explode(gameObject, ExplosionsManager.ExplosionTypes.WormPart, spawnDyingPart: true, DyingPartParticle);
+          Explode(gameObject, ExplosionsManager.ExplosionTypes.WormPart, intoPieces: true, DyingPartParticle);
       }
     }
     // The 2 s delay leaves time for the shrink and the explosion.

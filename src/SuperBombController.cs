@@ -83,7 +83,7 @@ public class SuperBombController : MonoBehaviour
     Globals.ScaleParticleSystem(ps, 1.5f, true);
     ps.transform.localScale = new Vector3(2000f, 2000f, 2000f);
 
-    Globals.ExplodeWithForceAndDamage(this.transform, PlayerIndex: PlayerIndex, maxDamage: 50);
+    Globals.ExplodeWithForceAndDamage(this.transform, index: PlayerIndex, damage: 50);
     Destroy(this.gameObject);
   }
 }

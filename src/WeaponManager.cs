@@ -336,7 +336,7 @@ public class WeaponManager : MonoBehaviour
 		}
 	}
 
-	public void InitializeWeapons(int playerIndex, AudioSource audioSource, GameObject bullet = null)
+	public void InitializeWeapons(int playerIndex = -1, AudioSource audioSource = null, GameObject bullet = null)
 	{
 		try
 		{
@@ -777,7 +777,7 @@ public class WeaponManager : MonoBehaviour
 		return localToWorldMatrix.MultiplyPoint3x4(max);
 	}
 
-	internal void AddWeapon(GameObject weaponGo, Globals.WeaponTypes weaponType, bool canRotateY, float damage, int iD, float yRotation, bool isCockpit = false)
+	internal void AddWeapon(GameObject weaponGo, Globals.WeaponTypes weaponType, bool canRotateY, float damage = 1f, int iD = 0, float yRotation = 0f, bool isCockpit = false)
 	{
 		Weapons.Add(new WeaponPart
 		{

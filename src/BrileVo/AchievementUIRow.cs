@@ -4,6 +4,7 @@ using BrileVo;
 using Steamworks.Data;
 using UnityEngine;
 using UnityEngine.UI;
+using Image = UnityEngine.UI.Image;
 
 namespace BrileVo
 {

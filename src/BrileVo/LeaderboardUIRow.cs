@@ -1,4 +1,3 @@
-using Steamworks.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -53,7 +53,7 @@ namespace Assets.Scripts
                     // entries, none run.
                     for (int i = 100; i < Globals.PlayerBinary.PlayerLock?.Length; i++)
                     {
-                        bool unlocked = Globals.PlayerBinary.PlayerLock[i];
+                        bool unlocked = Globals.PlayerBinary.PlayerLock[i] <= 0;
                         // In Game Checks 
                         if (onlyCheckInGame)
                         {

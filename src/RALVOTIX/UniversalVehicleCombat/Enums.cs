@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using RALVOTIX.UniversalVehicleCombat;
-using RALVOTIX.Utilities;
-using RALVOTIX.Vehicles;
 
 namespace RALVOTIX.UniversalVehicleCombat
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using RALVOTIX.Vehicles;
 
 namespace RALVOTIX.UniversalVehicleCombat
 {

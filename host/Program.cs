@@ -1,0 +1,116 @@
+// The host: does the Unity player's part for the game in src/. It registers the scenes (built in
+// code, see Scenes.cs), loads build index 0, runs frames and reads typed commands for what a
+// player's keys and mouse do. Usage: Host [--data DIR] [COMMAND-FILE]   (commands from stdin when
+// no file is given; one command a line, '#' starts a comment).
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.InputSystem;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        string data = Path.Combine(Path.GetTempPath(), "spaceshooter-data"), file = null;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--data") data = args[++i];
+            else file = args[i];
+        }
+        Directory.CreateDirectory(data);
+        Application.persistentDataPath = Path.GetFullPath(data);
+        Scenes.Register();
+        Engine.Boot(0);
+        Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        var input = file == null ? Console.In : new StreamReader(file);
+        string line;
+        while ((line = input.ReadLine()) != null && !Engine.QuitRequested)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            Console.WriteLine("> " + line);
+            try { if (!Run(line)) break; }
+            catch (Exception e) { Console.WriteLine("error: " + (e.InnerException ?? e).Message); }
+        }
+        if (Engine.QuitRequested) Console.WriteLine("application quit");
+        return 0;
+    }
+
+    static bool Run(string line)
+    {
+        var parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+        string arg = parts.Length > 1 ? parts[1] : null;
+        switch (parts[0])
+        {
+            case "frames": Engine.RunFrames(int.Parse(arg)); break;
+            case "seconds": Engine.RunFrames((int)Math.Ceiling(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) / Time.fixedDeltaTime)); break;
+            case "key": Keyboard.current.Tap(Key(arg)); Engine.Frame(); break;
+            case "press": Keyboard.current.Press(Key(arg)); break;
+            case "release": Keyboard.current.Release(Key(arg)); break;
+            case "action": PlayerInput.Send(arg, parts.Length > 2 ? Value(parts[2]) : null); Engine.Frame(); break;
+            case "call": Call(arg, parts.Length > 2 ? parts[2] : null); Engine.Frame(); break;
+            case "show": Show(); break;
+            case "scene": Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex + " " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name); break;
+            case "quit": return false;
+            default: Console.WriteLine("unknown command " + parts[0]); break;
+        }
+        return true;
+    }
+
+    static Key Key(string name) => (Key)Enum.Parse(typeof(Key), name, true);
+
+    static object Value(string text)
+    {
+        if (text == "true" || text == "false") return text == "true";
+        var v = text.Split(',').Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        return v.Length == 2 ? new Vector2(v[0], v[1]) : (object)v[0];
+    }
+
+    // "call Type.Method [arg]": invokes a public method on a live component of that type, as a
+    // scene's button or event would.
+    static void Call(string target, string arg)
+    {
+        int dot = target.LastIndexOf('.');
+        string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
+        var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null)
+            ?? throw new Exception("no type " + typeName);
+        var all = UnityEngine.Object.FindObjectsOfType(type, true).Cast<Component>().ToList();
+        var comp = all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault()
+            ?? throw new Exception("no live " + typeName);
+        var m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+            .Where(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1)).FirstOrDefault()
+            ?? throw new Exception("no method " + target);
+        object[] a = arg == null ? new object[0] : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
+        var r = m.Invoke(m.IsStatic ? null : comp, a);
+        if (r is System.Collections.IEnumerator co && comp is MonoBehaviour mb) mb.StartCoroutine(co);
+    }
+
+    static object Convert(string arg, Type t)
+    {
+        if (t.IsEnum) return Enum.Parse(t, arg, true);
+        if (typeof(UnityEngine.Object).IsAssignableFrom(t))
+            return t == typeof(GameObject) ? GameObject.Find(arg) : (object)GameObject.Find(arg)?.GetComponent(t);
+        return System.Convert.ChangeType(arg, t, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    // Prints the texts that a player sees: every active, enabled Text or TMP text, grouped by the
+    // active panel (root child) that holds it.
+    static void Show()
+    {
+        foreach (var root in Engine.Roots.Where(r => r != null && r.activeInHierarchy).ToList())
+            foreach (var t in root.GetComponentsInChildren<Component>(false))
+            {
+                string s = t is UnityEngine.UI.Text ut && ut.enabled ? ut.text : t is TMPro.TMP_Text tt && tt.enabled ? tt.text : null;
+                if (!string.IsNullOrWhiteSpace(s)) Console.WriteLine("  [" + Panel(t.transform) + "] " + s.Replace("\n", " | "));
+            }
+    }
+
+    static string Panel(Transform t)
+    {
+        var p = t;
+        while (p.parent != null && !p.name.EndsWith("Panel")) p = p.parent;
+        return p.name;
+    }
+}

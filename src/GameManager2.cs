@@ -263,7 +263,13 @@ public partial class GameManager : MonoBehaviour
         MusicPlayerManager.instance.PlayMusic(MusicPlayerManager.instance.MusicMenu, false);
     }
 
-    internal IEnumerator LateStart(float waitTime) { return ShowIntro(waitTime); }
+    /// <summary>
+    /// Started by Start and QuitStartConfig: runs the intro, which waits and then shows the menu.
+    /// </summary>
+    internal IEnumerator LateStart(float waitTime)
+    {
+        yield return StartCoroutine(ShowIntro(waitTime));
+    }
 
     int _gimmick3 = 1;
     int _numberOfUpdatesToRunXFunction = 15;

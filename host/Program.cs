@@ -53,6 +53,7 @@ public static class Program
             case "call": Call(arg, parts.Length > 2 ? parts[2] : null); Engine.Frame(); break;
             case "show": Show(); break;
             case "scene": Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex + " " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name); break;
+            case "state": Console.WriteLine("state " + GameManager.Instance?.State); break;
             case "quit": return false;
             default: Console.WriteLine("unknown command " + parts[0]); break;
         }

@@ -4,7 +4,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public static class Scenes
+public static partial class Scenes
 {
     public static void Register()
     {
@@ -24,9 +24,5 @@ public static class Scenes
         loader.TextVersion = new GameObject("TextVersion", typeof(RectTransform)).AddComponent<Text>();
         loader.TextVersion.transform.SetParent(canvas.transform, false);
         loader.TextVersion.gameObject.SetActive(false);
-    }
-
-    static void Menu()
-    {
     }
 }

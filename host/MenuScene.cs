@@ -72,9 +72,13 @@ public static partial class Scenes
         gm.GlobalsPostProcess.sharedProfile = profile;
 
         SceneData.Load(GameObject.Find("TrophiesPanel").GetComponent<AchievmentsTrophies>(), "AchievmentsTrophies");
-        SceneFiller.Lengths["AchievmentsTrophies.TrophiesImages"] = 16;
-        SceneFiller.Lengths["GalaxySpawner.LevelDatas"] = 12;
-        GameObject.Find("GalaxySpawner").GetComponent<GalaxySpawner>().StaticEnemies =
+        GameObject.Find("TrophiesPanel").GetComponent<AchievmentsTrophies>().TrophiesImages = Enumerable.Range(0, 16).Select(i =>
+        {
+            var img = Obj("Trophy" + i, Panel("TrophiesPanel"), typeof(Image)).GetComponent<Image>();
+            Label(img.transform, "Name", ""); Label(img.transform, "Description", "");
+            return img;
+        }).ToArray();
+        SceneData.Load(GameObject.Find("GalaxySpawner").GetComponent<GalaxySpawner>(), "GalaxySpawner").StaticEnemies =
             Enumerable.Range(0, 50).Select(i => Engine.Prefab(Obj("StaticEnemy" + i, null, typeof(MeshRenderer), typeof(Asteroid)))).ToArray();
         GameObject.Find("PWS_WaterSystem").transform.SetParent(Obj("Water", null).transform);
         var player = Obj("EmptyPlayerPrefab", null, typeof(Rigidbody), typeof(EngineManager), typeof(WeaponManager));
@@ -89,7 +93,13 @@ public static partial class Scenes
         StartPanel(gm);
         var subtitles = Obj("SubtitlesPanel", canvas);
         Label(subtitles.transform, "SubtitleNameLeft", "");
+        Label(subtitles.transform, "Subtitle", "");
         subtitles.SetActive(false);
+        foreach (var n in new[] { "TitleMiddle", "HintLeft", "HintRight" }) Label(Obj(n + "Box", canvas).transform, n, "").transform.parent.gameObject.SetActive(false);
+        // The cutscene parent holds the in-game cutscene manager (Instance) as its child.
+        var cutscenes = GameObject.Find("CutsceneParentGO").GetComponent<CutsceneInGameManager>();
+        cutscenes.IsParent = true;
+        Obj("CutsceneInGame", cutscenes.transform, typeof(CutsceneInGameManager)).GetComponent<CutsceneInGameManager>().IsInstance = true;
         StartConfig(gm);
         InfoPanels(gm);
         Options(gm, profile);
@@ -191,6 +201,7 @@ public static partial class Scenes
         gm.ManualText = Label(Panel("ManualPanel"), "ManualText", "");
         foreach (var n in new[] { "FPS", "Score", "CurrentFPS", "SystemInfos", "WaitLabel" }) Label(Panel("BenchmarkPanel"), n, "");
         gm.TextPlayerConfigure = Label(Panel("ConfigurePanel"), "TextPlayerConfigure", "");
+        foreach (var n in new[] { "Hangar", "Lab", "Factory", "Landing", "Rocket" }) Label(Btn(Panel("AbilitiesPanel"), n + "Button", "", null, 0).transform, "Btn" + n, "");
     }
 
     // The options window and its items, one a line of Data/options.tsv:

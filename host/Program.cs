@@ -111,7 +111,7 @@ public static class Program
     static string Panel(Transform t)
     {
         var p = t;
-        while (p.parent != null && !p.name.EndsWith("Panel")) p = p.parent;
+        while (p.parent != null && !p.name.Contains("Panel")) p = p.parent;
         return p.name;
     }
 }

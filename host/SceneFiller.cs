@@ -1,8 +1,8 @@
 // Fills what a scene file would hold for the game's components: each public or [SerializeField]
 // field that is still empty gets the live scene object named after the field (or, for a manager
 // type, its one live instance), else a blank placeholder: a child GameObject named after the field
-// with that component, or a blank asset. Arrays get the length the code indexes (Lengths), lists
-// and strings are empty rather than null, as Unity's serializer leaves them.
+// with that component, or a blank asset. Arrays, lists and strings are empty rather than null,
+// as Unity's serializer leaves them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +14,6 @@ using Object = UnityEngine.Object;
 public static class SceneFiller
 {
     static readonly Assembly Game = typeof(GameManager).Assembly;
-    public static readonly Dictionary<string, int> Lengths = new Dictionary<string, int>();
 
     public static void FillScene()
     {
@@ -40,10 +39,10 @@ public static class SceneFiller
         for (var t = target.GetType(); t != null && t.Assembly == Game; t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)))
-                    f.SetValue(target, Value(f.FieldType, f.Name, f.GetValue(target), owner, depth, t.Name + "." + f.Name));
+                    f.SetValue(target, Value(f.FieldType, f.Name, f.GetValue(target), owner, depth));
     }
 
-    static object Value(Type type, string name, object current, Transform owner, int depth, string key)
+    static object Value(Type type, string name, object current, Transform owner, int depth)
     {
         if (type == typeof(string)) return current ?? "";
         if (typeof(Object).IsAssignableFrom(type)) return current as Object != null ? current : Make(type, name, owner, depth > 0);
@@ -51,22 +50,15 @@ public static class SceneFiller
         {
             var e = type.GetElementType();
             var a = (Array)current ?? Array.CreateInstance(e, 0);
-            if (Lengths.TryGetValue(key, out int n) && a.Length < n)
-            {
-                var b = Array.CreateInstance(e, n);
-                Array.Copy(a, b, a.Length);
-                a = b;
-            }
             if (typeof(Object).IsAssignableFrom(e) || Data(e))
-                for (int i = 0; i < a.Length; i++) a.SetValue(Value(e, name + i, a.GetValue(i), owner, depth + 1, null), i);
+                for (int i = 0; i < a.Length; i++) a.SetValue(Value(e, name + i, a.GetValue(i), owner, depth + 1), i);
             return a;
         }
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
         {
             var list = (IList)(current ?? Activator.CreateInstance(type));
             var e = type.GetGenericArguments()[0];
-            if (Lengths.TryGetValue(key, out int n)) while (list.Count < n) list.Add(e.IsValueType ? Activator.CreateInstance(e) : null);
-            if (typeof(Object).IsAssignableFrom(e) || Data(e)) for (int i = 0; i < list.Count; i++) list[i] = Value(e, name + i, list[i], owner, depth + 1, null);
+            if (typeof(Object).IsAssignableFrom(e) || Data(e)) for (int i = 0; i < list.Count; i++) list[i] = Value(e, name + i, list[i], owner, depth + 1);
             return list;
         }
         if (depth < 4 && Data(type))

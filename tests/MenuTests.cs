@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 public class MenuTests
@@ -16,5 +17,54 @@ public class MenuTests
         Assert.Contains("state Menu", second);
         Assert.Contains("[StartPanel] Neues Spiel", second);
         Assert.DoesNotContain("EXCEPTION", second);
+    }
+
+    [Fact]
+    public void LanguageSwitchFromMenuRelabelsStartPanelAndIsKeptAcrossRestart()
+    {
+        var data = HostRun.NewDataFolder();
+        var first = HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\nshow\n" +
+            "call GameManager.ShowLanguages\ncall GameManager.FrancaisClick\ncall GameManager.CloseLanguage\nshow\n", data);
+        Assert.Contains("[StartPanel] New game", first);
+        Assert.Contains("[StartPanel] Nouvelle partie", first);
+        Assert.DoesNotContain("error:", first);
+        Assert.DoesNotContain("EXCEPTION", first);
+        var second = HostRun.Run("key F12\nseconds 3\nstate\nshow\n", data);
+        Assert.Contains("state Menu", second);
+        Assert.Contains("[StartPanel] Nouvelle partie", second);
+    }
+
+    [Fact]
+    public void MenuScreensOpenAndClose()
+    {
+        var data = HostRun.NewDataFolder();
+        HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\n", data);
+        var script = "ShowCredits,show,CloseConfig,show,ShowGDRP,ShowGDRPText,show,CloseConfig,show,ShowTrophies,show,CloseConfig,show," +
+            "ShowExtras,show,ShowManual,show,ShowManual,ShowCredits,CloseConfig,show,HelpClicked 7,seconds 2,HelpClicked 7,show," +
+            "BackToStart,show,MessageBox.OnCancelBtnPressed,frames 2,BackToStartClick,state,show," +
+            "QuitApp,MessageBox.OnCancelBtnPressed,frames 2,state,QuitApp,show,MessageBox.OnYesBtnPressed,state";
+        var output = HostRun.Run("key F12\nseconds 3\n" + string.Concat(script.Split(',').Select(c =>
+            (c == "show" || c == "state" || c.StartsWith("frames") || c.StartsWith("seconds") ? c : "call " + (c.Contains('.') ? c : "GameManager." + c)) + "\n")), data);
+        var shows = output.Split("> show").Skip(1).ToArray();
+        Assert.Contains("[CreditsPanel] Game, code and art", shows[0]);
+        Assert.Contains("[StartPanel] New game", shows[1]);
+        Assert.Contains("[GDRPTextPanel] Close", shows[2]);
+        Assert.Contains("[StartPanel] New game", shows[3]);
+        Assert.Contains("[TrophiesPanel] Handyman", shows[4]);
+        Assert.Contains("[StartPanel] New game", shows[5]);
+        Assert.Contains("[ExtrasPanel] Manual", shows[6]);
+        Assert.Contains("[ManualPanel] MANUAL", shows[7]);
+        Assert.DoesNotContain("[ManualPanel]", shows[8]);
+        Assert.Contains("[StartPanel] New game", shows[8]);
+        Assert.Contains("[HelpPanel] Start a new game, load", shows[9]);
+        Assert.Contains("Back to the start menu?", shows[10]);
+        Assert.Contains("state Menu", shows[10]);
+        Assert.DoesNotContain("start menu?", shows[11]);
+        Assert.Contains("[StartPanel] New game", shows[11]);
+        Assert.Contains("state Menu", shows[11]);
+        Assert.Contains("Do you really want to quit", shows[12]);
+        Assert.Contains("application quit", shows[12]);
+        Assert.DoesNotContain("error:", output);
+        Assert.DoesNotContain("EXCEPTION", output);
     }
 }

@@ -104,9 +104,17 @@ public static partial class Scenes
         InfoPanels(gm);
         Options(gm, profile);
         MessageBoxPrefab(gm);
+        SavesScene(gm); MissionsScene(gm); PlayScene(gm); HangarScene(gm); QuestsScene(gm);
         SceneFiller.FillScene();
         Panel("ManualPanel").gameObject.SetActive(false);
     }
+
+    // What the scene holds for the save, mission, in-level, hangar and quest jobs (MenuScene.*.cs).
+    static partial void SavesScene(GameManager gm);
+    static partial void MissionsScene(GameManager gm);
+    static partial void PlayScene(GameManager gm);
+    static partial void HangarScene(GameManager gm);
+    static partial void QuestsScene(GameManager gm);
 
     static GameObject Obj(string name, Transform parent, params Type[] types)
     {

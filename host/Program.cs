@@ -51,6 +51,8 @@ public static class Program
             case "release": Keyboard.current.Release(Key(arg)); break;
             case "action": PlayerInput.Send(arg, parts.Length > 2 ? Value(parts[2]) : null); Engine.Frame(); break;
             case "call": Call(arg, parts.Length > 2 ? parts[2] : null); Engine.Frame(); break;
+            case "click": Control<UnityEngine.UI.Button>(arg).onClick.Invoke(); Engine.Frame(); break;
+            case "set": Set(arg, parts[2]); Engine.Frame(); break;
             case "show": Show(); break;
             case "scene": Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex + " " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name); break;
             case "state": Console.WriteLine("state " + GameManager.Instance?.State); break;
@@ -86,6 +88,24 @@ public static class Program
         object[] a = arg == null ? new object[0] : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
         var r = m.Invoke(m.IsStatic ? null : comp, a);
         if (r is System.Collections.IEnumerator co && comp is MonoBehaviour mb) mb.StartCoroutine(co);
+    }
+
+    // "click NAME" / "set NAME VALUE": a player's click on the scene's button, or change of its
+    // toggle, slider, dropdown or input field, found by the GameObject's name (active ones first).
+    static T Control<T>(string name) where T : Component
+    {
+        var all = UnityEngine.Object.FindObjectsOfType<T>(true).Where(c => c.name == name).ToList();
+        return all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault() ?? throw new Exception("no " + typeof(T).Name + " " + name);
+    }
+
+    static void Set(string name, string value)
+    {
+        var go = Control<Transform>(name).gameObject;
+        if (go.GetComponent<UnityEngine.UI.Toggle>() is var t && t != null) t.isOn = value == "true";
+        else if (go.GetComponent<UnityEngine.UI.Slider>() is var s && s != null) s.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+        else if (go.GetComponent<UnityEngine.UI.Dropdown>() is var d && d != null) d.value = int.TryParse(value, out int i) ? i : d.options.FindIndex(o => o.text == value);
+        else if (go.GetComponent<UnityEngine.UI.InputField>() is var f && f != null) { f.text = value; f.onEndEdit?.Invoke(value); }
+        else throw new Exception(name + " is no control");
     }
 
     static object Convert(string arg, Type t)

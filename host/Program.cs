@@ -51,11 +51,16 @@ public static class Program
             case "release": Keyboard.current.Release(Key(arg)); break;
             case "action": PlayerInput.Send(arg, parts.Length > 2 ? Value(parts[2]) : null); Engine.Frame(); break;
             case "call": Call(arg, parts.Length > 2 ? parts[2] : null); Engine.Frame(); break;
-            case "click": Control<UnityEngine.UI.Button>(arg).onClick.Invoke(); Engine.Frame(); break;
+            case "click": Click(Control<UnityEngine.UI.Button>(arg)); Engine.Frame(); break;
             case "set": Set(arg, parts[2]); Engine.Frame(); break;
             case "show": Show(); break;
             case "scene": Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex + " " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name); break;
             case "state": Console.WriteLine("state " + GameManager.Instance?.State); break;
+            case "where":
+                foreach (var g in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name.StartsWith(arg)))
+                    Console.WriteLine("  " + g.name + " " + g.position.x.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + "," + g.position.y.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + "," + g.position.z.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
+                break;
+            case "get": Console.WriteLine(arg + " = " + Get(arg)); break;
             case "quit": return false;
             default: Console.WriteLine("unknown command " + parts[0]); break;
         }
@@ -73,18 +78,42 @@ public static class Program
 
     // "call Type.Method [arg]": invokes a public method on a live component of that type, as a
     // scene's button or event would.
+    // "get Type.a.b.0.c": a member of the type (of its live component if it is one), then fields/properties, a number indexing a list.
+    static object Get(string path)
+    {
+        var parts = path.Split('.');
+        int n = Enumerable.Range(1, parts.Length).First(i => FindType(string.Join(".", parts.Take(i))) != null || i == parts.Length);
+        object v = null;
+        var t = FindType(string.Join(".", parts.Take(n))) ?? throw new Exception("no type in " + path);
+        if (typeof(Component).IsAssignableFrom(t)) v = UnityEngine.Object.FindObjectsOfType(t).FirstOrDefault();
+        foreach (var p in parts.Skip(n))
+        {
+            if (int.TryParse(p, out int i)) v = ((System.Collections.IList)v)[i];
+            else
+            {
+                var f = (MemberInfo)t.GetField(p, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance)
+                    ?? t.GetProperty(p, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance) ?? throw new Exception("no member " + p);
+                v = f is FieldInfo fi ? fi.GetValue(v) : ((PropertyInfo)f).GetValue(v);
+            }
+            t = v?.GetType();
+            if (t == null) return "null";
+        }
+        return v is System.Collections.IList l && !(v is string) ? string.Join(",", l.Cast<object>()) : v;
+    }
+    static Type FindType(string name) => AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
+
     static void Call(string target, string arg)
     {
         int dot = target.LastIndexOf('.');
         string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
         var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null)
             ?? throw new Exception("no type " + typeName);
-        var all = UnityEngine.Object.FindObjectsOfType(type, true).Cast<Component>().ToList();
-        var comp = all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault()
-            ?? throw new Exception("no live " + typeName);
         var m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
             .Where(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1)).FirstOrDefault()
             ?? throw new Exception("no method " + target);
+        var all = typeof(Component).IsAssignableFrom(type) ? UnityEngine.Object.FindObjectsOfType(type, true).Cast<Component>().ToList() : new();
+        var comp = all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault()
+            ?? (m.IsStatic ? null : throw new Exception("no live " + typeName));
         object[] a = arg == null ? new object[0] : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
         var r = m.Invoke(m.IsStatic ? null : comp, a);
         if (r is System.Collections.IEnumerator co && comp is MonoBehaviour mb) mb.StartCoroutine(co);
@@ -96,6 +125,13 @@ public static class Program
     {
         var all = UnityEngine.Object.FindObjectsOfType<T>(true).Where(c => c.name == name).ToList();
         return all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault() ?? throw new Exception("no " + typeof(T).Name + " " + name);
+    }
+
+    // A disabled, hidden or non-interactable button takes no click, as in the player.
+    static void Click(UnityEngine.UI.Button b)
+    {
+        if (b.isActiveAndEnabled && b.interactable) b.onClick.Invoke();
+        else Console.WriteLine("click refused: " + b.name + " is disabled");
     }
 
     static void Set(string name, string value)

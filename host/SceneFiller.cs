@@ -14,6 +14,8 @@ using Object = UnityEngine.Object;
 public static class SceneFiller
 {
     static readonly Assembly Game = typeof(GameManager).Assembly;
+    // Fields (object, field name) that a scene file leaves empty on purpose.
+    public static readonly HashSet<(object, string)> KeepEmpty = new HashSet<(object, string)>();
 
     public static void FillScene()
     {
@@ -38,7 +40,7 @@ public static class SceneFiller
     {
         for (var t = target.GetType(); t != null && t.Assembly == Game; t = t.BaseType)
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)))
+                if (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !KeepEmpty.Contains((target, f.Name)))
                     f.SetValue(target, Value(f.FieldType, f.Name, f.GetValue(target), owner, depth));
     }
 
@@ -87,7 +89,7 @@ public static class SceneFiller
             if (type.IsAbstract) type = type.Assembly.GetTypes().First(t => type.IsAssignableFrom(t) && !t.IsAbstract);
             bool prefab = asset || name.Contains("Prefab");
             var go = new GameObject(name);
-            if (Ui(type)) go.AddComponent<RectTransform>();
+            if (Ui(type) || !prefab && owner.GetComponentInParent<Canvas>() != null) go.AddComponent<RectTransform>();
             if (!prefab) go.transform.SetParent(owner, false);
             if (type != typeof(GameObject)) go.AddComponent(type);
             else go.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = name };

@@ -107,7 +107,6 @@ public class BenchmarkManager : MonoBehaviour
       WaitLabel.gameObject.SetActive(false);
     }
 
-    _timeElapsed = 0;
     CameraController.Instance.SetSkyBox(CameraController.Instance.SkyBoxUniverse);
     GameManager.Instance.DeactivateMenuBackgrounds();
     // Destroy Asteroids
@@ -134,6 +133,7 @@ public class BenchmarkManager : MonoBehaviour
       refleciton.InitReflections();
     }
     FillScores();
+    _timeElapsed = 0;
 
     // Only levels 0 to 3 are mirrored into the dropdown. The dropdown is written only when it
     // differs from Globals.QualityLevel.

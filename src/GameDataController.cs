@@ -57,7 +57,7 @@ public class GameDataController : MonoBehaviour {
         // switch.
         bool ok = true;
         if (_isLoad)
-            ok = Globals.LoadGame(Globals.DataPath + "\\" + GUITranslator.Instance.GetLocalisedText("_Players") + i +".sav", false);
+            ok = Globals.LoadGame(Globals.DataPath + "/Players" + i +".sav", false);
 
         if (ok)
         {

@@ -646,13 +646,13 @@ public static class Globals
 				{
 					if (tryBackup)
 					{
-						modified = File.GetLastWriteTime(DataPath + "\\Players" + Players[0].SaveGameSlot + ".backup");
-						originalStream = File.Open(DataPath + "\\Players" + Players[0].SaveGameSlot + ".backup", FileMode.Open, FileAccess.Read);
+						modified = File.GetLastWriteTime(DataPath + "/Players" + Players[0].SaveGameSlot + ".backup");
+						originalStream = File.Open(DataPath + "/Players" + Players[0].SaveGameSlot + ".backup", FileMode.Open, FileAccess.Read);
 					}
 					else
 					{
-						modified = File.GetLastWriteTime(DataPath + "\\Players" + Players[0].SaveGameSlot + ".sav");
-						originalStream = File.Open(DataPath + "\\Players" + Players[0].SaveGameSlot + ".sav", FileMode.Open, FileAccess.Read);
+						modified = File.GetLastWriteTime(DataPath + "/Players" + Players[0].SaveGameSlot + ".sav");
+						originalStream = File.Open(DataPath + "/Players" + Players[0].SaveGameSlot + ".sav", FileMode.Open, FileAccess.Read);
 					}
 				}
 				var bmFormat = new BinaryFormatter();
@@ -798,8 +798,8 @@ public static class Globals
 					LastSaveTime = DateTime.Now;
 					_loadorsave    = true;
 
-					PlayerBinary.LastSaveGame                  = DataPath + "\\Players" + Players[0].SaveGameSlot + ".sav";
-					Stream TestFileStream = File.Open(DataPath + "\\Players" + Players[0].SaveGameSlot + ".sav", FileMode.Create, FileAccess.Write);
+					PlayerBinary.LastSaveGame                  = DataPath + "/Players" + Players[0].SaveGameSlot + ".sav";
+					Stream TestFileStream = File.Open(DataPath + "/Players" + Players[0].SaveGameSlot + ".sav", FileMode.Create, FileAccess.Write);
 					var    serializer     = new BinaryFormatter();
 					Debug.Log("Writing Players Data");
 					serializer.Serialize(TestFileStream, Players);
@@ -817,7 +817,7 @@ public static class Globals
 			}
 			try
 			{
-				Stream TestFileStream2 = File.Open(DataPath + "\\Players" + Players[0].SaveGameSlot + ".backup", FileMode.Create, FileAccess.Write);
+				Stream TestFileStream2 = File.Open(DataPath + "/Players" + Players[0].SaveGameSlot + ".backup", FileMode.Create, FileAccess.Write);
 				var    serializer      = new BinaryFormatter();
 				serializer.Serialize(TestFileStream2, Players);
 				TestFileStream2.Close();
@@ -1421,9 +1421,9 @@ public static class Globals
 
 	public static string GetGameData(int i)
 	{
-		if (File.Exists(DataPath + "\\Players" + i + ".sav"))
+		if (File.Exists(DataPath + "/Players" + i + ".sav"))
 		{
-			return GetGameData(DataPath + "\\Players" + i + ".sav");
+			return GetGameData(DataPath + "/Players" + i + ".sav");
 		}
 		return string.Empty;
 	}

@@ -859,26 +859,26 @@ public class ShipPartViewer : MonoBehaviour
         else if (State == States.LightGuns)
         {
             int partId;
-            if (_slot == 0)
+            if (_slot == -1)
             {
                 partId = Globals.Players[Globals.ConfigurePlayerIndex].SpaceShips[0].WeaponFrontSlot;
             }
             else
             {
-                partId = Globals.Players[Globals.ConfigurePlayerIndex].SpaceShips[0].WeaponWingSlots[_slot - 1];
+                partId = Globals.Players[Globals.ConfigurePlayerIndex].SpaceShips[0].WeaponWingSlots[_slot];
             }
             currentPart = (from x in PlayerCreator.instance.WeaponsSmall where x.ID == partId select x).FirstOrDefault();
         }
         else if (State == States.HeavyGuns)
         {
             int partId;
-            if (_slot == 0)
+            if (_slot == -1)
             {
                 partId = Globals.Players[Globals.ConfigurePlayerIndex].SpaceShips[0].WeaponFrontSlot;
             }
             else
             {
-                partId = Globals.Players[Globals.ConfigurePlayerIndex].SpaceShips[0].WeaponWingSlots[_slot - 1];
+                partId = Globals.Players[Globals.ConfigurePlayerIndex].SpaceShips[0].WeaponWingSlots[_slot];
             }
             currentPart = (from x in PlayerCreator.instance.WeaponsBig where x.ID == partId select x).FirstOrDefault();
         }

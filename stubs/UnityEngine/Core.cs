@@ -175,11 +175,11 @@ namespace UnityEngine
         public Component GetComponent(string type) => comps.FirstOrDefault(c => c.GetType().Name == type);
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
+        // Without includeInactive: the object itself always, its children while active themselves.
         IEnumerable<GameObject> Tree(bool includeInactive)
         {
-            if (!includeInactive && !Chain) yield break;
             yield return this;
-            foreach (var ch in transform.children.ToList()) foreach (var g in ch.gameObject.Tree(includeInactive)) yield return g;
+            foreach (var ch in transform.children.ToList()) if (includeInactive || ch.gameObject.self) foreach (var g in ch.gameObject.Tree(includeInactive)) yield return g;
         }
         internal IEnumerable<GameObject> Subtree => Tree(true);
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();

@@ -80,6 +80,7 @@ namespace UnityEngine
             }
             var list = Behaviours().Where(b => b.started).ToList();
             foreach (var mb in list) if (!mb.destroyed && mb.isActiveAndEnabled) Send(mb, "FixedUpdate");
+            Physics.Step();
             foreach (var mb in list) if (!mb.destroyed && mb.isActiveAndEnabled) Send(mb, "Update");
             Resume(false);
             foreach (var mb in Behaviours())

@@ -1,6 +1,9 @@
 // Stand-in for the Unity engine's physics types (Rigidbody, colliders, Collision, Physics queries).
-// They hold the values set on them; there is no simulation yet and queries find no hits.
+// Physics.Step (called by the frame loop after FixedUpdate) moves rigidbodies by their velocity and sends the
+// trigger/collision messages of overlapping collider bounds; the queries test those bounds. No collision response.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -53,6 +56,14 @@ namespace UnityEngine
             return Vector3.Max(b.min, Vector3.Min(b.max, position));
         }
         public Vector3 ClosestPoint(Vector3 position) => ClosestPointOnBounds(position);
+        internal Rigidbody Body
+        {
+            get
+            {
+                for (var t = transform; t != null; t = t.parentT) if (t.GetComponent<Rigidbody>() is Rigidbody r) return r;
+                return null;
+            }
+        }
     }
 
     public sealed class BoxCollider : Collider
@@ -112,14 +123,97 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+        static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
+        static Dictionary<(Collider a, Collider b), bool> touching = new Dictionary<(Collider, Collider), bool>();
+
+        static List<Component> Live() => Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.comps).ToList();
+        static IEnumerable<Collider> Colliders() => Live().OfType<Collider>().Where(c => c.enabled);
+
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
         {
-            hitInfo = default;
-            return false;
+            hitInfo = Hits(origin, direction, maxDistance).OrderBy(h => (h.point - origin).sqrMagnitude).FirstOrDefault();
+            return hitInfo.collider != null;
         }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity) => new RaycastHit[0];
-        public static bool CheckSphere(Vector3 position, float radius) => false;
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) { }
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity) => Hits(origin, direction, maxDistance).ToArray();
+        public static bool CheckSphere(Vector3 position, float radius) => Colliders().Any(c => (c.ClosestPointOnBounds(position) - position).sqrMagnitude <= radius * radius);
+        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
+        {
+            if (ignore) { ignored.Add((collider1, collider2)); ignored.Add((collider2, collider1)); }
+            else { ignored.Remove((collider1, collider2)); ignored.Remove((collider2, collider1)); }
+        }
+
+        // Ray against each collider's box (slab test); a box holding the origin is not hit, as in the engine.
+        static IEnumerable<RaycastHit> Hits(Vector3 o, Vector3 d, float max)
+        {
+            d = d.normalized;
+            if (d == Vector3.zero) yield break;
+            foreach (var c in Colliders())
+            {
+                Vector3 lo = c.bounds.min, hi = c.bounds.max;
+                float near = 0, far = max;
+                for (int i = 0; i < 3 && near <= far; i++)
+                {
+                    float oi = At(o, i), di = At(d, i), a = At(lo, i), z = At(hi, i);
+                    if (Math.Abs(di) < 1e-7f) { if (oi < a || oi > z) far = -1; continue; }
+                    float t1 = (a - oi) / di, t2 = (z - oi) / di;
+                    near = Math.Max(near, Math.Min(t1, t2));
+                    far = Math.Min(far, Math.Max(t1, t2));
+                }
+                if (near <= far && near > 0) yield return new RaycastHit { collider = c, point = o + d * near };
+            }
+        }
+
+        // One physics step: move, then Enter/Stay/Exit messages for pairs whose boxes overlap. A pair needs a
+        // rigidbody on one side; it is a trigger pair if either collider is a trigger, else it needs a moving body.
+        internal static void Step()
+        {
+            float dt = Time.deltaTime;
+            if (dt <= 0) return;
+            var live = Live();
+            foreach (var rb in live.OfType<Rigidbody>().Where(r => !r.isKinematic))
+            {
+                if (rb.useGravity) rb.velocity += gravity * dt;
+                var v = rb.velocity;
+                if ((rb.constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
+                if ((rb.constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
+                if ((rb.constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
+                rb.velocity = v;
+                rb.transform.position += v * dt;
+            }
+            var cols = live.OfType<Collider>().Where(c => c.enabled).Select(c => (c, rb: c.Body, b: c.bounds)).ToList();
+            var now = new Dictionary<(Collider, Collider), bool>();
+            for (int i = 0; i < cols.Count; i++)
+                for (int j = i + 1; j < cols.Count; j++)
+                {
+                    var (x, y) = (cols[i], cols[j]);
+                    if (x.rb == y.rb || !Overlap(x.b, y.b) || ignored.Contains((x.c, y.c))) continue;
+                    bool trigger = x.c.isTrigger || y.c.isTrigger;
+                    if (trigger || x.rb != null && !x.rb.isKinematic || y.rb != null && !y.rb.isKinematic) now[(x.c, y.c)] = trigger;
+                }
+            foreach (var p in now) Send(p.Key.Item1, p.Key.Item2, p.Value, touching.ContainsKey(p.Key) ? "Stay" : "Enter");
+            foreach (var p in touching) if (!now.ContainsKey(p.Key)) Send(p.Key.a, p.Key.b, p.Value, "Exit");
+            touching = now;
+        }
+
+        static float At(Vector3 v, int i) => i == 0 ? v.x : i == 1 ? v.y : v.z;
+        static bool Overlap(Bounds a, Bounds b) =>
+            a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y && a.min.z <= b.max.z && b.min.z <= a.max.z;
+
+        static void Send(Collider a, Collider b, bool trigger, string phase)
+        {
+            Send(a, b, (trigger ? "OnTrigger" : "OnCollision") + phase, trigger);
+            Send(b, a, (trigger ? "OnTrigger" : "OnCollision") + phase, trigger);
+        }
+        // To the scripts of the collider's object and of its rigidbody's object (disabled ones too, as the engine does).
+        static void Send(Collider self, Collider other, string name, bool trigger)
+        {
+            if (self.destroyed || other.destroyed || !self.gameObject.activeInHierarchy || !other.gameObject.activeInHierarchy) return;
+            object arg = trigger ? other : new Collision { collider = other, contacts = new[] { new ContactPoint { point = other.ClosestPointOnBounds(self.bounds.center) } } };
+            var body = self.Body?.gameObject;
+            foreach (var g in body != null && body != self.gameObject ? new[] { self.gameObject, body } : new[] { self.gameObject })
+                foreach (var mb in g.comps.OfType<MonoBehaviour>().ToList())
+                    if (!mb.destroyed && g.activeInHierarchy) Engine.Message(mb, name, arg);
+        }
     }
 
     public enum ForceMode { Force, Impulse = 1, VelocityChange = 2, Acceleration = 5 }

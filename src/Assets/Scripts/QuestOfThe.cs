@@ -443,7 +443,7 @@ namespace Assets.Scripts
                 }
                 else  if (fromGame && !_localScoreLevelBefore && Globals.GameMode == GameManager.GameModes.Arcade && Globals.PlayerBinary.ArcadeHiscore>0 && Globals.PlayerBinary.ArcadeHiscore-Globals.Players[0].CurrentScore*Globals.ScoreFactor<100)
                 {
-                    GameManager.Instance.ShowAlertPanel(100, Globals.PlayerBinary.ArcadeHiscore);
+                    GameManager.Instance.ShowAlertPanel(-1, -1, 101, Globals.PlayerBinary.ArcadeHiscore);
                     _localScoreLevelBefore = true;
                 }
 

@@ -1,0 +1,132 @@
+// What a running level needs (issue 8): the player's control and input on the ship prefab, and
+// blank prefabs with the components and tags their code expects — bullets, rockets, the static
+// enemies of GalaxySpawner (asteroids 0-14, bugs 15-20, the rest ships or mines), the ships of
+// EnemyCreator, the items and the explosion effects.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+
+public static partial class Scenes
+{
+    // A prefab: a renderer, a box collider (a trigger if asked), a rigidbody that does not fall, the given components.
+    static GameObject Body(string name, string tag, bool trigger, params Type[] types)
+    {
+        var go = Obj(name, null, types.Prepend(typeof(MeshRenderer)).Prepend(typeof(BoxCollider)).Prepend(typeof(Rigidbody)).ToArray());
+        if (tag != null) go.tag = tag;
+        go.GetComponent<Rigidbody>().useGravity = false;
+        go.GetComponent<BoxCollider>().isTrigger = trigger;
+        go.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = name };
+        return go;
+    }
+    static GameObject effect;
+    // Fills the prefab's empty effect lists (GameObject arrays and lists) with one blank effect, then its other references.
+    static GameObject Ready(GameObject go)
+    {
+        effect ??= Engine.Prefab(Obj("Effect", null, typeof(ParticleSystem)));
+        foreach (var mb in go.GetComponentsInChildren<MonoBehaviour>(true))
+            foreach (var f in mb.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                if (f.FieldType == typeof(GameObject[]) && ((GameObject[])f.GetValue(mb))?.Length is null or 0) f.SetValue(mb, new[] { effect });
+                else if (f.FieldType == typeof(List<GameObject>) && ((List<GameObject>)f.GetValue(mb))?.Count is null or 0) f.SetValue(mb, new List<GameObject> { effect });
+        SceneFiller.FillTree(go);
+        return Engine.Prefab(go);
+    }
+
+    static partial void PlayScene(GameManager gm)
+    {
+        GameObject.Find("PlayerControlInputManager").AddComponent<PlayerInput>();
+
+        var bullet = Ready(Body("Bullet", "PlayerBullet", true, typeof(BulletController)));
+        bullet.GetComponent<BulletController>().IsPlayer = true;
+        var enemyBullet = Ready(Body("EnemyBullet", "EnemyBullet", true, typeof(BulletController)));
+        var rocket = Ready(Body("Rocket", "Rocket", true, typeof(RocketController)));
+        var enemyRocket = Ready(Body("EnemyRocket", "RocketEnemy", true, typeof(RocketController)));
+
+        // The player's ship: control and input beside the engine and weapon managers.
+        var creator = GameObject.Find("PlayerCreator").GetComponent<PlayerCreator>();
+        var player = creator.EmptyPlayerPrefab;
+        player.tag = "Player";
+        player.GetComponent<Rigidbody>().useGravity = false;
+        player.AddComponent<BoxCollider>().size = new Vector3(2, 1, 2);
+        player.AddComponent<PlayerInput>();
+        var pc = player.AddComponent<PlayerControl>();
+        pc.EngineManager = player.GetComponent<EngineManager>();
+        pc.WeaponManager = player.GetComponent<WeaponManager>();
+        var wm = pc.WeaponManager;
+        (wm.Bullet, wm.BulletGatling, wm.SlowBullet, wm.Electro, wm.MineBullet, wm.Rocket) = (bullet, bullet, bullet, bullet, bullet, rocket);
+        SceneFiller.FillTree(player);
+        wm.LaserGO = null;
+
+        // Items: ItemManager's by the type in their name, GalaxySpawner's drops; enemies drop metal.
+        GameObject Item(string name, ItemManager.ItemTypes type)
+        {
+            var item = Body(name, null, true, typeof(ItemController));
+            item.GetComponent<ItemController>().ItemType = type;
+            return Ready(item);
+        }
+        var im = GameObject.Find("ItemManager").GetComponent<ItemManager>();
+        foreach (var f in typeof(ItemManager).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name.StartsWith("Item")))
+            f.SetValue(im, Item(f.Name, Enum.TryParse<ItemManager.ItemTypes>(f.Name.Substring(4), out var t) ? t : ItemManager.ItemTypes.ShipPart));
+        var gs = GameObject.Find("GalaxySpawner").GetComponent<GalaxySpawner>();
+        (gs.ItemEnergy, gs.ItemEndurance, gs.ItemShipPart, gs.ItemMetal) = (im.ItemEnergyUp, im.ItemEnduranceUp, Item("ItemShipPart", ItemManager.ItemTypes.ShipPart), im.ItemCrapMetal);
+        var drops = new[] { new ItemDropManager.DropItem { ItemPrefab = im.ItemCrapMetal, DropInPercent = 50 } };
+
+        // GalaxySpawner's static enemies by type number.
+        // An asteroid breaks into two pieces that fall away.
+        var pieces = Obj("Fractured", null);
+        for (int i = 0; i < 2; i++)
+        {
+            var piece = Obj("Piece" + i, pieces.transform, typeof(Rigidbody), typeof(MeshRenderer), typeof(DestroySometime));
+            piece.GetComponent<DestroySometime>().RigidBody = piece.GetComponent<Rigidbody>();
+        }
+        Ready(pieces);
+        gs.StaticEnemies = Enumerable.Range(0, 66).Select(i =>
+        {
+            if (i >= 47 && i <= 49) return Engine.Prefab(Obj("StaticEnemy" + i, null, typeof(MeshRenderer), typeof(Asteroid)));   // the glow field
+            var e = Body("StaticEnemy" + i, "Enemy", false, i < 15 ? typeof(AsteroidController) : i < 21 ? typeof(SFB_DemoBomberBug) : typeof(EnemyMineController));
+            if (i < 15) e.AddComponent<Fracture>().fractured = pieces;
+            if (i < 15) Obj("Mesh", e.transform, typeof(MeshRenderer));   // SpaceManager recolours the first child's renderer
+            e.AddComponent<ItemDropManager>().DropItems = drops;
+            return Ready(e);
+        }).ToArray();
+
+        // EnemyCreator: one blank ship prefab for each enemy number the levels use, three races with no parts.
+        var ec = GameObject.Find("EnemyCreator").GetComponent<EnemyCreator>();
+        var ship = Body("EnemyShip", "Enemy", false, typeof(EngineManager), typeof(WeaponManager), typeof(EnemyController));
+        ship.GetComponent<BoxCollider>().size = new Vector3(2, 3, 2);
+        ship.AddComponent<ItemDropManager>().DropItems = drops;
+        var ewm = ship.GetComponent<WeaponManager>();
+        (ewm.Bullet, ewm.BulletGatling, ewm.SlowBullet, ewm.Electro, ewm.MineBullet, ewm.Rocket) = (enemyBullet, enemyBullet, enemyBullet, enemyBullet, enemyBullet, enemyRocket);
+        SceneFiller.FillTree(ship);
+        ewm.LaserGO = null;
+        Engine.Prefab(ship);
+        ec.EnemySettings = new[] { 100, 101, 102, 103, 104, 105, 106, 107, 200, 203, 204, 210, 300 }
+            .Select(id => new EnemyCreator.CEnemySettings { EnemyID = id, Name = "Enemy" + id, EnemyPrefab = ship }).ToArray();
+        ec.RaceParts = Enumerable.Range(0, 3).Select(r => new EnemyCreator.RacePart()).ToList();
+        foreach (var r in ec.RaceParts)
+            foreach (var f in typeof(EnemyCreator.RacePart).GetFields()) f.SetValue(r, new List<Globals.ShipPart>());
+
+        // The HUDs' bars and score pop-up.
+        var popup = Ready(Obj("ScoreTextPrefab", null, typeof(ScoreTextController)));
+        foreach (var hud in new[] { "PlayerHUDLeft", "PlayerHUDRight" })
+        {
+            var h = Panel(hud).GetComponent<PlayerHUD>();
+            foreach (var f in typeof(PlayerHUD).GetFields().Where(f => f.Name.StartsWith("Go") && f.FieldType == typeof(GameObject)))
+                f.SetValue(h, Obj(f.Name, h.transform, typeof(Image)));
+            h.ScoreTextPrefab = popup;
+        }
+
+        // The one-way bomb (F2/F3).
+        gm.SuperBomb = Ready(Obj("SuperBomb", null, typeof(SuperBombController)));
+
+        // An explosion effect for each type.
+        var explosions = GameObject.Find("ExplosionsManager").GetComponent<ExplosionsManager>();
+        explosions.Explosions = Enum.GetValues(typeof(ExplosionsManager.ExplosionTypes)).Cast<ExplosionsManager.ExplosionTypes>().Select(t =>
+            new ExplosionsManager.Explosion { ExplosionType = t, ExplosionPS = Ready(Obj("Explosion" + t, null, typeof(ParticleSystem))) }).ToArray();
+        explosions.RuinsParts = new[] { Ready(Body("RuinPart", null, false, typeof(ScrapController))) };
+        explosions.FireParticles = new[] { effect };
+
+    }
+}

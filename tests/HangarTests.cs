@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using Xunit;
+
+#pragma warning disable SYSLIB0011
+public class HangarTests
+{
+    // A two-player story game in save slot 1, played through its tutorial level onto the mission
+    // map: made once through the game's own new-game path and copied for each test.
+    static readonly Lazy<string> Story = new(() =>
+    {
+        var data = HostRun.NewDataFolder();
+        HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\n", data);
+        var run = HostRun.Run("key F12\nseconds 3\ncall GameManager.NewGameStory\ncall GameManager.ChoosePlayers 2\ncall GameManager.ChooseSaveSlot\n" +
+            "click Slot1\nseconds 160\nstate\n", data);
+        Assert.Contains("state Map", run);
+        return data;
+    });
+
+    // From the start panel: load slot 1, which opens the map.
+    const string Load = "key F12\nseconds 3\nclick LoadGameButton\nclick Slot1\nstate\n";
+
+    // Resources, scores and found specials come only from playing levels; the test writes them
+    // into the saved game (the game's own save format) so the hangar jobs run from the map.
+    static string SavedGame(Action<PlayerManager.PlayerData> change)
+    {
+        var data = HostRun.NewDataFolder();
+        foreach (var f in Directory.GetFiles(Story.Value)) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
+        var sav = Path.Combine(data, "Players1.sav");
+        List<PlayerManager.PlayerData> players;
+        using (var s = File.OpenRead(sav)) players = (List<PlayerManager.PlayerData>)new BinaryFormatter().Deserialize(s);
+        change(players[0]);
+        using (var s = File.Create(sav)) new BinaryFormatter().Serialize(s, players);
+        return data;
+    }
+
+    // The run reached the map and no handler failed (the map's own mission list logs apart).
+    static void AssertClean(string run)
+    {
+        Assert.Contains("state Map", run);
+        Assert.DoesNotContain("EXCEPTION", run);
+        Assert.DoesNotContain("error:", run);
+        Assert.Empty(run.Split('\n').Where(l => l.StartsWith("ERROR") && !l.Contains("Navigator")));
+    }
+
+    static string[] Shows(string output) => output.Split("> show").Skip(1).ToArray();
+
+    static string Panel(string show, string panel) =>
+        string.Join("\n", show.Split('\n').Where(l => l.StartsWith("  [" + panel + "]")));
+
+    [Fact]
+    public void PartsAreBrowsedBoughtEquippedEnhancedAndPlacedAndKeptAfterRestart()
+    {
+        var data = SavedGame(p => { p.Metal = 100; p.Plasma = 40; p.Admantium = 10; p.Titanium = 10; p.Iridium = 10; });
+        var run = HostRun.Run(Load + "call GameManager.StartHangarParts\nstate\nclick ButtonBody\nshow\n" +
+            "click ButtonNextPart\nclick ButtonNextPart\nclick ButtonBuy\nshow\n" +
+            "click ButtonPreviousPart\nclick ButtonBuy\nclick ButtonPreviousPart\nclick ButtonBuy\nclick ButtonNextPart\nshow\nclick ButtonUse\nshow\n" +
+            "click ButtonEnhance\nclick ButtonEnhance\nshow\n" +
+            "click ButtonWings\nclick ButtonBuy\nclick ButtonLightWeapons\nclick ButtonFrontWeapon\nclick ButtonNextPart\nclick ButtonBuy\nshow\n" +
+            "click ButtonLightWeapons\nclick ButtonWingWeaponL1\nclick ButtonRotate15\nclick ButtonBuy\nshow\n" +
+            "click ButtonModules\nclick ButtonFirstAction\nclick ButtonSuperBomb\nclick ButtonModules\nshow\nclick ButtonNextShip\nshow\n", data);
+        AssertClean(run);
+        Assert.Contains("state Hangar", run);
+        var s = Shows(run);
+        Assert.Contains("[ConfigureShipPartDetailsPanel] Light hull", s[0]);
+        Assert.Contains("Metal: 6", Panel(s[0], "CostPanel"));
+        Assert.Contains("Benefits of the new part: | Armor 3", s[0]);
+        // The armored hull needs a repaired hangar: the purchase is refused.
+        Assert.Contains("[ConfigureShipPartDetailsPanel] Armored hull", s[1]);
+        Assert.Contains("Improve your hangar first!", s[1]);
+        Assert.Contains("click refused: ButtonBuy", run);
+        Assert.Contains("[HangarSummaryPanel] 100", s[1]);
+        // Cargo then light hull bought (18 metal, 4 plasma); the cargo hull is fitted again with Use.
+        Assert.Contains("[HangarSummaryPanel] 82", s[2]);
+        Assert.Contains("Cargo hull", s[2]);
+        Assert.Contains("It is ready for use", s[2]);
+        Assert.Contains("It is equipped", s[3]);
+        Assert.Contains("Armor: 12", s[3]);
+        // One upgrade for 6 metal and 3 plasma; the next needs the laboratory.
+        Assert.Contains("[HangarSummaryPanel] 76", s[4]);
+        Assert.Contains("Upgrade level: 1/3", s[4]);
+        Assert.Contains("Armor: 13", s[4]);
+        Assert.Contains("click refused: ButtonEnhance", run);
+        // Wings, then a triple blaster bought into the front slot and a rusty blaster into the
+        // first left wing slot, turned by 15 degrees.
+        Assert.Contains("[HangarSummaryPanel] 56", s[5]);
+        Assert.Contains("Damage: 1.2 (1*)", s[5]);
+        Assert.Contains("[HangarSummaryPanel] 48", s[6]);
+        Assert.Contains("Damage: 2.2 (2*)", s[6]);
+        // The super bomb on F2 costs one admantium and opens the F3 slot.
+        Assert.Contains("[HangarSummaryPanel] 9", s[7]);
+        Assert.Contains("[ConfigureShipPartSlotsPanel] F3", s[7]);
+        Assert.Contains("[ConfigureShipPartsPanel] P2 / Falcon Crash", s[8]);
+
+        var after = HostRun.Run(Load + "call GameManager.StartHangarParts\nclick ButtonBody\nshow\nclick ButtonLightWeapons\nclick ButtonFrontWeapon\nshow\n" +
+            "get Globals.Players.0.SpaceShips.0.WeaponWingSlots\nget Globals.Players.0.SpaceShips.0.WeaponWingRotation\nget Globals.Players.0.ActionOne\n", data);
+        AssertClean(after);
+        s = Shows(after);
+        Assert.Contains("[HangarSummaryPanel] 48", s[0]);
+        Assert.Contains("Cargo hull", s[0]);
+        Assert.Contains("You already own level: 1 | It is equipped", s[0]);
+        Assert.Contains("Armor: 14", s[0]);
+        Assert.Contains("[ConfigureShipPartDetailsPanel] Triple blaster", s[1]);
+        Assert.Contains("WeaponWingSlots = 101,0,0,0,0,0", after);
+        Assert.Contains("WeaponWingRotation = -15,0,0,0,0,0", after);
+        Assert.Contains("ActionOne = 1", after);
+    }
+
+    static int[] Split(string output, int skip) =>
+        new[] { "Movement", "LifeEnergy", "ShootSpeed" }.Select(n => System.Text.RegularExpressions.Regex.Matches(output, n + @"Percentage = (\d+)")[skip])
+            .Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+
+    [Fact]
+    public void ShipSettingsFitModulesInOpenSocketsAndKeepThePowerSplit()
+    {
+        const string split = "get Globals.Players.0.MovementPercentage\nget Globals.Players.0.LifeEnergyPercentage\nget Globals.Players.0.ShootSpeedPercentage\n";
+        var data = SavedGame(p => { p.Planets[0].Hiscore = 6000; p.Planets[0].HasFinished = true; });
+        var run = HostRun.Run(Load + "call GameManager.OpenShipSettings\nstate\nshow\nclick ModuleButton2\nclick ModuleButton1\nshow\nclick Module2\n" +
+            "set SliderMovement 60\n" + split + "set SliderShoot 40\n" + split + "click Module1\nshow\nclick SwitchPlayersButton\nshow\n", data);
+        AssertClean(run);
+        Assert.Contains("state ShipSettings", run);
+        var s = Shows(run);
+        // A score of 6000 opens the first socket only; the first mission finished unlocks module 1.
+        Assert.Contains("[ShipSettingsPanel] Choose module 1", s[0]);
+        Assert.Contains("[ShipSettingsPanel] Score to unlock: 25000", s[0]);
+        Assert.Contains("click refused: ModuleButton2", run);
+        Assert.Contains("[AvailableModulesPanel] Damage +20", s[1]);
+        Assert.Contains("[AvailableModulesPanel] Finish this mission to unlock: 2", s[1]);
+        Assert.Contains("click refused: Module2", run);
+        foreach (var v in new[] { Split(run, 0), Split(run, 1) })
+        {
+            Assert.True(v.Sum() <= 100, string.Join("/", v));
+            Assert.All(v, x => Assert.True(x >= 10));
+        }
+        Assert.Contains("[ShipSettingsPanel] Damage +20", s[2]);
+        Assert.Contains("[ShipSettingsPanel] Choose module 1", s[3]);
+
+        var after = HostRun.Run(Load + "call GameManager.OpenShipSettings\nshow\nget Globals.Players.0.Modules\nget Globals.Players.1.Modules\n" + split, data);
+        AssertClean(after);
+        Assert.Contains("[ShipSettingsPanel] Damage +20", Shows(after)[0]);
+        Assert.Contains("Players.0.Modules = 1,-1,-1,-1,-1", after);
+        Assert.Contains("Players.1.Modules = -1,-1,-1,-1,-1", after);
+        Assert.Equal(Split(run, 1), Split(after, 0));
+
+        // Arcade: the start is refused while the open first socket is empty.
+        var arcade = HostRun.Run("key F12\nseconds 3\ncall GameManager.NewGameArcade\ncall GameManager.ChoosePlayers 1\nclick StartArcadeAbilitiesButton\n" +
+            "click StartGameArcadeButton\nstate\nclick ModuleButton1\nclick Module1\nclick StartGameArcadeButton\nstate\n", data);
+        Assert.Contains("state ShipSettings\n> click ModuleButton1", arcade);
+        Assert.Contains("state Game", arcade);
+        Assert.DoesNotContain("error:", arcade);
+    }
+
+    [Fact]
+    public void BaseBuildingsAreRepairedForTheirCostAndTheRocketGrowsWithFoundSpecials()
+    {
+        var data = SavedGame(p => { p.Metal = 100; p.Plasma = 30; p.Admantium = 3; p.Planets[0].HasCollectedSpecial = true; });
+        var run = HostRun.Run(Load + "call GameManager.OpenAbilities\nstate\nshow\nclick ButtonHangar\nclick ButtonHangar\nclick ButtonLanding\nclick ButtonFactory\n" +
+            "click ButtonRocket\nclick ButtonRocket\nshow\n", data);
+        AssertClean(run);
+        Assert.Contains("state Hangar", run);
+        var s = Shows(run);
+        Assert.Contains("[AbilitiesPanel] Cost: 10 Metal | 20 Plasma | 1 Admantium", s[0]);
+        Assert.Contains("[AbilitiesPanel] Repair hangar", s[0]);
+        Assert.Contains("[AbilitiesPanel] Repair landing platform", s[0]);
+        Assert.Contains("[AbilitiesPanel] Build the escape rocket", s[0]);
+        // Hangar repaired (10/20/1), its improvement refused (50 plasma), landing platform repaired
+        // (20/5), laboratory refused (16 admantium), one rocket part built for the one special
+        // found, a second refused.
+        Assert.Equal(new[] { "70", "5", "0", "2", "0" }, Panel(s[1], "HangarSummaryPanel").Split('\n').Take(5).Select(l => l.Split("] ")[1]));
+        Assert.Contains("[AbilitiesPanel] Improve hangar", s[1]);
+        Assert.Contains("[AbilitiesPanel] Improve landing platform", s[1]);
+        Assert.Contains("[AbilitiesPanel] Repair laboratory", s[1]);
+        Assert.Contains("[AbilitiesPanel] Rocket parts built: 1/14", s[1]);
+        Assert.Contains("click refused: ButtonRocket", run);
+        var after = HostRun.Run(Load + "call GameManager.OpenAbilities\nshow\n", data);
+        AssertClean(after);
+        Assert.Equal(Panel(s[1], "AbilitiesPanel"), Panel(Shows(after)[0], "AbilitiesPanel"));
+    }
+}

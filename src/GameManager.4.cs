@@ -506,22 +506,22 @@ public partial class GameManager : MonoBehaviour
         if (optionVal == "DE")
         {
             // Index 1 is taken to be the flag image, because index 0 is the button's own Image.
-            ConfigLanguagesButton.GetComponentsInChildren<Image>(true)[1].sprite = SpriteDeutsch;
+            ConfigLanguagesButton.GetComponentsInChildren<Image>()[1].sprite = SpriteDeutsch;
             LanguageImage.sprite = SpriteDeutsch;
         }
         else if (optionVal == "EN")
         {
-            ConfigLanguagesButton.GetComponentsInChildren<Image>(true)[1].sprite = SpriteEnglish;
+            ConfigLanguagesButton.GetComponentsInChildren<Image>()[1].sprite = SpriteEnglish;
             LanguageImage.sprite = SpriteEnglish;
         }
         else if (optionVal == "ES")
         {
-            ConfigLanguagesButton.GetComponentsInChildren<Image>(true)[1].sprite = SpriteEspanol;
+            ConfigLanguagesButton.GetComponentsInChildren<Image>()[1].sprite = SpriteEspanol;
             LanguageImage.sprite = SpriteEspanol;
         }
         else if (optionVal == "FR")
         {
-            ConfigLanguagesButton.GetComponentsInChildren<Image>(true)[1].sprite = SpriteFrancais;
+            ConfigLanguagesButton.GetComponentsInChildren<Image>()[1].sprite = SpriteFrancais;
             LanguageImage.sprite = SpriteFrancais;
         }
     }
@@ -636,7 +636,7 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     public void DeutschClick()
     {
-        if (Globals.StartConfigPanel1.GetComponentsInChildren<Toggle>(true)[0].isOn)
+        if (Globals.StartConfigPanel1.GetComponentsInChildren<Toggle>()[0].isOn)
         {
             foreach (Toggle toggle in Globals.StartConfigPanel1.GetComponentsInChildren<Toggle>())
             {
@@ -666,7 +666,7 @@ public partial class GameManager : MonoBehaviour
     public void EnglishClick()
     {
         // Same flow as DeutschClick, with toggle 1 for English.
-        if (Globals.StartConfigPanel1.GetComponentsInChildren<Toggle>(true)[1].isOn)
+        if (Globals.StartConfigPanel1.GetComponentsInChildren<Toggle>()[1].isOn)
         {
             foreach (Toggle toggle in Globals.StartConfigPanel1.GetComponentsInChildren<Toggle>())
             {
@@ -694,7 +694,7 @@ public partial class GameManager : MonoBehaviour
     public void EspanolClick()
     {
         // Same flow as DeutschClick, with toggle 2 for Spanish.
-        if (Globals.StartConfigPanel1.GetComponentsInChildren<Toggle>(true)[2].isOn)
+        if (Globals.StartConfigPanel1.GetComponentsInChildren<Toggle>()[2].isOn)
         {
             foreach (Toggle toggle in Globals.StartConfigPanel1.GetComponentsInChildren<Toggle>())
             {
@@ -722,7 +722,7 @@ public partial class GameManager : MonoBehaviour
     public void FrancaisClick()
     {
         // Same flow as DeutschClick, with toggle 3 for French.
-        if (Globals.StartConfigPanel1.GetComponentsInChildren<Toggle>(true)[3].isOn)
+        if (Globals.StartConfigPanel1.GetComponentsInChildren<Toggle>()[3].isOn)
         {
             foreach (Toggle toggle in Globals.StartConfigPanel1.GetComponentsInChildren<Toggle>())
             {

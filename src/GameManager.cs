@@ -544,11 +544,11 @@ public partial class GameManager : MonoBehaviour
             // Set player Colors
             for (var i = 0; i < 20; i++)
             {
-                var cb = Globals.ConfigureColorPanel.GetComponentsInChildren<Button>(true)[i].colors;
+                var cb = Globals.ConfigureColorPanel.GetComponentsInChildren<Button>()[i].colors;
                 cb.normalColor = PlayerColors[i];
                 cb.highlightedColor = PlayerColors[i];
                 // Button.colors returns a copy, so the edited block has to be assigned back.
-                Globals.ConfigureColorPanel.GetComponentsInChildren<Button>(true)[i].colors = cb;
+                Globals.ConfigureColorPanel.GetComponentsInChildren<Button>()[i].colors = cb;
             }
 
             if (Globals.GotF)

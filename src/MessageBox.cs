@@ -64,6 +64,6 @@ public class MessageBox : MonoBehaviour
 
         yesBtn.GetComponentInChildren<Text>().text = yesText;
         cancelBtn.GetComponentInChildren<Text>().text = noText;
-        closeBtn.GetComponentInChildren<Text>(true).text = closeText;
+        closeBtn.GetComponentInChildren<Text>().text = closeText;
     }
 }

@@ -12,7 +12,6 @@ public static partial class Scenes
     static partial void HangarScene(GameManager gm)
     {
         var v = GameObject.Find("ShipPartViewer").GetComponent<ShipPartViewer>();
-        Transform P(string n) => Panel(n);
         Button B(Transform p, string name, string label, System.Action click = null, int images = 2, bool blink = true)
         {
             var b = Btn(p, name, label, click, 1, images);
@@ -21,26 +20,27 @@ public static partial class Scenes
             return b;
         }
 
-        var sum = P("HangarSummaryPanel");
+        var sum = Panel("HangarSummaryPanel");
         gm.TextMetal = Label(sum, "TextMetal", ""); gm.TextPlasma = Label(sum, "TextPlasma", ""); gm.TextTitanium = Label(sum, "TextTitanium", "");
         gm.TextAdmantium = Label(sum, "TextAdmantium", ""); gm.TextIridium = Label(sum, "TextIridium", "");
         gm.ButtonSettings = B(sum, "ButtonSettings", "_ShipSettings", gm.OpenShipSettings);
 
-        var parts = P("ConfigureShipPartsPanel");
+        var parts = Panel("ConfigureShipPartsPanel");
         v.ButtonCockpit = B(parts, "ButtonCockpit", "_Cockpit", v.SwitchToCockpit);
         v.ButtonBody = B(parts, "ButtonBody", "_Body", v.SwitchToBody);
         v.ButtonWings = B(parts, "ButtonWings", "_Wings", v.SwitchToWings);
         v.ButtonEngines = B(parts, "ButtonEngines", "_Engines", v.SwitchToEngines);
         v.ButtonLightWeapons = B(parts, "ButtonLightWeapons", "_LightWeapons", v.SwitchToLightWeapons);
         v.ButtonHeavyWeapons = B(parts, "ButtonHeavyWeapons", "_HeavyWeapons", v.SwitchToHeavyWeapons);
-        v.ButtonModules = B(parts, "ButtonModules", "_OneWayEquipment", v.SwitchToOneWayEquipment);
+        v.ButtonModules = B(parts, "ButtonModules", "_Equipment", v.SwitchToModules);
+        B(parts, "ButtonOneWay", "_OneWayEquipment", v.SwitchToOneWayEquipment);
         v.SwitchPlayersStore = B(parts, "SwitchPlayersStore", "_SwitchPlayer", v.ConfigureNextShip);
         v.ButtonNextShip = B(parts, "ButtonNextShip", ">", v.ConfigureNextShip);
         v.ButtonPreviousShip = B(parts, "ButtonPreviousShip", "<", v.ConfigurePreviousShip);
         foreach (var f in new[] { "InfoShip", "InfoScore", "InfoRating", "InfoArmor", "InfoAsteroids", "InfoEnemies", "InfoBosses", "ShipName", "ShipName2", "ShipValues" })
             Set(v, f, Label(parts, f, ""));
 
-        var det = P("ConfigureShipPartDetailsPanel");
+        var det = Panel("ConfigureShipPartDetailsPanel");
         v.TextName = Label(det, "TextName", ""); v.TextValues = Label(det, "TextValues", ""); v.TextHangarStatus = Label(det, "TextHangarStatus", "");
         v.TextBenefits = Label(det, "TextBenefits", "");
         v.CostPanel = Obj("CostPanel", det, typeof(Image));
@@ -49,7 +49,7 @@ public static partial class Scenes
         v.ButtonUse = B(det, "ButtonUse", "_Use", v.UsePart);
         B(det, "ButtonNextPart", ">", v.ConfigureNextPart, 1, false);
         B(det, "ButtonPreviousPart", "<", v.ConfigurePreviousPart, 1, false);
-        var enh = P("ConfigureShipPartDetailsEnhancePanel");
+        var enh = Panel("ConfigureShipPartDetailsEnhancePanel");
         v.CostPanelEnhance = Obj("CostPanelEnhance", enh, typeof(Image));
         v.TextEnhanceCostLabel = Label(v.CostPanelEnhance.transform, "TextEnhanceCostLabel", "");
         v.TextBenefitsEnhance = Label(enh, "TextBenefitsEnhance", "");
@@ -62,7 +62,7 @@ public static partial class Scenes
             Set(v, "ImageCost" + i + "Enhance", Obj("ImageCost" + i + "Enhance", v.CostPanelEnhance.transform, typeof(Image)).GetComponent<Image>());
         }
 
-        var slots = P("ConfigureShipPartSlotsPanel");
+        var slots = Panel("ConfigureShipPartSlotsPanel");
         v.TitleConfigureShipPartSlots = Label(slots, "TitleConfigureShipPartSlots", "");
         v.LabelHint = Label(slots, "LabelHint", "");
         v.ButtonFrontWeapon = B(slots, "ButtonFrontWeapon", "", v.ClickFrontSlot, 4);
@@ -70,7 +70,7 @@ public static partial class Scenes
         string[] wing = { "L1", "L2", "L3", "R1", "R2", "R3" };
         for (int i = 0; i < 6; i++)
         {
-            int slot = i < 3 ? i * 2 : (i - 3) * 2 + 1; // L1 L2 L3 = slots 0 2 4, R1 R2 R3 = slots 1 3 5 (as ClickWingSlot's sprites)
+            int slot = i; // left wing slots 0-2, right 3-5
             Set(v, "ButtonWingWeapon" + wing[i], B(slots, "ButtonWingWeapon" + wing[i], "", () => v.ClickWingSlot(slot), 4));
             Set(v, "LabelWingWeapon" + wing[i], Label(slots, "LabelWingWeapon" + wing[i], wing[i]).gameObject);
         }
@@ -82,14 +82,14 @@ public static partial class Scenes
         v.ButtonShield = B(slots, "ButtonShield", "_Shield", v.ClickShield);
         v.BackButtonSlots = B(slots, "BackButtonSlots", "_Back", v.CloseRotationPanel);
 
-        var rot = P("RotateShipPartSlotsPanel");
+        var rot = Panel("RotateShipPartSlotsPanel");
         v.RotateModeImage = Obj("RotateModeImage", rot, typeof(Image)).GetComponent<Image>();
         v.RotatePlaceImage = Obj("RotatePlaceImage", rot, typeof(Image)).GetComponent<Image>();
         foreach (var r in new[] { 0, 15, 180 }) B(rot, "ButtonRotate" + r, r + "°", () => v.ClickRotateWingSlot(r));
         B(rot, "ButtonRotateClose", "_Back", v.CloseRotationPanel);
 
         // Ship settings: five module sockets that open the module picker, three power sliders.
-        var ss = P("ShipSettingsPanel").GetComponent<AbiliesSettingsGui>();
+        var ss = Panel("ShipSettingsPanel").GetComponent<AbiliesSettingsGui>();
         ss.LegendText = Label(ss.transform, "LegendText", "");
         ss.ModuleImages = new Image[5];
         ss.ModuleTexts = new Text[5];
@@ -114,7 +114,7 @@ public static partial class Scenes
         gm.StartMapButton = B(ss.transform, "StartMapButton", "_Map", gm.StartMap);
         gm.StartGameArcadeButton = gm.StartArcadeFromModulesButton = B(ss.transform, "StartGameArcadeButton", "_Start", ss.StartArcade);
 
-        var am = P("AvailableModulesPanel").GetComponent<AvailableModules>();
+        var am = Panel("AvailableModulesPanel").GetComponent<AvailableModules>();
         gm.ModuleTexts = Enumerable.Range(1, ModuleCount).Select(i => "_Module" + i).ToArray();
         gm.ModuleSprites = new Sprite[ModuleCount];
         gm.ModuleSpritesDisabled = new Sprite[ModuleCount];
@@ -148,13 +148,13 @@ public static partial class Scenes
         gm.EvasionRocketPrefab = Engine.Prefab(rocket);
 
         // Base buildings: status, cost and a button whose label the manager sets.
-        var ab = P("AbilitiesPanel").GetComponent<AbilitiesManager>();
+        var ab = Panel("AbilitiesPanel").GetComponent<AbilitiesManager>();
         foreach (var (n, click) in new (string, System.Action)[] { ("Hangar", gm.ClickRepairHangar), ("Lab", gm.ClickRepairFunk),
             ("Factory", gm.ClickRepairShild), ("Landing", gm.ClickRepairLandplat), ("Rocket", gm.ClickBuildRocket) })
         {
             Set(ab, "TxtStatus" + n, Label(ab.transform, "TxtStatus" + n, ""));
             Set(ab, "TxtCost" + n, Label(ab.transform, "TxtCost" + n, ""));
-            Set(ab, "Btn" + n, Btn(ab.transform, "Button" + n, "", click).GetComponentInChildren<Text>());
+            Set(ab, "Btn" + n, Btn(ab.transform, "Build" + n, "", click).GetComponentInChildren<Text>());
         }
     }
 }

@@ -76,7 +76,10 @@ public static partial class Scenes
         subtitles.Find("SubtitleNameLeft").SetParent(Obj("SubtitleNameLeftBox", canvas).transform, false);
         canvas.Find("SubtitleNameLeftBox").gameObject.SetActive(false);
         Label(Obj("SubtitleNameRightBox", canvas).transform, "SubtitleNameRight", "").transform.parent.gameObject.SetActive(false);
-        Label(Obj("SubtitleNameEnemyBox", canvas, typeof(EnemyActivation)).transform, "SubtitleNameEnemy", "").transform.parent.gameObject.SetActive(false);
+        var enemyBox = Obj("SubtitleNameEnemyBox", canvas, typeof(EnemyActivation));
+        Label(enemyBox.transform, "SubtitleNameEnemy", "");
+        enemyBox.GetComponent<EnemyActivation>().EnemyPortraits = System.Enum.GetNames(typeof(CutsceneInGameManager.EnemyTypes)).Select(n => Obj("Portrait" + n, enemyBox.transform, typeof(RawImage))).ToArray();
+        enemyBox.SetActive(false);
 
         // Header cutscenes: a prefab each, its own manager with the dialogue and a timeline camera
         // with three 3D texts; the in-game manager holds the level dialogues.
@@ -97,8 +100,12 @@ public static partial class Scenes
         }).ToArray();
         var levels = GameObject.Find("GalaxySpawner").GetComponent<GalaxySpawner>().LevelDatas;
         for (int i = 0; i < levels.Count; i++)
+        {
+            levels[i].LevelMusic = (AudioClip)System.Activator.CreateInstance(typeof(AudioClip), true);
+            levels[i].LevelMusic.name = "LevelMusic" + i;
             if (data.LevelStartCutScenes.TryGetValue(i, out int h)) levels[i].StartCutScene = cutscenes.CutSceneHeader[h];
             else SceneFiller.KeepEmpty.Add((levels[i], "StartCutScene"));
+        }
 
         // The star map: a planet for each mission and four more children that are no missions, the
         // marker prefab, the mission button prefab, and the info panel of the selected mission.
@@ -134,7 +141,7 @@ public static partial class Scenes
         foreach (var f in new[] { "HasFinished", "HasCollectedKey", "HasCollectedSpecial", "ToggleHasLastMission" })
             typeof(Navigator).GetField(f).SetValue(nav, Obj(f, nav.PlaneInfo.transform, typeof(Toggle)).GetComponent<Toggle>());
         gm.ButtonPlayMission = Btn(map, "ButtonPlayMission", "_PlayMission", () => gm.StartNextMission(true));
-        gm.ButtonFactory = Btn(map, "ButtonFactory", "", gm.ConfigureShip);
+        gm.ButtonFactory = Btn(map, "ButtonFactory", "", gm.StartHangarParts);
         gm.ButtonAbilities = Btn(map, "ButtonAbilities", "", gm.OpenAbilities);
         gm.SwitchPlayerButton = Btn(map, "SwitchPlayerButton", "_SwitchPlayer", gm.SwitchPlayer);
         foreach (var b in new[] { gm.ButtonPlayMission, gm.ButtonFactory, gm.ButtonAbilities }) b.gameObject.AddComponent<BlinkUI>();
@@ -170,6 +177,11 @@ public static partial class Scenes
         gm.GamoverTitle = Label(over, "GamoverTitle", "");
         gm.TextFailedReason = Label(over, "TextFailedReason", "");
         Btn(over, "MissionFailedButton", "_Continue", gm.MissionFailed);
+
+        // The warp tunnel a level starts in (LevelData.WarpTunnel 1).
+        var warp = Obj("WarpTunnel1", null, typeof(MeshRenderer));
+        warp.SetActive(false);
+        GameObject.Find("GalaxySpawner").GetComponent<GalaxySpawner>().WarpTunnels = new[] { warp };
 
         // The orbital satellites of the fully equipped story ship (parts 903-905) in the first level.
         var creator = GameObject.Find("PlayerCreator").GetComponent<PlayerCreator>();

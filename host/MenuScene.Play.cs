@@ -1,6 +1,6 @@
 // What a running level needs (issue 8): the player's control and input on the ship prefab, and
 // blank prefabs with the components and tags their code expects — bullets, rockets, the static
-// enemies of GalaxySpawner (asteroids 0-14, bugs 15-20, the rest ships or mines), the ships of
+// enemies of GalaxySpawner (asteroids 0-14, bugs 15-20, glow field 47-49, the rest mines), the ships of
 // EnemyCreator, the items and the explosion effects.
 using System;
 using System.Collections.Generic;
@@ -58,6 +58,9 @@ public static partial class Scenes
         (wm.Bullet, wm.BulletGatling, wm.SlowBullet, wm.Electro, wm.MineBullet, wm.Rocket) = (bullet, bullet, bullet, bullet, bullet, rocket);
         SceneFiller.FillTree(player);
         wm.LaserGO = null;
+        // Part models are found on the ship by name: the cockpit, the first module.
+        foreach (var part in creator.Cockpits) part.Part.name = "Cockpit" + part.ID;
+        foreach (var part in creator.Bodies) part.Part.name = "Module0-" + part.ID;
 
         // Items: ItemManager's by the type in their name, GalaxySpawner's drops; enemies drop metal.
         GameObject Item(string name, ItemManager.ItemTypes type)
@@ -73,8 +76,7 @@ public static partial class Scenes
         (gs.ItemEnergy, gs.ItemEndurance, gs.ItemShipPart, gs.ItemMetal) = (im.ItemEnergyUp, im.ItemEnduranceUp, Item("ItemShipPart", ItemManager.ItemTypes.ShipPart), im.ItemCrapMetal);
         var drops = new[] { new ItemDropManager.DropItem { ItemPrefab = im.ItemCrapMetal, DropInPercent = 50 } };
 
-        // GalaxySpawner's static enemies by type number.
-        // An asteroid breaks into two pieces that fall away.
+        // GalaxySpawner's static enemies by type number; an asteroid breaks into two pieces that fall away.
         var pieces = Obj("Fractured", null);
         for (int i = 0; i < 2; i++)
         {
@@ -92,7 +94,7 @@ public static partial class Scenes
             return Ready(e);
         }).ToArray();
 
-        // EnemyCreator: one blank ship prefab for each enemy number the levels use, three races with no parts.
+        // EnemyCreator: one blank ship prefab for each enemy number the levels use, three races with no parts (so the ships carry no guns).
         var ec = GameObject.Find("EnemyCreator").GetComponent<EnemyCreator>();
         var ship = Body("EnemyShip", "Enemy", false, typeof(EngineManager), typeof(WeaponManager), typeof(EnemyController));
         ship.GetComponent<BoxCollider>().size = new Vector3(2, 3, 2);
@@ -127,6 +129,5 @@ public static partial class Scenes
             new ExplosionsManager.Explosion { ExplosionType = t, ExplosionPS = Ready(Obj("Explosion" + t, null, typeof(ParticleSystem))) }).ToArray();
         explosions.RuinsParts = new[] { Ready(Body("RuinPart", null, false, typeof(ScrapController))) };
         explosions.FireParticles = new[] { effect };
-
     }
 }

@@ -108,13 +108,15 @@ public static class Program
         string typeName = target.Substring(0, dot), method = target.Substring(dot + 1);
         var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null)
             ?? throw new Exception("no type " + typeName);
-        var m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-            .Where(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1)).FirstOrDefault()
-            ?? throw new Exception("no method " + target);
+        // One argument takes the whole text; a method with no such form gets it split on spaces.
+        var args = arg == null ? new string[0] : new[] { arg };
+        var ms = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).Where(x => x.Name == method).ToList();
+        if (arg != null && !ms.Any(x => x.GetParameters().Length == 1)) args = arg.Split(' ');
+        var m = ms.FirstOrDefault(x => x.GetParameters().Length == args.Length) ?? throw new Exception("no method " + target);
         var all = typeof(Component).IsAssignableFrom(type) ? UnityEngine.Object.FindObjectsOfType(type, true).Cast<Component>().ToList() : new();
         var comp = all.FirstOrDefault(c => c.gameObject.activeInHierarchy) ?? all.FirstOrDefault()
             ?? (m.IsStatic ? null : throw new Exception("no live " + typeName));
-        object[] a = arg == null ? new object[0] : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
+        object[] a = args.Select((x, i) => Convert(x, m.GetParameters()[i].ParameterType)).ToArray();
         var r = m.Invoke(m.IsStatic ? null : comp, a);
         if (r is System.Collections.IEnumerator co && comp is MonoBehaviour mb) mb.StartCoroutine(co);
     }

@@ -2133,6 +2133,7 @@ public class ShipPartViewer : MonoBehaviour
 
         // Modules share the EquipmentLeft catalog with SpecialWeapons and EnergyShields.
         _index = 0;
+        _slot = 0;
         for (var i = 0; i < PlayerCreator.instance.EquipmentLeft.Count; i++)
         {
             for (var j = 0; j < Globals.Players[Globals.ConfigurePlayerIndex].SpaceShips[0].PartsActive.Count; j++)

@@ -43,7 +43,7 @@ public class HangarTests
         Assert.Contains("state Map", run);
         Assert.DoesNotContain("EXCEPTION", run);
         Assert.DoesNotContain("error:", run);
-        Assert.Empty(run.Split('\n').Where(l => l.StartsWith("ERROR") && !l.Contains("Navigator")));
+        Assert.DoesNotContain(run.Split('\n'), l => l.StartsWith("ERROR") && !l.Contains("Navigator"));
     }
 
     static string[] Shows(string output) => output.Split("> show").Skip(1).ToArray();
@@ -51,17 +51,20 @@ public class HangarTests
     static string Panel(string show, string panel) =>
         string.Join("\n", show.Split('\n').Where(l => l.StartsWith("  [" + panel + "]")));
 
+    // The resource counters: metal, plasma, titanium, admantium, iridium.
+    static string Stock(string show) => string.Join(" ", Panel(show, "HangarSummaryPanel").Split('\n').Take(5).Select(l => l.Split("] ")[1]));
+
     [Fact]
     public void PartsAreBrowsedBoughtEquippedEnhancedAndPlacedAndKeptAfterRestart()
     {
-        var data = SavedGame(p => { p.Metal = 100; p.Plasma = 40; p.Admantium = 10; p.Titanium = 10; p.Iridium = 10; });
+        var data = SavedGame(p => { p.Metal = 100; p.Plasma = 60; p.Admantium = 10; p.Titanium = 10; p.Iridium = 10; });
         var run = HostRun.Run(Load + "call GameManager.StartHangarParts\nstate\nclick ButtonBody\nshow\n" +
             "click ButtonNextPart\nclick ButtonNextPart\nclick ButtonBuy\nshow\n" +
             "click ButtonPreviousPart\nclick ButtonBuy\nclick ButtonPreviousPart\nclick ButtonBuy\nclick ButtonNextPart\nshow\nclick ButtonUse\nshow\n" +
             "click ButtonEnhance\nclick ButtonEnhance\nshow\n" +
             "click ButtonWings\nclick ButtonBuy\nclick ButtonLightWeapons\nclick ButtonFrontWeapon\nclick ButtonNextPart\nclick ButtonBuy\nshow\n" +
             "click ButtonLightWeapons\nclick ButtonWingWeaponL1\nclick ButtonRotate15\nclick ButtonBuy\nshow\n" +
-            "click ButtonModules\nclick ButtonFirstAction\nclick ButtonSuperBomb\nclick ButtonModules\nshow\nclick ButtonNextShip\nshow\n", data);
+            "click ButtonOneWay\nclick ButtonFirstAction\nclick ButtonSuperBomb\nclick ButtonOneWay\nshow\nclick ButtonNextShip\nshow\n", data);
         AssertClean(run);
         Assert.Contains("state Hangar", run);
         var s = Shows(run);
@@ -72,34 +75,37 @@ public class HangarTests
         Assert.Contains("[ConfigureShipPartDetailsPanel] Armored hull", s[1]);
         Assert.Contains("Improve your hangar first!", s[1]);
         Assert.Contains("click refused: ButtonBuy", run);
-        Assert.Contains("[HangarSummaryPanel] 100", s[1]);
+        Assert.Equal("100 60 10 10 10", Stock(s[1]));
         // Cargo then light hull bought (18 metal, 4 plasma); the cargo hull is fitted again with Use.
-        Assert.Contains("[HangarSummaryPanel] 82", s[2]);
+        Assert.Equal("82 56 10 10 10", Stock(s[2]));
         Assert.Contains("Cargo hull", s[2]);
         Assert.Contains("It is ready for use", s[2]);
         Assert.Contains("It is equipped", s[3]);
         Assert.Contains("Armor: 12", s[3]);
         // One upgrade for 6 metal and 3 plasma; the next needs the laboratory.
-        Assert.Contains("[HangarSummaryPanel] 76", s[4]);
+        Assert.Equal("76 53 10 10 10", Stock(s[4]));
         Assert.Contains("Upgrade level: 1/3", s[4]);
         Assert.Contains("Armor: 13", s[4]);
         Assert.Contains("click refused: ButtonEnhance", run);
         // Wings, then a triple blaster bought into the front slot and a rusty blaster into the
         // first left wing slot, turned by 15 degrees.
-        Assert.Contains("[HangarSummaryPanel] 56", s[5]);
+        Assert.Equal("56 47 10 10 10", Stock(s[5]));
         Assert.Contains("Damage: 1.2 (1*)", s[5]);
-        Assert.Contains("[HangarSummaryPanel] 48", s[6]);
+        Assert.Equal("48 45 10 10 10", Stock(s[6]));
         Assert.Contains("Damage: 2.2 (2*)", s[6]);
         // The super bomb on F2 costs one admantium and opens the F3 slot.
-        Assert.Contains("[HangarSummaryPanel] 9", s[7]);
+        Assert.Equal("48 45 10 9 10", Stock(s[7]));
         Assert.Contains("[ConfigureShipPartSlotsPanel] F3", s[7]);
         Assert.Contains("[ConfigureShipPartsPanel] P2 / Falcon Crash", s[8]);
 
         var after = HostRun.Run(Load + "call GameManager.StartHangarParts\nclick ButtonBody\nshow\nclick ButtonLightWeapons\nclick ButtonFrontWeapon\nshow\n" +
-            "get Globals.Players.0.SpaceShips.0.WeaponWingSlots\nget Globals.Players.0.SpaceShips.0.WeaponWingRotation\nget Globals.Players.0.ActionOne\n", data);
+            "get Globals.Players.0.SpaceShips.0.WeaponWingSlots\nget Globals.Players.0.SpaceShips.0.WeaponWingRotation\nget Globals.Players.0.ActionOne\n" +
+            // With the hangar repaired, an escort satellite is bought right after the front slot was open.
+            "call GameManager.ClickRepairHangar\ncall GameManager.StartHangarParts\nclick ButtonLightWeapons\nclick ButtonFrontWeapon\n" +
+            "click ButtonModules\nclick ButtonNextPart\nclick ButtonNextPart\nclick ButtonBuy\nshow\n", data);
         AssertClean(after);
         s = Shows(after);
-        Assert.Contains("[HangarSummaryPanel] 48", s[0]);
+        Assert.Equal("48 45 10 9 10", Stock(s[0]));
         Assert.Contains("Cargo hull", s[0]);
         Assert.Contains("You already own level: 1 | It is equipped", s[0]);
         Assert.Contains("Armor: 14", s[0]);
@@ -107,6 +113,11 @@ public class HangarTests
         Assert.Contains("WeaponWingSlots = 101,0,0,0,0,0", after);
         Assert.Contains("WeaponWingRotation = -15,0,0,0,0,0", after);
         Assert.Contains("ActionOne = 1", after);
+        Assert.Contains("[ConfigureShipPartDetailsPanel] Escort satellite", s[2]);
+        Assert.Contains("It is equipped", s[2]);
+        Assert.Equal("14 17 7 8 9", Stock(s[2]));
+        var third = HostRun.Run(Load + "get Globals.Players.0.SpaceShips.0.WeaponBodySlots\n", data);
+        Assert.Contains("WeaponBodySlots = 903,0", third);
     }
 
     static int[] Split(string output, int skip) =>
@@ -157,8 +168,8 @@ public class HangarTests
     public void BaseBuildingsAreRepairedForTheirCostAndTheRocketGrowsWithFoundSpecials()
     {
         var data = SavedGame(p => { p.Metal = 100; p.Plasma = 30; p.Admantium = 3; p.Planets[0].HasCollectedSpecial = true; });
-        var run = HostRun.Run(Load + "call GameManager.OpenAbilities\nstate\nshow\nclick ButtonHangar\nclick ButtonHangar\nclick ButtonLanding\nclick ButtonFactory\n" +
-            "click ButtonRocket\nclick ButtonRocket\nshow\n", data);
+        var run = HostRun.Run(Load + "call GameManager.OpenAbilities\nstate\nshow\nclick BuildHangar\nclick BuildHangar\nclick BuildLanding\nclick BuildFactory\n" +
+            "click BuildRocket\nclick BuildRocket\nshow\n", data);
         AssertClean(run);
         Assert.Contains("state Hangar", run);
         var s = Shows(run);
@@ -169,12 +180,12 @@ public class HangarTests
         // Hangar repaired (10/20/1), its improvement refused (50 plasma), landing platform repaired
         // (20/5), laboratory refused (16 admantium), one rocket part built for the one special
         // found, a second refused.
-        Assert.Equal(new[] { "70", "5", "0", "2", "0" }, Panel(s[1], "HangarSummaryPanel").Split('\n').Take(5).Select(l => l.Split("] ")[1]));
+        Assert.Equal("70 5 0 2 0", Stock(s[1]));
         Assert.Contains("[AbilitiesPanel] Improve hangar", s[1]);
         Assert.Contains("[AbilitiesPanel] Improve landing platform", s[1]);
         Assert.Contains("[AbilitiesPanel] Repair laboratory", s[1]);
         Assert.Contains("[AbilitiesPanel] Rocket parts built: 1/14", s[1]);
-        Assert.Contains("click refused: ButtonRocket", run);
+        Assert.Contains("click refused: BuildRocket", run);
         var after = HostRun.Run(Load + "call GameManager.OpenAbilities\nshow\n", data);
         AssertClean(after);
         Assert.Equal(Panel(s[1], "AbilitiesPanel"), Panel(Shows(after)[0], "AbilitiesPanel"));

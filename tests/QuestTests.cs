@@ -1,6 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
+#pragma warning disable SYSLIB0011
 public class QuestTests
 {
     static string Menu()
@@ -10,6 +16,120 @@ public class QuestTests
         return data;
     }
 
+    // A one-player story game from the game's own new-game path, saved during its tutorial level
+    // (save slot 0): Continue loads it (by its full path) onto the mission map.
+    static string Story()
+    {
+        var data = Menu();
+        Assert.Contains("state Game", HostRun.Run("key F12\nseconds 3\ncall GameManager.NewGameStory\ncall GameManager.ChoosePlayers 1\ncall GameManager.StartGame\n" +
+            "key Escape\nseconds 5\nstate\ncall Globals.SaveGame\n", data));
+        Assert.True(File.Exists(Path.Combine(data, "Players0.sav")));
+        return data;
+    }
+
+    // The day's and week's counters come only from playing levels; the test writes them into the
+    // saved game (the game's own save format), dated today so loading keeps them.
+    static void Change(string data, Action<PlayerManager.PlayerData> change)
+    {
+        var sav = Path.Combine(data, "Players0.sav");
+        List<PlayerManager.PlayerData> players;
+        using (var s = File.OpenRead(sav)) players = (List<PlayerManager.PlayerData>)new BinaryFormatter().Deserialize(s);
+        change(players[0]);
+        using (var s = File.Create(sav)) new BinaryFormatter().Serialize(s, players);
+    }
+
+    static string[] Shows(string output) => output.Split("> show").Skip(1).ToArray();
+    static string Value(string output, string name) => output.Split('\n').First(l => l.StartsWith(name + " = ")).Split(" = ")[1].Trim();
+    const string Continue = "key F12\nseconds 3\ncall GameManager.Continue\nstate\n";
+
+    // The map's quest panel shows today's two quests and the week's with the time left. With no
+    // goal met the claim button is off and a claim gives nothing. With every goal met each click
+    // pays one quest (day 5/5/2/2/2, week 10/10/5/5/5), saves, and the tenth day and third week
+    // quest unlock the "Quest Hunter" trophy once (alert once, kept in the profile); a second
+    // start reads the claimed quests, the resources and the trophy back.
+    [Fact]
+    public void QuestsOfTheDayOnTheMapPayMetQuestsOnceAndUnlockTheQuestTrophy()
+    {
+        var data = Story();
+        var unmet = HostRun.Run(Continue + "show\nget Globals.Players.0.Metal\nclick ButtonQuest\ncall Assets.Scripts.QuestOfThe.ResolveQuestOfTheDay\nshow\n" +
+            "get Globals.Players.0.Metal\nget Globals.Players.0.QuestsDaySolved\n", data);
+        Assert.Contains("state Map", unmet);
+        var s = Shows(unmet);
+        Assert.Matches(@"\[QuestOfDayPanel\] Remaining: Hours: \d+, Minutes: \d+", s[0]);
+        Assert.Matches(@"\[QuestOfDayPanel\] Remaining: (Days|Hours): \d+, (Hours|Minutes): \d+", s[0]);
+        Assert.Contains("[QuestOfDayPanel] Let's do this!", s[0]);
+        Assert.Contains("click refused: ButtonQuest", unmet);
+        Assert.DoesNotContain("You get", s[1]);
+        Assert.Equal(2, unmet.Split("Players.0.Metal = " + Value(unmet, "Globals.Players.0.Metal")).Length - 1);
+        Assert.Contains("Globals.Players.0.QuestsDaySolved = 0", unmet);
+
+        var metal = int.Parse(Value(unmet, "Globals.Players.0.Metal"));
+        var week = CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(DateTime.Now, CultureInfo.CurrentCulture.DateTimeFormat.CalendarWeekRule,
+            CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek);
+        Change(data, p =>
+        {
+            (p.DayDone1Date, p.DayDone2Date, p.WeekIndexDone) = (DateTime.Today, DateTime.Today, week);
+            p.DayAsteroidsDestroyed = p.DayInsectoidsDestroyed = p.DayBugsDestroyed = p.DayPiratesDestroyed = 42;
+            p.DaySealifeDestroyed = p.DayCollectedEnergyItems = 16;
+            (p.DayBossesDestroyed, p.DayPassedAsteroids, p.DayPassedEnemyMines, p.MaxDayComboBullets, p.MaxDayComboDestroy) = (2, 250, 8, 32, 16);
+            p.WeekBossDestroyed1 = p.WeekBossDestroyed2 = p.WeekBossDestroyed3 = 1;
+            (p.WeekCollectedMetal, p.WeekAsteroidsDestroyed, p.WeekBoughtShipparts) = (64, 666, 8);
+            (p.QuestsDaySolved, p.QuestsWeekSolved) = (9, 2);
+        });
+        var met = HostRun.Run(Continue + "show\nclick ButtonQuest\nshow\nclick ButtonQuest\nclick ButtonQuest\nshow\nget Globals.Players.0.QuestsDaySolved\n" +
+            "get Globals.Players.0.QuestsWeekSolved\nget Globals.Players.0.Metal\nget Globals.PlayerBinary.PlayerTrophy.5\nseconds 9\n" +
+            "call Assets.Scripts.QuestOfThe.ResolveQuestOfTheDay\nshow\n", data);
+        s = Shows(met);
+        Assert.Contains("[QuestOfDayPanel] Collect your reward", s[0]);
+        Assert.Contains("[SolvedQuestPanel] You get: | Metal: ", s[1]);
+        int day = int.Parse(Value(met, "Globals.Players.0.QuestsDaySolved")) - 9;
+        Assert.Equal("3", Value(met, "Globals.Players.0.QuestsWeekSolved"));
+        Assert.Equal((metal + 5 * day + 10).ToString(), Value(met, "Globals.Players.0.Metal"));
+        Assert.Contains("[WonTrophyPanel] Quest Hunter", s[2]);
+        Assert.Contains("Globals.PlayerBinary.PlayerTrophy.5 = True", met);
+        Assert.DoesNotContain("[WonTrophyPanel]", s[3]);
+        Assert.DoesNotContain("You get", s[3]);
+
+        var again = HostRun.Run(Continue + "get Globals.Players.0.QuestsWeekSolved\nget Globals.Players.0.WeekDone\nget Globals.Players.0.Metal\n" +
+            "click ButtonQuest\ncall GameManager.ShowTrophies\nget AchievmentsTrophies.TrophiesImages.5.material.name\nget AchievmentsTrophies.TrophiesImages.6.material.name\n", data);
+        Assert.Contains("Globals.Players.0.QuestsWeekSolved = 3", again);
+        Assert.Contains("Globals.Players.0.WeekDone = True", again);
+        Assert.Equal(Value(met, "Globals.Players.0.Metal"), Value(again, "Globals.Players.0.Metal"));
+        Assert.Contains("click refused: ButtonQuest", again);
+        Assert.Contains("TrophiesImages.5.material.name = TrophyEnabled", again);
+        Assert.Contains("TrophiesImages.6.material.name = TrophyDisabled", again);
+        foreach (var o in new[] { unmet, met, again })
+            foreach (var bad in new[] { "EXCEPTION", "Error sending achievement", "Error in Checkunlock", "GetQuestOfTheDay" }) Assert.DoesNotContain(bad, o);
+    }
+
+    // An arcade run ends when the ship is destroyed (no input: after 80 s or more): the game-over panel
+    // tells the new arcade high score, which enters the local arcade table (4th behind the three
+    // seeds) shown by the leaderboard. A second start reads the score back, and in its next run
+    // CheckQuestsForInfo alerts once the score comes within 100 of that high score (or beats it).
+    [Fact]
+    public void ArcadeRunEntersTheHighScoreTablesAndTheNextRunAlertsNearIt()
+    {
+        var data = Menu();
+        const string arcade = "call GameManager.NewGameArcade\ncall GameManager.ChoosePlayers 1\ncall GameManager.StartGame\n";
+        const string board = "call GameManager.ShowLeaderboards\nclick HiscoreNext\nshow\n";
+        var first = HostRun.Run("key F12\nseconds 3\n" + arcade + "seconds 200\nstate\nshow\nget Globals.PlayerBinary.ArcadeHiscore\n" +
+            "click MissionFailedButton\nstate\n" + board, data);
+        var hiscore = Value(first, "Globals.PlayerBinary.ArcadeHiscore");
+        var s = Shows(first);
+        Assert.Contains("state GameOver", first);
+        Assert.Contains("[GameOverPanel] Congratulations! | Your arcade score is | New arcade high score!: " + hiscore, s[0]);
+        Assert.Contains("[ScoreInfoPanel] Local arcade top score: " + hiscore, s[0]);
+        Assert.Contains("[LeaderBoardPanel] Magic Storm | Magic Storm | Magic Storm | P1 | - |", s[1]);
+        Assert.Contains("[LeaderBoardPanel] 2500 | 1000 | 500 | " + hiscore + " | ", s[1]);
+
+        var second = HostRun.Run("key F12\nseconds 3\nget Globals.PlayerBinary.ArcadeHiscore\n" + board + "click CloseLeaderboard\n" + arcade +
+            string.Concat(Enumerable.Repeat("seconds 10\nget AchievmentsTrophies.Instance.WonTrophyText.text\n", 20)), data);
+        Assert.Contains("Globals.PlayerBinary.ArcadeHiscore = " + hiscore, second);
+        Assert.Contains("[LeaderBoardPanel] 2500 | 1000 | 500 | " + hiscore + " | ", Shows(second)[0]);
+        Assert.Matches("WonTrophyText.text = (New high score!|You got a new high score!)", second);
+        foreach (var o in new[] { first, second }) { Assert.DoesNotContain("EXCEPTION", o); Assert.DoesNotContain("\nerror:", o); }
+    }
+
     // The start panel's leaderboard: local overall board, paging forward to arcade and backward
     // past board 0 to the last mission, the Steam boards (empty without a client) and back.
     [Fact]
@@ -17,7 +137,7 @@ public class QuestTests
     {
         var output = HostRun.Run("key F12\nseconds 3\ncall GameManager.ShowLeaderboards\nseconds 1\nshow\nclick HiscoreNext\nshow\n" +
             "click HiscorePrevious\nclick HiscorePrevious\nshow\nclick HiscoreSteam\nseconds 1\nshow\nclick HiscoreOwn\nshow\n", Menu());
-        var shows = output.Split("> show").Skip(1).ToArray();
+        var shows = Shows(output);
         Assert.Contains("[LeaderBoardPanel] Overall high scores", shows[0]);
         Assert.Contains("[LeaderBoardPanel] 5000 | 2500 | 1000", shows[0]);
         Assert.Contains("[LeaderBoardPanel] Arcade high scores", shows[1]);
@@ -31,32 +151,25 @@ public class QuestTests
 
     // The options window's benchmark: a run at the current quality, then a quality change shows
     // that run's score (frames' FPS summed over the seconds: 60 FPS gives 3600), not a division by
-    // a zeroed time; Escape returns to the options window.
+    // a zeroed time; Escape returns to the options window. A run of all levels ends on Ultra and
+    // saves its preset (target frame rate 120, 60 at Normal), which a second start reads back.
     [Fact]
     public void BenchmarkFromOptionsShowsScoreOfTheRunAndEscapeQuits()
     {
-        var output = HostRun.Run("key F12\nseconds 3\ncall GameManager.OpenConfig\nclick BenchmarkButton\nstate\nshow\nclick ButtonStartCurrent\n" +
-            "seconds 16\nset BenchmarkQualityCombo 2\nshow\nkey Escape\nshow\n", Menu());
-        var shows = output.Split("> show").Skip(1).ToArray();
+        var data = Menu();
+        const string fps = "get UnityEngine.Application.targetFrameRate\n";
+        var output = HostRun.Run("key F12\nseconds 3\n" + fps + "call GameManager.OpenConfig\nclick BenchmarkButton\nstate\nshow\nclick ButtonStartCurrent\n" +
+            "seconds 16\nset BenchmarkQualityCombo 2\nshow\nkey Escape\nshow\nclick BenchmarkButton\nclick ButtonStartAll\nseconds 62\n", data);
+        var second = HostRun.Run("key F12\nseconds 3\n" + fps, data);
+        var shows = Shows(output);
         Assert.Contains("state Benchmark", output);
         Assert.Contains("[BenchmarkPanel] Current FPS: 60", shows[0]);
         Assert.Contains("[BenchmarkPanel] Score: 3600", shows[1]);
         Assert.DoesNotContain("[BenchmarkPanel]", shows[2]);
         Assert.Contains("Benchmark", shows[2]);
-        Assert.DoesNotContain("EXCEPTION", output);
-    }
-
-    // A quest claimed while none of today's or this week's goals is met gives nothing: the award
-    // panel opens without a quest or an award (no "You get"), and no exception on the way.
-    [Fact]
-    public void UnmetQuestClaimGivesNothing()
-    {
-        var output = HostRun.Run("key F12\nseconds 3\ncall GameManager.NewGameArcade\ncall GameManager.ChoosePlayers 1\ncall GameManager.StartGame\n" +
-            "seconds 1\ncall Assets.Scripts.QuestOfThe.FillQuests\ncall Assets.Scripts.QuestOfThe.GetQuestOfTheDay\ncall Assets.Scripts.QuestOfThe.ResolveQuestOfTheDay\nshow\n", Menu());
-        var shown = output.Split("> show")[1];
-        Assert.Contains("[SolvedQuestPanel] Close", shown);
-        Assert.DoesNotContain("You get", shown);
-        Assert.DoesNotContain("ERROR", output);
-        Assert.DoesNotContain("EXCEPTION", output);
+        Assert.Contains("targetFrameRate = 60", output);
+        Assert.Contains("TargetFPS-Bar=120", File.ReadAllText(Path.Combine(data, "options.ini")));
+        Assert.Contains("targetFrameRate = 120", second);
+        Assert.DoesNotContain("EXCEPTION", output + second);
     }
 }

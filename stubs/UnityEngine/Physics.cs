@@ -24,8 +24,10 @@ namespace UnityEngine
             if (isKinematic) return;
             if (mode == ForceMode.Force || mode == ForceMode.Acceleration) force *= Time.fixedDeltaTime;
             if (mode == ForceMode.Force || mode == ForceMode.Impulse) force /= mass > 0 ? mass : 1;
-            velocity += force;
+            pending += force;
         }
+        // Forces added during a frame change the velocity at the next physics step, as in the engine.
+        internal Vector3 pending;
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.rotation * force, mode);
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
         // Pushes away from the explosion, falling off linearly to nothing at radius.
@@ -172,6 +174,8 @@ namespace UnityEngine
             var live = Live();
             foreach (var rb in live.OfType<Rigidbody>().Where(r => !r.isKinematic))
             {
+                rb.velocity += rb.pending;
+                rb.pending = Vector3.zero;
                 if (rb.useGravity) rb.velocity += gravity * dt;
                 var v = rb.velocity;
                 if ((rb.constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;

@@ -17,6 +17,7 @@ public static class Program
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--data") data = args[++i];
+            else if (args[i] == "--seed") UnityEngine.Random.InitState(int.Parse(args[++i]));
             else file = args[i];
         }
         Directory.CreateDirectory(data);

@@ -349,6 +349,7 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
+        public static void InitState(int seed) => rng = new System.Random(seed);
         public static int Range(int min, int max) => max > min ? min + rng.Next(max - min) : max < min ? max + 1 + rng.Next(min - max) : min;
         public static float Range(float min, float max) => min + (max - min) * value;
         public static float value => (float)(rng.Next(16777217) / 16777216.0);

@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using Xunit;
+
+public class MissionTests
+{
+    const string Start = "key F12\nseconds 3\n";
+    const string NewStory = "call GameManager.NewGameStory\ncall GameManager.ChoosePlayers 1\nset ToggleDiffEasy true\ncall GameManager.StartGame\n";
+
+    // Plays on for the given seconds, the player's energy kept full (as energy items would) so that
+    // the level runs to its end.
+    static string Survive(int seconds, string each = "") => string.Concat(Enumerable.Repeat("seconds 1\ncall PlayerHUD.AddEnergy 100\n" + each, seconds));
+
+    // A data folder past the first-run setup (English), made once.
+    static readonly Lazy<string> Prepared = new Lazy<string>(() =>
+    {
+        var data = HostRun.NewDataFolder();
+        HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\n", data);
+        return data;
+    });
+
+    // A new story game played from the start panel through the intro and the tutorial onto the
+    // map, made once: its output and its data folder (a saved story game on the map).
+    static readonly Lazy<(string output, string data)> Story = new Lazy<(string, string)>(() =>
+    {
+        var data = Copy(Prepared.Value);
+        var output = HostRun.Run(Start + NewStory + "state\nseconds 3\nshow\nseconds 10\nshow\nstate\n" + Survive(96) +
+            Survive(24, "show\nstate\n") + "seconds 9\nshow\nstate\n", data);
+        return (output, data);
+    });
+
+    static string Copy(string from)
+    {
+        var data = HostRun.NewDataFolder();
+        foreach (var f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
+        // The profile names the last save by its full path.
+        var profile = Path.Combine(data, "PlayerData.save");
+        File.WriteAllText(profile, File.ReadAllText(profile).Replace(from, data));
+        return data;
+    }
+
+    static string[] Shows(string output) => output.Split("> show").Skip(1).ToArray();
+
+#pragma warning disable SYSLIB0011
+    static List<PlayerManager.PlayerData> Players(string data)
+    {
+        using var f = File.OpenRead(Path.Combine(data, "Players0.sav"));
+        return (List<PlayerManager.PlayerData>)new BinaryFormatter().Deserialize(f);
+    }
+
+    static void SavePlayers(string data, List<PlayerManager.PlayerData> players)
+    {
+        using var f = File.Create(Path.Combine(data, "Players0.sav"));
+        new BinaryFormatter().Serialize(f, players);
+    }
+#pragma warning restore SYSLIB0011
+
+    [Fact]
+    public void ArcadeSetupStartsALevelAtOnceAndGameOverReturnsToTheStartPanel()
+    {
+        const string music = "get MusicPlayerManager.MusixSource.clip.name\n";
+        var output = HostRun.Run(Start + "call GameManager.NewGameArcade\nshow\ncall GameManager.ChoosePlayers 1\nset ToggleDiffHard true\n" +
+            "call GameManager.SelectPilot\ncall GameManager.ChoosePilot 1\nset InputPilotName Ace\nshow\n" + music + "call GameManager.StartGame\nseconds 2\nshow\nstate\n" + music +
+            "call GameManager.FillGameOverPanel\nshow\nstate\nget MusicPlayerManager.MusixSource2.clip.name\ncall GameManager.MissionFailed\nshow\nstate\n" + music, Copy(Prepared.Value));
+        var shows = Shows(output);
+        Assert.Contains("[SelectPlayerPanel] One player", shows[0]);
+        Assert.Contains("[SelectControlPanel] Player 1: Configure", shows[1]);
+        Assert.Contains("[SelectControlPanel] Hard", shows[1]);
+        Assert.Contains("Ace | (Excelsior)", shows[2]);
+        Assert.Contains("Survive at all costs!", shows[2]);
+        Assert.Contains("state Game", shows[2]);
+        Assert.Contains("[GameOverPanel] Arcade over", shows[3]);
+        Assert.Contains("state GameOver", shows[3]);
+        Assert.Contains("clip.name = MusicConfigure", shows[1]);
+        Assert.Contains("clip.name = LevelMusic0", shows[2]);
+        Assert.Contains("MusixSource2.clip.name = FanfareGameOver", shows[3]);
+        Assert.Contains("clip.name = MusicMenu", shows[4]);
+        Assert.Contains("[StartPanel] New game", shows[4]);
+        Assert.Contains("state Menu", shows[4]);
+        Assert.DoesNotContain("Ace", shows[4]);
+        Assert.DoesNotContain("EXCEPTION", output);
+        Assert.DoesNotContain("error:", output);
+    }
+
+    [Fact]
+    public void StoryNewGamePlaysTheIntroThenTheTutorialThenShowsTheMapAndSaves()
+    {
+        var (output, data) = Story.Value;
+        var shows = Shows(output);
+        Assert.Contains("state CutScene", output.Split("> show")[0]);
+        Assert.Contains("Cluster 42. The colonies have been silent for weeks.", shows[0]);
+        Assert.Contains("[SubtitlesPanel] Everything is rusty, but it flies.", shows[0]);
+        Assert.Contains("[SubtitlesPanel] This is the training course. Follow my instructions.", shows[1]);
+        Assert.Contains("state Game", shows[1]);
+        Assert.Contains(shows, s => s.Contains("Training is over. Choose your first target on the star map.") && s.Contains("state CutScene"));
+        Assert.Contains("[OverviewMapPanel] Kepler Gate\n  [OverviewMapPanel] New", shows.Last());
+        Assert.Contains("state Map", shows.Last());
+        Assert.Contains("[OverviewMapPanel] Start mission", shows.Last());
+        Assert.DoesNotContain("EXCEPTION", output);
+        var planets = Players(data)[0].Planets;
+        Assert.True(planets[0].IsFreeToPlay);
+        Assert.False(planets[1].IsFreeToPlay);
+    }
+
+    [Fact]
+    public void MapStartsOnlyFreeMissionsAndACompletedMissionIsSavedAndUnlocksTheNext()
+    {
+        var data = Copy(Story.Value.data);
+        var output = HostRun.Run(Start + "call GameManager.Continue\nstate\ncall Navigator.ClickMissionButton 2\ncall Navigator.ClickMissionButton 2\nstate\n" +
+            "call Navigator.ClickMissionButton 0\ncall Navigator.ClickMissionButton 0\nseconds 1\nshow\nstate\nget MusicPlayerManager.MusixSource.clip.name\n" + Survive(105) + "seconds 1\nshow\nget MusicPlayerManager.MusixSource.clip.name\nget MusicPlayerManager.MusixSource2.clip.name\n" +
+            "call GameManager.EndLevel\nseconds 1\nshow\nstate\nkey Escape\nseconds 1\nshow\nstate\ncall Navigator.ClickMissionButton 0\nshow\n", data);
+        var shows = Shows(output);
+        Assert.Matches("state Map\n(.|\n)*ClickMissionButton 2\n(.|\n)*state Map\n(.|\n)*ClickMissionButton 0", output);
+        Assert.Contains("state Game", shows[0]);
+        Assert.Contains("Asteroids and pirate scouts. Shoot everything that comes too close.", shows[0]);
+        Assert.Contains("[SubtitlesPanel] Pirate scouts ahead. Stay sharp.", shows[0]);
+        Assert.Contains("clip.name = LevelMusic1", shows[0]);
+        Assert.Contains("[MissionCompletedPanel] Continue", shows[1]);
+        Assert.Contains("[ScoreInfoPanel] Mission score:", shows[1]);
+        Assert.Contains("MusixSource.clip.name = MusicMenu", shows[1]); // MissionCompleted ends with the menu music
+        Assert.Contains("MusixSource2.clip.name = FanfareMissionCompleted", shows[1]);
+        Assert.Contains("The scouts were only the beginning.", shows[2]);
+        Assert.Contains("state CutScene", shows[2]);
+        Assert.Contains("state Map", shows[3]);
+        Assert.Contains("[OverviewMapPanel] Kepler Gate\n  [OverviewMapPanel] Ash Belt\n  [OverviewMapPanel] New\n  [OverviewMapPanel] Hive Reach\n  [OverviewMapPanel] New", shows[3]);
+        Assert.Contains("[OverviewMapPanel] Estimated difficulty: *", shows[4]); // a finished mission's details
+        Assert.Contains("[OverviewMapPanel] Loot factor (100 = normal) 95", shows[4]);
+        Assert.DoesNotContain("EXCEPTION", output);
+        var planets = Players(data)[0].Planets;
+        Assert.True(planets[0].HasFinished);
+        Assert.True(planets[1].IsFreeToPlay && planets[2].IsFreeToPlay);
+        Assert.False(planets[3].IsFreeToPlay);
+    }
+
+    [Fact]
+    public void FailedStoryMissionReturnsToTheMapWithTheMissionStillOpen()
+    {
+        var data = Copy(Story.Value.data);
+        var output = HostRun.Run(Start + "call GameManager.ShowLanguages\ncall GameManager.DeutschClick\ncall GameManager.CloseLanguage\n" +
+            "call GameManager.Continue\ncall Navigator.ClickMissionButton 0\ncall Navigator.ClickMissionButton 0\nseconds 3\nshow\n" +
+            "call GameManager.FillGameOverPanel\nshow\nstate\ncall GameManager.MissionFailed\nshow\nstate\n", data);
+        var shows = Shows(output);
+        Assert.Contains("[SubtitlesPanel] Piratenspäher voraus. Bleib wachsam.", shows[0]); // the level's dialogue in the chosen language
+        Assert.Contains("state GameOver", shows[1]);
+        Assert.Contains("[GameOverPanel] Mission gescheitert", shows[1]);
+        Assert.Contains("state Map", shows[2]);
+        Assert.Contains("[OverviewMapPanel] Kepler Gate\n  [OverviewMapPanel] Neu", shows[2]);
+        Assert.DoesNotContain("EXCEPTION", output);
+        Assert.False(Players(data)[0].Planets[0].HasFinished);
+    }
+
+    [Fact]
+    public void AMissionWithAStartCutscenePlaysItFirstThenStartsTheLevel()
+    {
+        var data = Copy(Story.Value.data);
+        var players = Players(data);
+        for (int i = 0; i < 7; i++) players[0].Planets[i].IsFreeToPlay = true;
+        SavePlayers(data, players);
+        var output = HostRun.Run(Start + "call GameManager.Continue\ncall Navigator.ClickMissionButton 6\ncall Navigator.ClickMissionButton 6\nseconds 2\nshow\n" +
+            "seconds 8\nshow\nstate\n", data);
+        var shows = Shows(output);
+        Assert.Contains("A new enemy on the long-range scanners.", shows[0]);
+        Assert.DoesNotContain("[OverviewMapPanel]", shows[0]);
+        Assert.Contains("A new race attacks. Learn their attack patterns.", shows[1]);
+        Assert.Contains("state Game", shows[1]);
+        Assert.DoesNotContain("EXCEPTION", output);
+    }
+}

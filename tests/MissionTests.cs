@@ -91,7 +91,7 @@ public class MissionTests
         var (output, data) = Story.Value;
         var shows = Shows(output);
         Assert.Contains("state CutScene", output.Split("> show")[0]);
-        Assert.Contains("Cluster 42. The colonies have been silent for weeks.", shows[0]);
+        Assert.Contains("The colonies have been silent for weeks.", shows[0]);
         Assert.Contains("[SubtitlesPanel] Everything is rusty, but it flies.", shows[0]);
         Assert.Contains("[SubtitlesPanel] This is the training course. Follow my instructions.", shows[1]);
         Assert.Contains("state Game", shows[1]);

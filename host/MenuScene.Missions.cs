@@ -48,7 +48,7 @@ public static partial class Scenes
         gm.ToggleTopDown = Tog("ToggleTopDown", "_TopDown", gm.SetTopDown);
         gm.ToggleSidescroller = Tog("ToggleSidescroller", "_Sidescroller", gm.SetSidescroller);
         gm.ButtonConfigureNextPlayer = Btn(setup, "ButtonConfigureNextPlayer", "_NextPlayer", gm.ConfigureNextPlayer);
-        gm.StartGameButton = Btn(setup, "StartGameButton", "_StartGame", gm.StartGame);
+        gm.StartGameButton = Btn(setup, "StartGameButton", "_StartGame", gm.ChooseSaveSlot);
         gm.StartArcadeAbilitiesButton = Btn(setup, "StartArcadeAbilitiesButton", "_Abilities", gm.OpenShipSettings);
         var pilots = Panel("SelectPilotPanel");
         for (int i = 0; i < 2; i++) { int p = i; Btn(pilots, "Pilot" + i, "_Pilot" + i, () => gm.ChoosePilot(p)); }

@@ -38,11 +38,18 @@ public static partial class Scenes
     {
         GameObject.Find("PlayerControlInputManager").AddComponent<PlayerInput>();
 
-        var bullet = Ready(Body("Bullet", "PlayerBullet", true, typeof(BulletController)));
+        // A shot's homing target and owner stay empty in the prefab (a filled Target would steer every shot to it).
+        GameObject Shot(string name, string tag, Type type)
+        {
+            var go = Body(name, tag, true, type);
+            foreach (var f in new[] { "Target", "OwnerGo" }) SceneFiller.KeepEmpty.Add((go.GetComponent(type), f));
+            return Ready(go);
+        }
+        var bullet = Shot("Bullet", "PlayerBullet", typeof(BulletController));
         bullet.GetComponent<BulletController>().IsPlayer = true;
-        var enemyBullet = Ready(Body("EnemyBullet", "EnemyBullet", true, typeof(BulletController)));
-        var rocket = Ready(Body("Rocket", "Rocket", true, typeof(RocketController)));
-        var enemyRocket = Ready(Body("EnemyRocket", "RocketEnemy", true, typeof(RocketController)));
+        var enemyBullet = Shot("EnemyBullet", "EnemyBullet", typeof(BulletController));
+        var rocket = Shot("Rocket", "Rocket", typeof(RocketController));
+        var enemyRocket = Shot("EnemyRocket", "RocketEnemy", typeof(RocketController));
 
         // The player's ship: control and input beside the engine and weapon managers.
         var creator = GameObject.Find("PlayerCreator").GetComponent<PlayerCreator>();
@@ -56,6 +63,11 @@ public static partial class Scenes
         pc.WeaponManager = player.GetComponent<WeaponManager>();
         var wm = pc.WeaponManager;
         (wm.Bullet, wm.BulletGatling, wm.SlowBullet, wm.Electro, wm.MineBullet, wm.Rocket) = (bullet, bullet, bullet, bullet, bullet, rocket);
+        wm.IsPlayer = true;
+        // The laser special's beam: a long trigger ahead of the ship (LaserController marks its hits as the player's).
+        var laser = Body("LaserPrefab", "PlayerBullet", true, typeof(LaserController));
+        laser.GetComponent<BoxCollider>().size = new Vector3(1, 1, 40);
+        wm.LaserPrefab = Ready(laser);
         SceneFiller.FillTree(player);
         wm.LaserGO = null;
         // Part models are found on the ship by name: the cockpit, the first module.
@@ -94,7 +106,7 @@ public static partial class Scenes
             return Ready(e);
         }).ToArray();
 
-        // EnemyCreator: one blank ship prefab for each enemy number the levels use, three races with no parts (so the ships carry no guns).
+        // EnemyCreator: one blank ship prefab for each enemy number the levels use, three races whose only part is a small gun.
         var ec = GameObject.Find("EnemyCreator").GetComponent<EnemyCreator>();
         var ship = Body("EnemyShip", "Enemy", false, typeof(EngineManager), typeof(WeaponManager), typeof(EnemyController));
         ship.GetComponent<BoxCollider>().size = new Vector3(2, 3, 2);
@@ -109,6 +121,11 @@ public static partial class Scenes
         ec.RaceParts = Enumerable.Range(0, 3).Select(r => new EnemyCreator.RacePart()).ToList();
         foreach (var r in ec.RaceParts)
             foreach (var f in typeof(EnemyCreator.RacePart).GetFields()) f.SetValue(r, new List<Globals.ShipPart>());
+        // Each race's one small gun, its muzzle a particle system.
+        var gun = Obj("EnemyGun", null, typeof(MeshRenderer));
+        Obj("Muzzle", gun.transform, typeof(ParticleSystem));
+        Engine.Prefab(gun);
+        foreach (var r in ec.RaceParts) r.WeaponsSmall.Add(new Globals.ShipPart { ID = 101, Part = gun });
 
         // The HUDs' bars and score pop-up.
         var popup = Ready(Obj("ScoreTextPrefab", null, typeof(ScoreTextController)));

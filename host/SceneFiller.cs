@@ -75,11 +75,21 @@ public static class SceneFiller
 
     static bool Ui(Type t) => t.Namespace != null && (t.Namespace.StartsWith("UnityEngine.UI") || t.Namespace == "TMPro");
 
+    static bool Others(Transform t, Transform owner, List<Type> kinds)
+    {
+        for (var a = t; a != null; a = a.parent)
+            if (!owner.IsChildOf(a) && kinds.Any(k => a.GetComponent(k) != null)) return true;
+        return false;
+    }
+
     static Object Make(Type type, string name, Transform owner, bool asset)
     {
         if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
         {
-            var named = Object.FindObjectsOfType<Transform>(true).FirstOrDefault(t => t.name == name && (type == typeof(GameObject) || t.GetComponent(type) != null));
+            // Of the objects of that name, one in the owner's own subtree first, never one inside another object of the owner's kind.
+            var kinds = owner.GetComponents<MonoBehaviour>().Select(m => m.GetType()).Where(t => t.Assembly == Game).ToList();
+            var all = Object.FindObjectsOfType<Transform>(true).Where(t => t.name == name && (type == typeof(GameObject) || t.GetComponent(type) != null)).ToList();
+            var named = all.FirstOrDefault(t => t.IsChildOf(owner)) ?? all.FirstOrDefault(t => !Others(t, owner, kinds));
             if (named != null) return type == typeof(GameObject) ? named.gameObject : named.GetComponent(type);
             if (typeof(MonoBehaviour).IsAssignableFrom(type) && !Ui(type))
             {

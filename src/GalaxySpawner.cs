@@ -298,7 +298,6 @@ public class GalaxySpawner : MonoBehaviour
                                 Debug.LogError($"Arcade Spawn error: LevelIndex {Globals.LevelIndex} WaveIndex {_waveIndex} ");
                             }
                         }
-                        _enemyIndex++;
                         _arcadeEnemyIndex++;
 
                     }

@@ -118,6 +118,36 @@ public class HangarTests
         Assert.Equal("14 17 7 8 9", Stock(s[2]));
         var third = HostRun.Run(Load + "get Globals.Players.0.SpaceShips.0.WeaponBodySlots\n", data);
         Assert.Contains("WeaponBodySlots = 903,0", third);
+
+        // With the laboratory repaired and improved (8/8/16, 20/20/32 admantium), the hangar (10/20/1)
+        // and the factory (16/16/2): a hull upgraded to level 3 (5/2, 10/4, 15/6; the fourth refused),
+        // heavy wings and a heavy gun in a heavy wing slot, and all four one-way actions on F2/F3
+        // (laser 3 plasma, shield 2 plasma, supporter 3 metal, bomb 1 admantium) win their trophy.
+        data = SavedGame(p => { p.Metal = 300; p.Plasma = 300; p.Admantium = 80; p.Titanium = 20; p.Iridium = 20; });
+        run = HostRun.Run(Load + "call GameManager.OpenAbilities\nclick BuildFactory\nclick BuildFactory\nclick BuildHangar\nclick BuildLab\nshow\n" +
+            "call GameManager.StartHangarParts\nclick ButtonBody\nclick ButtonBuy\nclick ButtonEnhance\nclick ButtonEnhance\nclick ButtonEnhance\nclick ButtonEnhance\nshow\n" +
+            "click ButtonWings\nclick ButtonNextPart\nclick ButtonNextPart\nclick ButtonBuy\nclick ButtonHeavyWeapons\nshow\nclick ButtonWingWeaponL1\nclick ButtonRotate0\nclick ButtonBuy\nshow\n" +
+            "click ButtonOneWay\nclick ButtonFirstAction\nclick ButtonLaserTime\nclick ButtonOneWay\nclick ButtonSecondAction\nclick ButtonShield\n" +
+            "click ButtonOneWay\nclick ButtonFirstAction\nclick ButtonSupporter\nclick ButtonOneWay\nclick ButtonSecondAction\nclick ButtonSuperBomb\nshow\n", data);
+        AssertClean(run);
+        s = Shows(run);
+        Assert.Equal("246 236 20 29 20", Stock(s[0]));
+        Assert.Contains("[AbilitiesPanel] Improved", s[0]);
+        Assert.Equal("210 223 20 29 20", Stock(s[1]));
+        Assert.Contains("You already own level: 3 | It is equipped", s[1]);
+        Assert.Contains("Upgrade level: 3/3", s[1]);
+        Assert.Contains("click refused: ButtonEnhance", run);
+        Assert.Equal("184 215 17 29 20", Stock(s[2]));
+        Assert.Contains("[ConfigureShipPartSlotsPanel] Select a slot for the heavy weapon", s[2]);
+        Assert.Contains("[ConfigureShipPartDetailsPanel] Gauss cannon", s[3]);
+        Assert.Equal("160 207 15 29 20", Stock(s[3]));
+        Assert.Contains("Damage: 4.0 (2*)", s[3]);
+        Assert.Equal("157 202 15 28 20", Stock(s[4]));
+        Assert.Contains("[WonTrophyPanel] One Way Each", s[4]);
+        after = HostRun.Run(Load + "get Globals.Players.0.ActionOne\nget Globals.Players.0.ActionTwo\nget Globals.Players.0.SpaceShips.0.WeaponWingSlots\n" +
+            "get Globals.Players.0.Upgrades.0.Level\nget Globals.PlayerBinary.PlayerTrophy.15\n", data);
+        foreach (var v in new[] { "ActionOne = 3", "ActionTwo = 1", "WeaponWingSlots = 151,0,0,0,0,0", "Upgrades.0.Level = 3", "PlayerTrophy.15 = True" })
+            Assert.Contains(v, after);
     }
 
     static int[] Split(string output, int skip) =>

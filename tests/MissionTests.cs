@@ -8,10 +8,13 @@ using Xunit;
 public class MissionTests
 {
     const string Start = "key F12\nseconds 3\n";
-    const string NewStory = "call GameManager.NewGameStory\ncall GameManager.ChoosePlayers 1\nset ToggleDiffEasy true\ncall GameManager.StartGame\n";
+    // Story setup on Easy, colour 2 and the second pilot; the start button asks for a save slot.
+    const string NewStory = "call GameManager.NewGameStory\ncall GameManager.ChoosePlayers 1\nset ToggleDiffEasy true\ncall GameManager.ShowColorPanel\nclick Color2\n" +
+        "call GameManager.SelectPilot\ncall GameManager.ChoosePilot 1\nset InputPilotName Ace\nclick StartGameButton\nshow\nclick Slot1\n";
 
     // Plays on for the given seconds, the player's energy kept full (as energy items would) so that
-    // the level runs to its end.
+    // the level runs to its end: with the enemies' guns an idle ship is shot down even on Easy, and
+    // flying, firing or rolling does not keep it alive either.
     static string Survive(int seconds, string each = "") => string.Concat(Enumerable.Repeat("seconds 1\ncall PlayerHUD.AddEnergy 100\n" + each, seconds));
 
     // A data folder past the first-run setup (English), made once.
@@ -47,13 +50,13 @@ public class MissionTests
 #pragma warning disable SYSLIB0011
     static List<PlayerManager.PlayerData> Players(string data)
     {
-        using var f = File.OpenRead(Path.Combine(data, "Players0.sav"));
+        using var f = File.OpenRead(Path.Combine(data, "Players1.sav"));
         return (List<PlayerManager.PlayerData>)new BinaryFormatter().Deserialize(f);
     }
 
     static void SavePlayers(string data, List<PlayerManager.PlayerData> players)
     {
-        using var f = File.Create(Path.Combine(data, "Players0.sav"));
+        using var f = File.Create(Path.Combine(data, "Players1.sav"));
         new BinaryFormatter().Serialize(f, players);
     }
 #pragma warning restore SYSLIB0011
@@ -90,7 +93,9 @@ public class MissionTests
     {
         var (output, data) = Story.Value;
         var shows = Shows(output);
-        Assert.Contains("state CutScene", output.Split("> show")[0]);
+        Assert.Contains("[GameDataPanel] Choose a slot to save\n  [GameDataPanel] 1 Empty slot", shows[0]);
+        Assert.Contains("state CutScene", shows[0]);
+        shows = shows.Skip(1).ToArray();
         Assert.Contains("The colonies have been silent for weeks.", shows[0]);
         Assert.Contains("[SubtitlesPanel] Everything is rusty, but it flies.", shows[0]);
         Assert.Contains("[SubtitlesPanel] This is the training course. Follow my instructions.", shows[1]);
@@ -100,9 +105,11 @@ public class MissionTests
         Assert.Contains("state Map", shows.Last());
         Assert.Contains("[OverviewMapPanel] Start mission", shows.Last());
         Assert.DoesNotContain("EXCEPTION", output);
-        var planets = Players(data)[0].Planets;
-        Assert.True(planets[0].IsFreeToPlay);
-        Assert.False(planets[1].IsFreeToPlay);
+        var player = Players(data)[0]; // slot 1's save
+        Assert.True(player.Planets[0].IsFreeToPlay);
+        Assert.False(player.Planets[1].IsFreeToPlay);
+        Assert.Equal(("Ace", 1), (player.PilotName, player.PilotIndex));
+        Assert.Equal(new[] { 2 / 3f, 0, 0.9f, 1 }, player.Color);
     }
 
     [Fact]
@@ -111,7 +118,8 @@ public class MissionTests
         var data = Copy(Story.Value.data);
         var output = HostRun.Run(Start + "call GameManager.Continue\nstate\ncall Navigator.ClickMissionButton 2\ncall Navigator.ClickMissionButton 2\nstate\n" +
             "call Navigator.ClickMissionButton 0\ncall Navigator.ClickMissionButton 0\nseconds 1\nshow\nstate\nget MusicPlayerManager.MusixSource.clip.name\n" + Survive(105) + "seconds 1\nshow\nget MusicPlayerManager.MusixSource.clip.name\nget MusicPlayerManager.MusixSource2.clip.name\n" +
-            "call GameManager.EndLevel\nseconds 1\nshow\nstate\nkey Escape\nseconds 1\nshow\nstate\ncall Navigator.ClickMissionButton 0\nshow\n", data);
+            "call GameManager.EndLevel\nseconds 1\nshow\nstate\nkey Escape\nseconds 1\nshow\nstate\ncall Navigator.ClickMissionButton 0\nshow\n" +
+            "call GameManager.ShowLeaderboards\nclick HiscoreNext\nclick HiscoreNext\nshow\n", data);
         var shows = Shows(output);
         Assert.Matches("state Map\n(.|\n)*ClickMissionButton 2\n(.|\n)*state Map\n(.|\n)*ClickMissionButton 0", output);
         Assert.Contains("state Game", shows[0]);
@@ -129,7 +137,12 @@ public class MissionTests
         Assert.Contains("[OverviewMapPanel] Estimated difficulty: *", shows[4]); // a finished mission's details
         Assert.Contains("[OverviewMapPanel] Loot factor (100 = normal) 95", shows[4]);
         Assert.DoesNotContain("EXCEPTION", output);
+        // The mission's score enters its local table (slot 2: mission 1) beside the three seeds.
         var planets = Players(data)[0].Planets;
+        Assert.Contains("[LeaderBoardPanel] High scores for mission 1", shows[5]);
+        var rows = shows[5].Split('\n').Where(l => l.StartsWith("  [LeaderBoardPanel] ")).Select(l => l.Substring(21).Split(" | ")).ToList();
+        var names = rows.First(r => r.Contains("Magic Storm 1"));
+        Assert.Equal(planets[0].Hiscore.ToString(), rows[rows.IndexOf(names) + 1][Array.IndexOf(names, "Ace")]);
         Assert.True(planets[0].HasFinished);
         Assert.True(planets[1].IsFreeToPlay && planets[2].IsFreeToPlay);
         Assert.False(planets[3].IsFreeToPlay);

@@ -152,14 +152,16 @@ public class QuestTests
     // The options window's benchmark: a run at the current quality, then a quality change shows
     // that run's score (frames' FPS summed over the seconds: 60 FPS gives 3600), not a division by
     // a zeroed time; Escape returns to the options window. A run of all levels ends on Ultra and
-    // saves its preset (target frame rate 120, 60 at Normal), which a second start reads back.
+    // saves its preset (target frame rate 120, 60 at Normal), which a second start reads back; each
+    // of its four steps is measured at its own level (the saved global quality follows the steps).
     [Fact]
     public void BenchmarkFromOptionsShowsScoreOfTheRunAndEscapeQuits()
     {
         var data = Menu();
         const string fps = "get UnityEngine.Application.targetFrameRate\n";
         var output = HostRun.Run("key F12\nseconds 3\n" + fps + "call GameManager.OpenConfig\nclick BenchmarkButton\nstate\nshow\nclick ButtonStartCurrent\n" +
-            "seconds 16\nset BenchmarkQualityCombo 2\nshow\nkey Escape\nshow\nclick BenchmarkButton\nclick ButtonStartAll\nseconds 62\n", data);
+            "seconds 16\nset BenchmarkQualityCombo 2\nshow\nkey Escape\nshow\nclick BenchmarkButton\nclick ButtonStartAll\nseconds 62\n" +
+            "get BenchmarkManager.Instance.scoreLow\nget BenchmarkManager.Instance.scoreNormal\nget BenchmarkManager.Instance.scoreHigh\nget BenchmarkManager.Instance.scoreUltra\n", data);
         var second = HostRun.Run("key F12\nseconds 3\n" + fps, data);
         var shows = Shows(output);
         Assert.Contains("state Benchmark", output);
@@ -170,6 +172,7 @@ public class QuestTests
         Assert.Contains("targetFrameRate = 60", output);
         Assert.Contains("TargetFPS-Bar=120", File.ReadAllText(Path.Combine(data, "options.ini")));
         Assert.Contains("targetFrameRate = 120", second);
+        foreach (var level in new[] { "Low", "Normal", "High", "Ultra" }) Assert.True(int.Parse(Value(output, "BenchmarkManager.Instance.score" + level)) > 0, level);
         Assert.DoesNotContain("EXCEPTION", output + second);
     }
 }

@@ -46,6 +46,8 @@ namespace UnityEngine
         public Bounds bounds => WorldBounds(transform, LocalCenter, LocalSize);
         internal virtual Vector3 LocalCenter => Vector3.zero;
         internal virtual Vector3 LocalSize => Vector3.zero;
+        // A mesh collider without a mesh has no shape: nothing touches it.
+        internal bool Solid => enabled && (this is not MeshCollider m || m.sharedMesh != null);
         // Axis-aligned box of a local box placed by the transform's position and scale (rotation ignored).
         internal static Bounds WorldBounds(Transform t, Vector3 center, Vector3 size)
         {
@@ -129,7 +131,7 @@ namespace UnityEngine
         static Dictionary<(Collider a, Collider b), bool> touching = new Dictionary<(Collider, Collider), bool>();
 
         static List<Component> Live() => Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.comps).ToList();
-        static IEnumerable<Collider> Colliders() => Live().OfType<Collider>().Where(c => c.enabled);
+        static IEnumerable<Collider> Colliders() => Live().OfType<Collider>().Where(c => c.Solid);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
         {
@@ -184,7 +186,7 @@ namespace UnityEngine
                 rb.velocity = v;
                 rb.transform.position += v * dt;
             }
-            var cols = live.OfType<Collider>().Where(c => c.enabled).Select(c => (c, rb: c.Body, b: c.bounds)).ToList();
+            var cols = live.OfType<Collider>().Where(c => c.Solid).Select(c => (c, rb: c.Body, b: c.bounds)).ToList();
             var now = new Dictionary<(Collider, Collider), bool>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
@@ -194,6 +196,7 @@ namespace UnityEngine
                     bool trigger = x.c.isTrigger || y.c.isTrigger;
                     if (trigger || x.rb != null && !x.rb.isKinematic || y.rb != null && !y.rb.isKinematic) now[(x.c, y.c)] = trigger;
                 }
+            sent.Clear();
             foreach (var p in now) Send(p.Key.Item1, p.Key.Item2, p.Value, touching.ContainsKey(p.Key) ? "Stay" : "Enter");
             foreach (var p in touching) if (!now.ContainsKey(p.Key)) Send(p.Key.a, p.Key.b, p.Value, "Exit");
             touching = now;
@@ -209,12 +212,15 @@ namespace UnityEngine
             Send(b, a, (trigger ? "OnTrigger" : "OnCollision") + phase, trigger);
         }
         // To the scripts of the collider's object and of its rigidbody's object (disabled ones too, as the engine does).
+        // A body whose blank part models stack their colliders on one spot hears of another collider once a step.
+        static readonly HashSet<(GameObject, Collider, string)> sent = new HashSet<(GameObject, Collider, string)>();
         static void Send(Collider self, Collider other, string name, bool trigger)
         {
             if (self.destroyed || other.destroyed || !self.gameObject.activeInHierarchy || !other.gameObject.activeInHierarchy) return;
             object arg = trigger ? other : new Collision { collider = other, contacts = new[] { new ContactPoint { point = other.ClosestPointOnBounds(self.bounds.center) } } };
             var body = self.Body?.gameObject;
             foreach (var g in body != null && body != self.gameObject ? new[] { self.gameObject, body } : new[] { self.gameObject })
+                if (g != body || sent.Add((g, other, name)))
                 foreach (var mb in g.comps.OfType<MonoBehaviour>().ToList())
                     if (!mb.destroyed && g.activeInHierarchy) Engine.Message(mb, name, arg);
         }

@@ -110,6 +110,7 @@ public static partial class Scenes
         var ec = GameObject.Find("EnemyCreator").GetComponent<EnemyCreator>();
         var ship = Body("EnemyShip", "Enemy", false, typeof(EngineManager), typeof(WeaponManager), typeof(EnemyController));
         ship.GetComponent<BoxCollider>().size = new Vector3(2, 3, 2);
+        ship.GetComponent<EnemyController>().ShootDelay = 1000;   // the weakest gun's pace: a shot a second while not pausing
         ship.AddComponent<ItemDropManager>().DropItems = drops;
         var ewm = ship.GetComponent<WeaponManager>();
         (ewm.Bullet, ewm.BulletGatling, ewm.SlowBullet, ewm.Electro, ewm.MineBullet, ewm.Rocket) = (enemyBullet, enemyBullet, enemyBullet, enemyBullet, enemyBullet, enemyRocket);

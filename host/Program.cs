@@ -22,6 +22,8 @@ public static class Program
         }
         Directory.CreateDirectory(data);
         Application.persistentDataPath = Path.GetFullPath(data);
+        // 'realtime on': each frame waits for the wall clock (the game times its fire intervals with DateTime.Now).
+        Engine.FrameStarted += () => { if (pace == null) return; paced += Time.unscaledDeltaTime; int ms = (int)((paced - pace.Elapsed.TotalSeconds) * 1000); if (ms > 0) System.Threading.Thread.Sleep(ms); };
         Scenes.Register();
         Engine.Boot(0);
         Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -38,6 +40,9 @@ public static class Program
         if (Engine.QuitRequested) Console.WriteLine("application quit");
         return 0;
     }
+
+    static System.Diagnostics.Stopwatch pace;
+    static double paced;
 
     static bool Run(string line)
     {
@@ -62,6 +67,7 @@ public static class Program
                     Console.WriteLine("  " + g.name + " " + g.position.x.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + "," + g.position.y.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + "," + g.position.z.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
                 break;
             case "get": Console.WriteLine(arg + " = " + Get(arg)); break;
+            case "realtime": pace = arg == "on" ? System.Diagnostics.Stopwatch.StartNew() : null; paced = 0; break;
             case "quit": return false;
             default: Console.WriteLine("unknown command " + parts[0]); break;
         }

@@ -28,6 +28,11 @@ public class PlayTests
             "call GameManager.StartGame\nseconds 3\n" + commands.Replace(";", "\n") + "\n", data);
     }
 
+    internal static string PlayRun(string commands, string before = "") => Play(commands, before);
+    internal static float[] ValuesOf(string output, string name) => Values(output, name);
+    internal static float[][] WhereOf(string output, string name) => Where(output, name);
+    internal static void NoExceptionIn(string output) => NoException(output);
+
     static void NoException(string output)
     {
         int i = output.IndexOf("EXCEPTION");
@@ -61,10 +66,10 @@ public class PlayTests
     [Fact]
     public void FiringSpawnsBulletsThatKillEnemiesForScoreAndStatistics()
     {
-        var output = Play("get Globals.Players.0.CurrentScore;action PlayerFireHold;seconds 0.3;where Bullet(Clone);action PlayerMove -1,0;seconds 4;action PlayerMove 1,0;seconds 8;" +
-            "action PlayerMove -1,0;seconds 8;action PlayerMove 1,0;seconds 8;get Globals.Players.0.CurrentScore;get Globals.Players.0.TempAsteroidsDestroyed;" +
-            "get Globals.Players.0.TempEnemiesDestroyed;get Globals.ProgEnemies");
-        Assert.True(Where(output, "Bullet(Clone)").Length > 3);
+        // The guns' intervals run on the wall clock: the firing part runs in real time, at the first enemy ships (arcade ~30 s).
+        var output = Play("seconds 26;get Globals.Players.0.CurrentScore;realtime on;action PlayerFireHold;seconds 0.3;where Bullet(Clone);seconds 10;realtime off;" +
+            "get Globals.Players.0.CurrentScore;get Globals.Players.0.TempAsteroidsDestroyed;get Globals.Players.0.TempEnemiesDestroyed;get Globals.ProgEnemies");
+        Assert.NotEmpty(Where(output, "Bullet(Clone)"));
         var score = Values(output, "Globals.Players.0.CurrentScore");
         Assert.True(score[1] > score[0]);
         Assert.True(Values(output, "Globals.Players.0.TempAsteroidsDestroyed")[0] + Values(output, "Globals.Players.0.TempEnemiesDestroyed")[0] >= 1);
@@ -134,5 +139,55 @@ public class PlayTests
         Assert.True(p[2][0] > p[1][0], "flies on after resuming");
         Assert.Equal("state Menu", Regex.Matches(output, "state \\w+")[1].Value);
         NoException(output);
+    }
+}
+
+// What is left of issue 8: enemies shoot back, the arcade's waves, combos, the other specials, the two HUDs.
+public class PlayTests2
+{
+    static float Dist(float[] a, float[] b) => (float)Math.Sqrt((a[0] - b[0]) * (a[0] - b[0]) + (a[2] - b[2]) * (a[2] - b[2]));
+
+    [Fact]
+    public void EnemyShipsShootAtThePlayerAndTheArcadeSpawnsEveryEnemyOfAWave()
+    {
+        // Level 0's first wave holds five asteroids: the second wave starts after the fifth spawn.
+        var output = PlayTests.PlayRun("get Globals.Players.0.DamageTaken;" + string.Concat(Enumerable.Repeat("seconds 1;get GalaxySpawner.Instance._waveIndex;get GalaxySpawner.Instance._arcadeEnemyIndex;", 20)) +
+            string.Concat(Enumerable.Repeat("frames 3;where EnemyBullet;where Player1;", 600)) + "get Globals.Players.0.DamageTaken");
+        var waves = PlayTests.ValuesOf(output, "GalaxySpawner.Instance._waveIndex");
+        var spawned = PlayTests.ValuesOf(output, "GalaxySpawner.Instance._arcadeEnemyIndex");
+        int first = Array.FindIndex(waves, w => w == 1);
+        Assert.True(first > 0, "the second wave starts");
+        Assert.Equal(5, spawned[first]);
+        var steps = output.Split("> frames 3").Skip(1).ToArray();
+        var near = steps.Where(s => PlayTests.WhereOf(s, "Player1").Length == 1 && PlayTests.WhereOf(s, "EnemyBullet(Clone)").Any(b => Dist(b, PlayTests.WhereOf(s, "Player1")[0]) < 2)).Count();
+        Assert.True(near > 0, "enemy bullets reach the player");
+        var damage = PlayTests.ValuesOf(output, "Globals.Players.0.DamageTaken");
+        Assert.True(damage[1] > damage[0]);
+        PlayTests.NoExceptionIn(output);
+    }
+
+    [Fact]
+    public void TheLaserBeamKillsForTenSecondsAndTheSidekickFliesFiresAndLeaves()
+    {
+        // Laser in F2, sidekick in F3, bought in the hangar; the player never fires, the beam sweeps left and right.
+        var output = PlayTests.PlayRun("seconds 9;get Globals.Players.0.TempAsteroidsDestroyed;action PlayerSpecialUse;frames 2;where LaserPrefab;get Globals.Players.0.ActionOne;" +
+            "action PlayerMove -1,0;seconds 3;action PlayerMove 1,0;seconds 6;action PlayerMove 0,0;seconds 1.5;where LaserPrefab;get Globals.Players.0.TempAsteroidsDestroyed;action PlayerSpecialNext;get Globals.Players.0.ActionTwo;seconds 2;where PlayerSidekick;" +
+            string.Concat(Enumerable.Repeat("seconds 1;where Bullet(Clone);", 6)) + "seconds 20;where PlayerSidekick;get Globals.PlayerSidekick;action PlayerSpecialNext;seconds 2;where PlayerSidekick",
+            "call ShipPartViewer.ClickLaserTime\ncall ShipPartViewer.ClickActionSlot 1\ncall ShipPartViewer.ClickSupporter\n");
+        var parts = output.Split("> action PlayerSpecial");
+        Assert.Single(PlayTests.WhereOf(parts[1], "LaserPrefab(Clone)"));   // the beam ahead of the ship
+        Assert.Equal(0, PlayTests.ValuesOf(output, "Globals.Players.0.ActionOne")[0]);
+        var killed = PlayTests.ValuesOf(output, "Globals.Players.0.TempAsteroidsDestroyed");
+        Assert.True(killed[1] > killed[0], "the beam destroys what crosses it");
+        Assert.Empty(PlayTests.WhereOf(parts[1].Split("seconds 1.5")[1], "LaserPrefab(Clone)"));   // gone after 10 s
+        Assert.Equal(0, PlayTests.ValuesOf(output, "Globals.Players.0.ActionTwo")[0]);
+        var sidekick = parts[2].Split("> seconds 20");
+        var at = PlayTests.WhereOf(sidekick[0], "PlayerSidekick");
+        Assert.NotEmpty(at);
+        Assert.NotEmpty(PlayTests.WhereOf(sidekick[0], "Bullet(Clone)"));   // its shots (the player holds fire)
+        Assert.Empty(PlayTests.WhereOf(sidekick[1], "PlayerSidekick"));     // it flew off the top and was removed
+        Assert.Contains("Globals.PlayerSidekick = null", sidekick[1]);
+        Assert.Empty(PlayTests.WhereOf(parts[3], "PlayerSidekick"));        // the used slot calls no second one
+        PlayTests.NoExceptionIn(output);
     }
 }

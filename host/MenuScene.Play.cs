@@ -73,6 +73,8 @@ public static partial class Scenes
         // Part models are found on the ship by name: the cockpit, the first module.
         foreach (var part in creator.Cockpits) part.Part.name = "Cockpit" + part.ID;
         foreach (var part in creator.Bodies) part.Part.name = "Module0-" + part.ID;
+        // A gun's muzzle is the particle system in its model (the gatling and the body's rocket launchers 901/902 read no other).
+        foreach (var part in creator.WeaponsSmall.Concat(creator.WeaponsBig).Concat(creator.EquipmentLeft.Where(p => p.ID == 901 || p.ID == 902))) Engine.Prefab(Obj("Muzzle", part.Part.transform, typeof(ParticleSystem)).transform.parent.gameObject);
 
         // Items: ItemManager's by the type in their name, GalaxySpawner's drops; enemies drop metal.
         GameObject Item(string name, ItemManager.ItemTypes type)
@@ -105,6 +107,11 @@ public static partial class Scenes
             e.AddComponent<ItemDropManager>().DropItems = drops;
             return Ready(e);
         }).ToArray();
+        // A bug's bomb: a mine that sinks toward the player, a trigger so that it does not go off on the bug that drops it.
+        // It homes in from 3 units only and hits for 2, as the bug itself does.
+        var bomb = Ready(Body("BugBomb", "Enemy", true, typeof(SkinnedMeshRenderer), typeof(EnemyMineController)));
+        (bomb.GetComponent<EnemyMineController>().Range, bomb.GetComponent<EnemyMineController>().ExplodeDamage) = (3, 2);
+        foreach (var bug in gs.StaticEnemies.Skip(15).Take(6)) bug.GetComponent<SFB_DemoBomberBug>().Bomb = bomb;
 
         // EnemyCreator: one blank ship prefab for each enemy number the levels use, three races whose only part is a small gun.
         var ec = GameObject.Find("EnemyCreator").GetComponent<EnemyCreator>();
@@ -136,6 +143,13 @@ public static partial class Scenes
             foreach (var f in typeof(PlayerHUD).GetFields().Where(f => f.Name.StartsWith("Go") && f.FieldType == typeof(GameObject)))
                 f.SetValue(h, Obj(f.Name, h.transform, typeof(Image)));
             h.ScoreTextPrefab = popup;
+            // The key counter and the three resource slots: an icon that blinks on a change, its count.
+            foreach (var f in new[] { "SecretKeyImage", "ResourceImage1", "ResourceImage2", "ResourceImage3" })
+            {
+                var img = Obj(f, h.transform, typeof(Image), typeof(BlinkUI));
+                Label(img.transform, "Count", "");
+                typeof(PlayerHUD).GetField(f).SetValue(h, img.GetComponent<Image>());
+            }
         }
 
         // The one-way bomb (F2/F3).

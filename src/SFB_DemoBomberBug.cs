@@ -52,6 +52,13 @@ public class SFB_DemoBomberBug : MonoBehaviour
         Energy *= Globals.DifficultyFactor;
         MaxEnergy = Energy;
         _bombTime = UnityEngine.Random.Range(0f, BombPause);
+        if (IsBoss)
+        {
+            // A boss bug shows the boss bar and plays the boss music, as EnemyController.Init does for number 19.
+            Globals.LevelBoss++;
+            GameManager.Instance.ShowBossBar(Energy, MaxEnergy, "Boss", gameObject, true);
+            MusicPlayerManager.instance.PlayMusic(Globals.LevelIndex % 2 == 0 ? MusicPlayerManager.instance.MusicBoss : MusicPlayerManager.instance.MusicBoss2);
+        }
         if (!firstBug && SFXIntro != null && CutsceneInGameManager.Instance != null)
         {
             CutsceneInGameManager.Instance.PlaySFXEnemy(SFXIntro, CutsceneInGameManager.EnemyTypes.Bug);
@@ -163,6 +170,10 @@ public class SFB_DemoBomberBug : MonoBehaviour
             return;
         }
         Energy -= amount;
+        if (IsBoss)
+        {
+            GameManager.Instance.ShowBossBar(Energy, MaxEnergy, "Boss", gameObject, false);
+        }
         if (Energy > 0f)
         {
             if (PSImpact != null)

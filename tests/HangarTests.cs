@@ -1,19 +1,14 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
-#pragma warning disable SYSLIB0011
 public class HangarTests
 {
     // A two-player story game in save slot 1, played through its tutorial level onto the mission
     // map: made once through the game's own new-game path and copied for each test.
     static readonly Lazy<string> Story = new(() =>
     {
-        var data = HostRun.NewDataFolder();
-        HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\n", data);
+        var data = HostRun.FirstRunDone();
         var run = HostRun.Run("key F12\nseconds 3\ncall GameManager.NewGameStory\ncall GameManager.ChoosePlayers 2\ncall GameManager.ChooseSaveSlot\n" +
             "click Slot1\nseconds 160\nstate\n", data);
         Assert.Contains("state Map", run);
@@ -27,13 +22,8 @@ public class HangarTests
     // into the saved game (the game's own save format) so the hangar jobs run from the map.
     static string SavedGame(Action<PlayerManager.PlayerData> change)
     {
-        var data = HostRun.NewDataFolder();
-        foreach (var f in Directory.GetFiles(Story.Value)) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
-        var sav = Path.Combine(data, "Players1.sav");
-        List<PlayerManager.PlayerData> players;
-        using (var s = File.OpenRead(sav)) players = (List<PlayerManager.PlayerData>)new BinaryFormatter().Deserialize(s);
-        change(players[0]);
-        using (var s = File.Create(sav)) new BinaryFormatter().Serialize(s, players);
+        var data = HostRun.CopyDataFolder(Story.Value);
+        HostRun.ChangeSavedPlayer(data, 1, change);
         return data;
     }
 
@@ -45,8 +35,6 @@ public class HangarTests
         Assert.DoesNotContain("error:", run);
         Assert.DoesNotContain(run.Split('\n'), l => l.StartsWith("ERROR") && !l.Contains("Navigator"));
     }
-
-    static string[] Shows(string output) => output.Split("> show").Skip(1).ToArray();
 
     static string Panel(string show, string panel) =>
         string.Join("\n", show.Split('\n').Where(l => l.StartsWith("  [" + panel + "]")));
@@ -67,7 +55,7 @@ public class HangarTests
             "click ButtonOneWay\nclick ButtonFirstAction\nclick ButtonSuperBomb\nclick ButtonOneWay\nshow\nclick ButtonNextShip\nshow\n", data);
         AssertClean(run);
         Assert.Contains("state Hangar", run);
-        var s = Shows(run);
+        var s = HostRun.Shows(run);
         Assert.Contains("[ConfigureShipPartDetailsPanel] Light hull", s[0]);
         Assert.Contains("Metal: 6", Panel(s[0], "CostPanel"));
         Assert.Contains("Benefits of the new part: | Armor 3", s[0]);
@@ -104,7 +92,7 @@ public class HangarTests
             "call GameManager.ClickRepairHangar\ncall GameManager.StartHangarParts\nclick ButtonLightWeapons\nclick ButtonFrontWeapon\n" +
             "click ButtonModules\nclick ButtonNextPart\nclick ButtonNextPart\nclick ButtonBuy\nshow\n", data);
         AssertClean(after);
-        s = Shows(after);
+        s = HostRun.Shows(after);
         Assert.Equal("48 45 10 9 10", Stock(s[0]));
         Assert.Contains("Cargo hull", s[0]);
         Assert.Contains("You already own level: 1 | It is equipped", s[0]);
@@ -130,7 +118,7 @@ public class HangarTests
             "click ButtonOneWay\nclick ButtonFirstAction\nclick ButtonLaserTime\nclick ButtonOneWay\nclick ButtonSecondAction\nclick ButtonShield\n" +
             "click ButtonOneWay\nclick ButtonFirstAction\nclick ButtonSupporter\nclick ButtonOneWay\nclick ButtonSecondAction\nclick ButtonSuperBomb\nshow\n", data);
         AssertClean(run);
-        s = Shows(run);
+        s = HostRun.Shows(run);
         Assert.Equal("246 236 20 29 20", Stock(s[0]));
         Assert.Contains("[AbilitiesPanel] Improved", s[0]);
         Assert.Equal("210 223 20 29 20", Stock(s[1]));
@@ -163,7 +151,7 @@ public class HangarTests
             "set SliderMovement 60\n" + split + "set SliderShoot 40\n" + split + "click Module1\nshow\nclick SwitchPlayersButton\nshow\n", data);
         AssertClean(run);
         Assert.Contains("state ShipSettings", run);
-        var s = Shows(run);
+        var s = HostRun.Shows(run);
         // A score of 6000 opens the first socket only; the first mission finished unlocks module 1.
         Assert.Contains("[ShipSettingsPanel] Choose module 1", s[0]);
         Assert.Contains("[ShipSettingsPanel] Score to unlock: 25000", s[0]);
@@ -181,7 +169,7 @@ public class HangarTests
 
         var after = HostRun.Run(Load + "call GameManager.OpenShipSettings\nshow\nget Globals.Players.0.Modules\nget Globals.Players.1.Modules\n" + split, data);
         AssertClean(after);
-        Assert.Contains("[ShipSettingsPanel] Damage +20", Shows(after)[0]);
+        Assert.Contains("[ShipSettingsPanel] Damage +20", HostRun.Shows(after)[0]);
         Assert.Contains("Players.0.Modules = 1,-1,-1,-1,-1", after);
         Assert.Contains("Players.1.Modules = -1,-1,-1,-1,-1", after);
         Assert.Equal(Split(run, 1), Split(after, 0));
@@ -202,7 +190,7 @@ public class HangarTests
             "click BuildRocket\nclick BuildRocket\nshow\n", data);
         AssertClean(run);
         Assert.Contains("state Hangar", run);
-        var s = Shows(run);
+        var s = HostRun.Shows(run);
         Assert.Contains("[AbilitiesPanel] Cost: 10 Metal | 20 Plasma | 1 Admantium", s[0]);
         Assert.Contains("[AbilitiesPanel] Repair hangar", s[0]);
         Assert.Contains("[AbilitiesPanel] Repair landing platform", s[0]);
@@ -218,6 +206,6 @@ public class HangarTests
         Assert.Contains("click refused: BuildRocket", run);
         var after = HostRun.Run(Load + "call GameManager.OpenAbilities\nshow\n", data);
         AssertClean(after);
-        Assert.Equal(Panel(s[1], "AbilitiesPanel"), Panel(Shows(after)[0], "AbilitiesPanel"));
+        Assert.Equal(Panel(s[1], "AbilitiesPanel"), Panel(HostRun.Shows(after)[0], "AbilitiesPanel"));
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -11,8 +10,7 @@ public class LeaderboardTests
     [Fact]
     public void ArcadeScoreIsSentAndReadBackFromTheService()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "shooter-test-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Application.persistentDataPath);
+        Application.persistentDataPath = HostRun.NewDataFolder();
         Scenes.Register();
         Engine.Boot(1);
         for (int f = 0; f < 4000 && GameManager.Instance.State != GameManager.States.Menu; f++)

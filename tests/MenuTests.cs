@@ -37,15 +37,13 @@ public class MenuTests
     [Fact]
     public void MenuScreensOpenAndClose()
     {
-        var data = HostRun.NewDataFolder();
-        HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\n", data);
         var script = "ShowCredits,show,CloseConfig,show,ShowGDRP,ShowGDRPText,show,CloseConfig,show,ShowTrophies,show,CloseConfig,show," +
             "ShowExtras,show,ShowManual,show,ShowManual,ShowCredits,CloseConfig,show,HelpClicked 7,seconds 2,HelpClicked 7,show," +
             "BackToStart,show,MessageBox.OnCancelBtnPressed,frames 2,BackToStartClick,state,show," +
             "QuitApp,MessageBox.OnCancelBtnPressed,frames 2,state,QuitApp,show,MessageBox.OnYesBtnPressed,state";
         var output = HostRun.Run("key F12\nseconds 3\n" + string.Concat(script.Split(',').Select(c =>
-            (c == "show" || c == "state" || c.StartsWith("frames") || c.StartsWith("seconds") ? c : "call " + (c.Contains('.') ? c : "GameManager." + c)) + "\n")), data);
-        var shows = output.Split("> show").Skip(1).ToArray();
+            (c == "show" || c == "state" || c.StartsWith("frames") || c.StartsWith("seconds") ? c : "call " + (c.Contains('.') ? c : "GameManager." + c)) + "\n")), HostRun.FirstRunDone());
+        var shows = HostRun.Shows(output);
         Assert.Contains("[CreditsPanel] Game, code and art", shows[0]);
         Assert.Contains("[StartPanel] New game", shows[1]);
         Assert.Contains("[GDRPTextPanel] Close", shows[2]);

@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
 public class MissionTests
@@ -12,54 +9,19 @@ public class MissionTests
     const string NewStory = "call GameManager.NewGameStory\ncall GameManager.ChoosePlayers 1\nset ToggleDiffEasy true\ncall GameManager.ShowColorPanel\nclick Color2\n" +
         "call GameManager.SelectPilot\ncall GameManager.ChoosePilot 1\nset InputPilotName Ace\nclick StartGameButton\nshow\nclick Slot1\n";
 
-    // Plays on for the given seconds, the player's energy kept full (as energy items would) so that
-    // the level runs to its end: with the enemies' guns an idle ship is shot down even on Easy, and
-    // flying, firing or rolling does not keep it alive either.
-    static string Survive(int seconds, string each = "") => string.Concat(Enumerable.Repeat("seconds 1\ncall PlayerHUD.AddEnergy 100\n" + each, seconds));
+    // Mission 1 only: on Easy its wave-2 ships (never hit by the player's shots) ram the ship dead at 20-40 s whatever it does; rolls + energy carry it.
+    static string Survive(int seconds) => string.Concat(Enumerable.Range(1, seconds).Select(i =>
+        "seconds 1\ncall PlayerHUD.AddEnergy 100\n" + (i >= 14 && i <= 40 ? "action PlayerTriggerRight\n" : "")));
 
-    // A data folder past the first-run setup (English), made once.
-    static readonly Lazy<string> Prepared = new Lazy<string>(() =>
-    {
-        var data = HostRun.NewDataFolder();
-        HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\n", data);
-        return data;
-    });
-
-    // A new story game played from the start panel through the intro and the tutorial onto the
-    // map, made once: its output and its data folder (a saved story game on the map).
+    // A new story game played from the start panel through the intro and the tutorial (survived
+    // idle on Easy) onto the map, made once: its output and its data folder (a saved story game on the map).
     static readonly Lazy<(string output, string data)> Story = new Lazy<(string, string)>(() =>
     {
-        var data = Copy(Prepared.Value);
-        var output = HostRun.Run(Start + NewStory + "state\nseconds 3\nshow\nseconds 10\nshow\nstate\n" + Survive(96) +
-            Survive(24, "show\nstate\n") + "seconds 9\nshow\nstate\n", data);
+        var data = HostRun.FirstRunDone();
+        var output = HostRun.Run(Start + NewStory + "state\nseconds 3\nshow\nseconds 10\nshow\nstate\nseconds 96\n" +
+            string.Concat(Enumerable.Repeat("seconds 1\nshow\nstate\n", 24)) + "seconds 9\nshow\nstate\n", data);
         return (output, data);
     });
-
-    static string Copy(string from)
-    {
-        var data = HostRun.NewDataFolder();
-        foreach (var f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
-        // The profile names the last save by its full path.
-        var profile = Path.Combine(data, "PlayerData.save");
-        File.WriteAllText(profile, File.ReadAllText(profile).Replace(from, data));
-        return data;
-    }
-
-    static string[] Shows(string output) => output.Split("> show").Skip(1).ToArray();
-
-#pragma warning disable SYSLIB0011
-    static List<PlayerManager.PlayerData> Players(string data)
-    {
-        using var f = File.OpenRead(Path.Combine(data, "Players1.sav"));
-        return (List<PlayerManager.PlayerData>)new BinaryFormatter().Deserialize(f);
-    }
-
-    static void SavePlayers(string data, List<PlayerManager.PlayerData> players)
-    {
-        using var f = File.Create(Path.Combine(data, "Players1.sav"));
-        new BinaryFormatter().Serialize(f, players);
-    }
-#pragma warning restore SYSLIB0011
 
     [Fact]
     public void ArcadeSetupStartsALevelAtOnceAndGameOverReturnsToTheStartPanel()
@@ -67,8 +29,8 @@ public class MissionTests
         const string music = "get MusicPlayerManager.MusixSource.clip.name\n";
         var output = HostRun.Run(Start + "call GameManager.NewGameArcade\nshow\ncall GameManager.ChoosePlayers 1\nset ToggleDiffHard true\n" +
             "call GameManager.SelectPilot\ncall GameManager.ChoosePilot 1\nset InputPilotName Ace\nshow\n" + music + "call GameManager.StartGame\nseconds 2\nshow\nstate\n" + music +
-            "call GameManager.FillGameOverPanel\nshow\nstate\nget MusicPlayerManager.MusixSource2.clip.name\ncall GameManager.MissionFailed\nshow\nstate\n" + music, Copy(Prepared.Value));
-        var shows = Shows(output);
+            "call GameManager.FillGameOverPanel\nshow\nstate\nget MusicPlayerManager.MusixSource2.clip.name\ncall GameManager.MissionFailed\nshow\nstate\n" + music, HostRun.FirstRunDone());
+        var shows = HostRun.Shows(output);
         Assert.Contains("[SelectPlayerPanel] One player", shows[0]);
         Assert.Contains("[SelectControlPanel] Player 1: Configure", shows[1]);
         Assert.Contains("[SelectControlPanel] Hard", shows[1]);
@@ -92,7 +54,7 @@ public class MissionTests
     public void StoryNewGamePlaysTheIntroThenTheTutorialThenShowsTheMapAndSaves()
     {
         var (output, data) = Story.Value;
-        var shows = Shows(output);
+        var shows = HostRun.Shows(output);
         Assert.Contains("[GameDataPanel] Choose a slot to save\n  [GameDataPanel] 1 Empty slot", shows[0]);
         Assert.Contains("state CutScene", shows[0]);
         shows = shows.Skip(1).ToArray();
@@ -105,7 +67,7 @@ public class MissionTests
         Assert.Contains("state Map", shows.Last());
         Assert.Contains("[OverviewMapPanel] Start mission", shows.Last());
         Assert.DoesNotContain("EXCEPTION", output);
-        var player = Players(data)[0]; // slot 1's save
+        var player = HostRun.SavedPlayers(data, 1)[0]; // slot 1's save
         Assert.True(player.Planets[0].IsFreeToPlay);
         Assert.False(player.Planets[1].IsFreeToPlay);
         Assert.Equal(("Ace", 1), (player.PilotName, player.PilotIndex));
@@ -115,12 +77,12 @@ public class MissionTests
     [Fact]
     public void MapStartsOnlyFreeMissionsAndACompletedMissionIsSavedAndUnlocksTheNext()
     {
-        var data = Copy(Story.Value.data);
+        var data = HostRun.CopyDataFolder(Story.Value.data);
         var output = HostRun.Run(Start + "call GameManager.Continue\nstate\ncall Navigator.ClickMissionButton 2\ncall Navigator.ClickMissionButton 2\nstate\n" +
             "call Navigator.ClickMissionButton 0\ncall Navigator.ClickMissionButton 0\nseconds 1\nshow\nstate\nget MusicPlayerManager.MusixSource.clip.name\n" + Survive(105) + "seconds 1\nshow\nget MusicPlayerManager.MusixSource.clip.name\nget MusicPlayerManager.MusixSource2.clip.name\n" +
             "call GameManager.EndLevel\nseconds 1\nshow\nstate\nkey Escape\nseconds 1\nshow\nstate\ncall Navigator.ClickMissionButton 0\nshow\n" +
             "call GameManager.ShowLeaderboards\nclick HiscoreNext\nclick HiscoreNext\nshow\n", data);
-        var shows = Shows(output);
+        var shows = HostRun.Shows(output);
         Assert.Matches("state Map\n(.|\n)*ClickMissionButton 2\n(.|\n)*state Map\n(.|\n)*ClickMissionButton 0", output);
         Assert.Contains("state Game", shows[0]);
         Assert.Contains("Asteroids and pirate scouts. Shoot everything that comes too close.", shows[0]);
@@ -138,7 +100,7 @@ public class MissionTests
         Assert.Contains("[OverviewMapPanel] Loot factor (100 = normal) 95", shows[4]);
         Assert.DoesNotContain("EXCEPTION", output);
         // The mission's score enters its local table (slot 2: mission 1) beside the three seeds.
-        var planets = Players(data)[0].Planets;
+        var planets = HostRun.SavedPlayers(data, 1)[0].Planets;
         Assert.Contains("[LeaderBoardPanel] High scores for mission 1", shows[5]);
         var rows = shows[5].Split('\n').Where(l => l.StartsWith("  [LeaderBoardPanel] ")).Select(l => l.Substring(21).Split(" | ")).ToList();
         var names = rows.First(r => r.Contains("Magic Storm 1"));
@@ -151,30 +113,28 @@ public class MissionTests
     [Fact]
     public void FailedStoryMissionReturnsToTheMapWithTheMissionStillOpen()
     {
-        var data = Copy(Story.Value.data);
+        var data = HostRun.CopyDataFolder(Story.Value.data);
         var output = HostRun.Run(Start + "call GameManager.ShowLanguages\ncall GameManager.DeutschClick\ncall GameManager.CloseLanguage\n" +
             "call GameManager.Continue\ncall Navigator.ClickMissionButton 0\ncall Navigator.ClickMissionButton 0\nseconds 3\nshow\n" +
             "call GameManager.FillGameOverPanel\nshow\nstate\ncall GameManager.MissionFailed\nshow\nstate\n", data);
-        var shows = Shows(output);
+        var shows = HostRun.Shows(output);
         Assert.Contains("[SubtitlesPanel] Piratenspäher voraus. Bleib wachsam.", shows[0]); // the level's dialogue in the chosen language
         Assert.Contains("state GameOver", shows[1]);
         Assert.Contains("[GameOverPanel] Mission gescheitert", shows[1]);
         Assert.Contains("state Map", shows[2]);
         Assert.Contains("[OverviewMapPanel] Kepler Gate\n  [OverviewMapPanel] Neu", shows[2]);
         Assert.DoesNotContain("EXCEPTION", output);
-        Assert.False(Players(data)[0].Planets[0].HasFinished);
+        Assert.False(HostRun.SavedPlayers(data, 1)[0].Planets[0].HasFinished);
     }
 
     [Fact]
     public void AMissionWithAStartCutscenePlaysItFirstThenStartsTheLevel()
     {
-        var data = Copy(Story.Value.data);
-        var players = Players(data);
-        for (int i = 0; i < 7; i++) players[0].Planets[i].IsFreeToPlay = true;
-        SavePlayers(data, players);
+        var data = HostRun.CopyDataFolder(Story.Value.data);
+        HostRun.ChangeSavedPlayer(data, 1, p => { for (int i = 0; i < 7; i++) p.Planets[i].IsFreeToPlay = true; });
         var output = HostRun.Run(Start + "call GameManager.Continue\ncall Navigator.ClickMissionButton 6\ncall Navigator.ClickMissionButton 6\nseconds 2\nshow\n" +
             "seconds 8\nshow\nstate\n", data);
-        var shows = Shows(output);
+        var shows = HostRun.Shows(output);
         Assert.Contains("A new enemy on the long-range scanners.", shows[0]);
         Assert.DoesNotContain("[OverviewMapPanel]", shows[0]);
         Assert.Contains("A new race attacks. Learn their attack patterns.", shows[1]);

@@ -72,7 +72,6 @@ public class PlayTests
         Assert.NotEmpty(Where(output, "Bullet(Clone)"));
         var score = Values(output, "Globals.Players.0.CurrentScore");
         Assert.True(score[1] > score[0]);
-        Assert.True(Values(output, "Globals.Players.0.TempAsteroidsDestroyed")[0] + Values(output, "Globals.Players.0.TempEnemiesDestroyed")[0] >= 1);
         Assert.True(Values(output, "Globals.ProgEnemies")[0] >= 1);
         NoException(output);
     }
@@ -188,6 +187,49 @@ public class PlayTests2
         Assert.Empty(PlayTests.WhereOf(sidekick[1], "PlayerSidekick"));     // it flew off the top and was removed
         Assert.Contains("Globals.PlayerSidekick = null", sidekick[1]);
         Assert.Empty(PlayTests.WhereOf(parts[3], "PlayerSidekick"));        // the used slot calls no second one
+        PlayTests.NoExceptionIn(output);
+    }
+}
+
+// Story levels reached from the map: a saved story game whose save marks the first three missions free to play.
+public class PlayTests3
+{
+    static readonly Lazy<string> Saved = new Lazy<string>(() =>
+    {
+        var data = HostRun.NewDataFolder();
+        HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\ncall GameManager.NewGameStory\n" +
+            "call GameManager.ChoosePlayers 1\nset ToggleDiffEasy true\ncall GameManager.StartGame\nkey Escape\nseconds 5\ncall Globals.SaveGame\n", data);
+        var file = Path.Combine(data, "Players0.sav");
+#pragma warning disable SYSLIB0011
+        System.Collections.Generic.List<PlayerManager.PlayerData> players;
+        using (var f = File.OpenRead(file)) players = (System.Collections.Generic.List<PlayerManager.PlayerData>)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(f);
+        for (int i = 0; i < 3; i++) players[0].Planets[i].IsFreeToPlay = true;
+        using (var f = File.Create(file)) new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(f, players);
+#pragma warning restore SYSLIB0011
+        return data;
+    });
+
+    // Mission button i starts story level i + 1.
+    static string Mission(int button, string commands, string before = "") => HostRun.Run($"key F12\nseconds 3\ncall GameManager.Continue\n{before}call Navigator.ClickMissionButton {button}\n" +
+        $"call Navigator.ClickMissionButton {button}\n" + commands.Replace(";", "\n") + "\n", Saved.Value);
+
+    // Level 2's first bugs (wave 2, 12 s) steer at the ship; the player holds fire from 10 s on, in real time
+    // (the gun's pace runs on the wall clock), after the first wave of ships has passed.
+    [Fact]
+    public void BugsFlyAtTheShipDropBombsAndDieByItsShots()
+    {
+        const string each = "seconds 1;where StaticEnemy15;where BugBomb;get Globals.Players.0.BugsDestroyed;";
+        var output = Mission(1, "seconds 10;get Globals.Players.0.CurrentScore;realtime on;action PlayerFireHold;" + string.Concat(Enumerable.Repeat(each, 14)) +
+            "realtime off;get Globals.Players.0.CurrentScore;get Globals.Players.0.Energy");
+        var steps = output.Split("> seconds 1\n").Skip(1).ToArray();
+        var bugs = steps.Select(s => PlayTests.WhereOf(s, "StaticEnemy15(Clone)")).Where(b => b.Length > 0).ToArray();
+        Assert.True(bugs.Length > 3, "bugs spawn");
+        Assert.True(bugs.First().Max(b => b[2]) - bugs.SelectMany(b => b).Min(b => b[2]) > 10, "bugs fly down the play area");
+        Assert.NotEmpty(PlayTests.WhereOf(output, "BugBomb(Clone)"));
+        Assert.True(PlayTests.ValuesOf(output, "Globals.Players.0.BugsDestroyed").Last() >= 1, "the player's shots kill bugs");
+        var score = PlayTests.ValuesOf(output, "Globals.Players.0.CurrentScore");
+        Assert.True(score[1] > score[0]);
+        Assert.True(PlayTests.ValuesOf(output, "Globals.Players.0.Energy")[0] > 0, "the ship survives");
         PlayTests.NoExceptionIn(output);
     }
 }

@@ -1,44 +1,22 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
-#pragma warning disable SYSLIB0011
 public class QuestTests
 {
-    static string Menu()
-    {
-        var data = HostRun.NewDataFolder();
-        Assert.Contains("state Menu", HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\nstate\n", data));
-        return data;
-    }
-
     // A one-player story game from the game's own new-game path, saved during its tutorial level
     // (save slot 0): Continue loads it (by its full path) onto the mission map.
     static string Story()
     {
-        var data = Menu();
+        var data = HostRun.FirstRunDone();
         Assert.Contains("state Game", HostRun.Run("key F12\nseconds 3\ncall GameManager.NewGameStory\ncall GameManager.ChoosePlayers 1\ncall GameManager.StartGame\n" +
             "key Escape\nseconds 5\nstate\ncall Globals.SaveGame\n", data));
         Assert.True(File.Exists(Path.Combine(data, "Players0.sav")));
         return data;
     }
 
-    // The day's and week's counters come only from playing levels; the test writes them into the
-    // saved game (the game's own save format), dated today so loading keeps them.
-    static void Change(string data, Action<PlayerManager.PlayerData> change)
-    {
-        var sav = Path.Combine(data, "Players0.sav");
-        List<PlayerManager.PlayerData> players;
-        using (var s = File.OpenRead(sav)) players = (List<PlayerManager.PlayerData>)new BinaryFormatter().Deserialize(s);
-        change(players[0]);
-        using (var s = File.Create(sav)) new BinaryFormatter().Serialize(s, players);
-    }
-
-    static string[] Shows(string output) => output.Split("> show").Skip(1).ToArray();
     static string Value(string output, string name) => output.Split('\n').First(l => l.StartsWith(name + " = ")).Split(" = ")[1].Trim();
     const string Continue = "key F12\nseconds 3\ncall GameManager.Continue\nstate\n";
 
@@ -54,7 +32,7 @@ public class QuestTests
         var unmet = HostRun.Run(Continue + "show\nget Globals.Players.0.Metal\nclick ButtonQuest\ncall Assets.Scripts.QuestOfThe.ResolveQuestOfTheDay\nshow\n" +
             "get Globals.Players.0.Metal\nget Globals.Players.0.QuestsDaySolved\n", data);
         Assert.Contains("state Map", unmet);
-        var s = Shows(unmet);
+        var s = HostRun.Shows(unmet);
         Assert.Matches(@"\[QuestOfDayPanel\] Remaining: Hours: \d+, Minutes: \d+", s[0]);
         Assert.Matches(@"\[QuestOfDayPanel\] Remaining: (Days|Hours): \d+, (Hours|Minutes): \d+", s[0]);
         Assert.Contains("[QuestOfDayPanel] Let's do this!", s[0]);
@@ -66,7 +44,9 @@ public class QuestTests
         var metal = int.Parse(Value(unmet, "Globals.Players.0.Metal"));
         var week = CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(DateTime.Now, CultureInfo.CurrentCulture.DateTimeFormat.CalendarWeekRule,
             CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek);
-        Change(data, p =>
+        // The day's and week's counters come only from playing levels; the test writes them into the
+        // saved game (save slot 0), dated today so loading keeps them.
+        HostRun.ChangeSavedPlayer(data, 0, p =>
         {
             (p.DayDone1Date, p.DayDone2Date, p.WeekIndexDone) = (DateTime.Today, DateTime.Today, week);
             p.DayAsteroidsDestroyed = p.DayInsectoidsDestroyed = p.DayBugsDestroyed = p.DayPiratesDestroyed = 42;
@@ -79,7 +59,7 @@ public class QuestTests
         var met = HostRun.Run(Continue + "show\nclick ButtonQuest\nshow\nclick ButtonQuest\nclick ButtonQuest\nshow\nget Globals.Players.0.QuestsDaySolved\n" +
             "get Globals.Players.0.QuestsWeekSolved\nget Globals.Players.0.Metal\nget Globals.PlayerBinary.PlayerTrophy.5\nseconds 9\n" +
             "call Assets.Scripts.QuestOfThe.ResolveQuestOfTheDay\nshow\n", data);
-        s = Shows(met);
+        s = HostRun.Shows(met);
         Assert.Contains("[QuestOfDayPanel] Collect your reward", s[0]);
         Assert.Contains("[SolvedQuestPanel] You get: | Metal: ", s[1]);
         int day = int.Parse(Value(met, "Globals.Players.0.QuestsDaySolved")) - 9;
@@ -109,13 +89,13 @@ public class QuestTests
     [Fact]
     public void ArcadeRunEntersTheHighScoreTablesAndTheNextRunAlertsNearIt()
     {
-        var data = Menu();
+        var data = HostRun.FirstRunDone();
         const string arcade = "call GameManager.NewGameArcade\ncall GameManager.ChoosePlayers 1\ncall GameManager.StartGame\n";
         const string board = "call GameManager.ShowLeaderboards\nclick HiscoreNext\nshow\n";
         var first = HostRun.Run("key F12\nseconds 3\n" + arcade + "seconds 200\nstate\nshow\nget Globals.PlayerBinary.ArcadeHiscore\n" +
             "click MissionFailedButton\nstate\n" + board, data);
         var hiscore = Value(first, "Globals.PlayerBinary.ArcadeHiscore");
-        var s = Shows(first);
+        var s = HostRun.Shows(first);
         Assert.Contains("state GameOver", first);
         Assert.Contains("[GameOverPanel] Congratulations! | Your arcade score is | New arcade high score!: " + hiscore, s[0]);
         Assert.Contains("[ScoreInfoPanel] Local arcade top score: " + hiscore, s[0]);
@@ -125,7 +105,7 @@ public class QuestTests
         var second = HostRun.Run("key F12\nseconds 3\nget Globals.PlayerBinary.ArcadeHiscore\n" + board + "click CloseLeaderboard\n" + arcade +
             string.Concat(Enumerable.Repeat("seconds 10\nget AchievmentsTrophies.Instance.WonTrophyText.text\n", 20)), data);
         Assert.Contains("Globals.PlayerBinary.ArcadeHiscore = " + hiscore, second);
-        Assert.Contains("[LeaderBoardPanel] 2500 | 1000 | 500 | " + hiscore + " | ", Shows(second)[0]);
+        Assert.Contains("[LeaderBoardPanel] 2500 | 1000 | 500 | " + hiscore + " | ", HostRun.Shows(second)[0]);
         Assert.Matches("WonTrophyText.text = (New high score!|You got a new high score!)", second);
         foreach (var o in new[] { first, second }) { Assert.DoesNotContain("EXCEPTION", o); Assert.DoesNotContain("\nerror:", o); }
     }
@@ -136,8 +116,8 @@ public class QuestTests
     public void LeaderboardsPageThroughLocalBoardsAndSteam()
     {
         var output = HostRun.Run("key F12\nseconds 3\ncall GameManager.ShowLeaderboards\nseconds 1\nshow\nclick HiscoreNext\nshow\n" +
-            "click HiscorePrevious\nclick HiscorePrevious\nshow\nclick HiscoreSteam\nseconds 1\nshow\nclick HiscoreOwn\nshow\n", Menu());
-        var shows = Shows(output);
+            "click HiscorePrevious\nclick HiscorePrevious\nshow\nclick HiscoreSteam\nseconds 1\nshow\nclick HiscoreOwn\nshow\n", HostRun.FirstRunDone());
+        var shows = HostRun.Shows(output);
         Assert.Contains("[LeaderBoardPanel] Overall high scores", shows[0]);
         Assert.Contains("[LeaderBoardPanel] 5000 | 2500 | 1000", shows[0]);
         Assert.Contains("[LeaderBoardPanel] Arcade high scores", shows[1]);
@@ -157,13 +137,13 @@ public class QuestTests
     [Fact]
     public void BenchmarkFromOptionsShowsScoreOfTheRunAndEscapeQuits()
     {
-        var data = Menu();
+        var data = HostRun.FirstRunDone();
         const string fps = "get UnityEngine.Application.targetFrameRate\n";
         var output = HostRun.Run("key F12\nseconds 3\n" + fps + "call GameManager.OpenConfig\nclick BenchmarkButton\nstate\nshow\nclick ButtonStartCurrent\n" +
             "seconds 16\nset BenchmarkQualityCombo 2\nshow\nkey Escape\nshow\nclick BenchmarkButton\nclick ButtonStartAll\nseconds 62\n" +
             "get BenchmarkManager.Instance.scoreLow\nget BenchmarkManager.Instance.scoreNormal\nget BenchmarkManager.Instance.scoreHigh\nget BenchmarkManager.Instance.scoreUltra\n", data);
         var second = HostRun.Run("key F12\nseconds 3\n" + fps, data);
-        var shows = Shows(output);
+        var shows = HostRun.Shows(output);
         Assert.Contains("state Benchmark", output);
         Assert.Contains("[BenchmarkPanel] Current FPS: 60", shows[0]);
         Assert.Contains("[BenchmarkPanel] Score: 3600", shows[1]);

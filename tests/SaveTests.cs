@@ -1,36 +1,17 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
 public class SaveTests
 {
-    // A data folder past the first-run setup (English), made once and copied for each test.
-    static readonly Lazy<string> Prepared = new Lazy<string>(() =>
-    {
-        var data = HostRun.NewDataFolder();
-        HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\n", data);
-        return data;
-    });
-
-    public static string Copy()
-    {
-        var data = HostRun.NewDataFolder();
-        foreach (var f in Directory.GetFiles(Prepared.Value)) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
-        return data;
-    }
-
-    static string[] Shows(string output) => output.Split("> show").Skip(1).ToArray();
-
     const string Start = "key F12\nseconds 3\n";
     const string StoryInSlot2 = "call GameManager.NewGameStory\ncall GameManager.ChoosePlayers 1\ncall GameManager.ChooseSaveSlot\nshow\nclick Slot2\n";
 
     [Fact]
     public void StoryGameIsSavedInItsSlotUnderTheDataFolderAndArcadeSavesNothing()
     {
-        var data = Copy();
+        var data = HostRun.FirstRunDone();
         var output = HostRun.Run(Start + StoryInSlot2 + "key Escape\nseconds 2\ncall Globals.SaveGame\n" +
             "call GameManager.NewGameArcade\ncall GameManager.ChoosePlayers 1\ncall GameManager.StartGame\ncall Globals.SaveGame\n", data);
         Assert.Contains("[GameDataPanel] Choose a slot to save", output);
@@ -45,27 +26,18 @@ public class SaveTests
     // A data folder holding a one-player story game saved in slot 2 (made once, copied for each test).
     static readonly Lazy<string> Saved = new Lazy<string>(() =>
     {
-        var data = Copy();
+        var data = HostRun.FirstRunDone();
         HostRun.Run(Start + StoryInSlot2 + "key Escape\nseconds 2\ncall Globals.SaveGame\n", data);
         return data;
     });
 
-    static string CopySaved()
-    {
-        var data = HostRun.NewDataFolder();
-        foreach (var f in Directory.GetFiles(Saved.Value)) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
-        // The profile names the last save by its full path, as the game wrote it.
-        File.WriteAllText(Path.Combine(data, "PlayerData.save"), File.ReadAllText(Path.Combine(data, "PlayerData.save")).Replace(Saved.Value, data));
-        return data;
-    }
-
     [Fact]
     public void SlotsShowTheirGamesAnEmptySlotLoadsNothingAndASavedSlotOpensTheMap()
     {
-        var data = CopySaved();
+        var data = HostRun.CopyDataFolder(Saved.Value);
         var output = HostRun.Run(Start + "call GameManager.NewGameStory\ncall GameManager.ChoosePlayers 1\ncall GameManager.ChooseSaveSlot\nshow\n" +
             "call GameManager.BackToStartClick\nclick LoadGameButton\nshow\nclick Slot1\nshow\nclick Slot2\nstate\nshow\n", data);
-        var shows = Shows(output);
+        var shows = HostRun.Shows(output);
         Assert.Contains("[GameDataPanel] 2 Overwrite |  | 1Player,  | P1", shows[0]);
         Assert.Contains("[GameDataPanel] 1 Empty slot", shows[0]);
         Assert.Contains("[GameDataPanel] Choose a slot to load", shows[1]);
@@ -80,38 +52,27 @@ public class SaveTests
     [Fact]
     public void ContinueLoadsTheLastSavedGameResetsAnEarlierDaysQuestsAndOpensTheMap()
     {
-        var data = CopySaved();
+        var data = HostRun.CopyDataFolder(Saved.Value);
         var sav = Path.Combine(data, "Players2.sav");
-        var players = Players(sav);
-        players[0].MaxDayComboBullets = 7;
-#pragma warning disable SYSLIB0011
-        using (var f = File.Create(sav)) new BinaryFormatter().Serialize(f, players);
-#pragma warning restore SYSLIB0011
+        HostRun.ChangeSavedPlayer(data, 2, p => p.MaxDayComboBullets = 7);
         File.SetLastWriteTime(sav, DateTime.Now.AddDays(-2));
         var output = HostRun.Run(Start + "show\nclick ContinueButton\nstate\ncall Globals.SaveGame\n", data);
-        Assert.Contains("[StartPanel] Continue:  | 1Player,  | P1", Shows(output)[0]);
+        Assert.Contains("[StartPanel] Continue:  | 1Player,  | P1", HostRun.Shows(output)[0]);
         Assert.Contains("Load Game Successful. Players : 1/1 in: " + data, output);
         Assert.Contains("state Map", output);
-        Assert.Equal(0, Players(sav)[0].MaxDayComboBullets);
+        Assert.Equal(0, HostRun.SavedPlayers(data, 2)[0].MaxDayComboBullets);
         Assert.DoesNotContain("EXCEPTION", output);
     }
 
-#pragma warning disable SYSLIB0011
-    static List<PlayerManager.PlayerData> Players(string sav)
-    {
-        using var f = File.OpenRead(sav);
-        return (List<PlayerManager.PlayerData>)new BinaryFormatter().Deserialize(f);
-    }
-#pragma warning restore SYSLIB0011
 
     [Fact]
     public void OptionsAreAppliedSavedCancelledResetAndReboundAndSurviveARestart()
     {
-        var data = Copy();
+        var data = HostRun.FirstRunDone();
         var ini = Path.Combine(data, "options.ini");
         var output = HostRun.Run(Start + "call GameManager.OpenConfig\nset MusicVolume -20\nset ShowFPS true\nclick CancelButton\n" +
             "call GameManager.OpenConfig\nset MusicVolume -30\nset GlobalQuality High\nclick KeySpecial1\nshow\nkey F3\nshow\nkey B\nshow\nclick ApplyButton\n", data);
-        var shows = Shows(output);
+        var shows = HostRun.Shows(output);
         Assert.Contains("Waiting for key: Special action 1 key", shows[0]);
         Assert.Contains("Key already used.", shows[1]);
         Assert.Contains("] F2", shows[1]);
@@ -127,7 +88,7 @@ public class SaveTests
         Assert.DoesNotContain("EXCEPTION", output);
 
         output = HostRun.Run(Start + "call GameManager.OpenConfig\nshow\nclick ResetButton\nshow\nclick CancelButton\ncall GameManager.OpenConfig\nshow\n", data);
-        shows = Shows(output);
+        shows = HostRun.Shows(output);
         Assert.Contains("] B\n", shows[0]);
         Assert.Contains("] F2", shows[1]);
         Assert.DoesNotContain("] B\n", shows[1]);
@@ -145,7 +106,7 @@ public class SaveEngineTests
     [Fact]
     public void SavedVolumesReachTheMixerOnStartAndWhenApplied()
     {
-        var data = SaveTests.Copy();
+        var data = HostRun.FirstRunDone();
         File.WriteAllText(Path.Combine(data, "options.ini"), "[Audio]\nMasterVolume-Bar=-12.0000\nMusicVolume-Bar=-30.0000\n");
         UnityEngine.Application.persistentDataPath = data;
         Scenes.Register();

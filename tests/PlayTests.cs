@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -7,23 +6,10 @@ using Xunit;
 // In-level play through the host: an arcade level started from the menu, typed input actions.
 public class PlayTests
 {
-    static readonly Lazy<string> Setup = new Lazy<string>(() =>
-    {
-        var data = HostRun.NewDataFolder();
-        HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\n", data);
-        return data;
-    });
-
     // A copy of the set-up data folder, then an arcade level with one player.
     static string Play(string commands, string before = "")
     {
-        var data = HostRun.NewDataFolder();
-        foreach (var f in Directory.GetFiles(Setup.Value, "*", SearchOption.AllDirectories))
-        {
-            var to = Path.Combine(data, Path.GetRelativePath(Setup.Value, f));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(f, to);
-        }
+        var data = HostRun.FirstRunDone();
         return HostRun.Run("key F12\nseconds 3\ncall GameManager.NewGameArcade\ncall GameManager.ChoosePlayers 1\n" + before +
             "call GameManager.StartGame\nseconds 3\n" + commands.Replace(";", "\n") + "\n", data);
     }
@@ -196,16 +182,10 @@ public class PlayTests3
 {
     static readonly Lazy<string> Saved = new Lazy<string>(() =>
     {
-        var data = HostRun.NewDataFolder();
-        HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\ncall GameManager.NewGameStory\n" +
+        var data = HostRun.FirstRunDone();
+        HostRun.Run("key F12\nseconds 3\ncall GameManager.NewGameStory\n" +
             "call GameManager.ChoosePlayers 1\nset ToggleDiffEasy true\ncall GameManager.StartGame\nkey Escape\nseconds 5\ncall Globals.SaveGame\n", data);
-        var file = Path.Combine(data, "Players0.sav");
-#pragma warning disable SYSLIB0011
-        System.Collections.Generic.List<PlayerManager.PlayerData> players;
-        using (var f = File.OpenRead(file)) players = (System.Collections.Generic.List<PlayerManager.PlayerData>)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(f);
-        for (int i = 0; i < 3; i++) players[0].Planets[i].IsFreeToPlay = true;
-        using (var f = File.Create(file)) new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(f, players);
-#pragma warning restore SYSLIB0011
+        HostRun.ChangeSavedPlayer(data, 0, p => { for (int i = 0; i < 3; i++) p.Planets[i].IsFreeToPlay = true; });
         return data;
     });
 

@@ -102,8 +102,9 @@ namespace UnityEngine
 
         static void Resume(bool endOfFrame)
         {
-            foreach (var mb in Behaviours()) mb.routines.RemoveAll(c => c.done);
-            foreach (var c in Behaviours().SelectMany(b => b.routines).ToList())
+            var all = Behaviours();
+            foreach (var mb in all) mb.routines.RemoveAll(c => c.done);
+            foreach (var c in all.SelectMany(b => b.routines).ToList())
                 if (!c.done && c.endOfFrame == endOfFrame && c.frame < Time.frameCount + (endOfFrame ? 1 : 0) && (c.wait == null || c.wait())) Step(c);
         }
 

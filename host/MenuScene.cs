@@ -78,8 +78,7 @@ public static partial class Scenes
             Label(img.transform, "Name", ""); Label(img.transform, "Description", "");
             return img;
         }).ToArray();
-        SceneData.Load(GameObject.Find("GalaxySpawner").GetComponent<GalaxySpawner>(), "GalaxySpawner").StaticEnemies =
-            Enumerable.Range(0, 50).Select(i => Engine.Prefab(Obj("StaticEnemy" + i, null, typeof(MeshRenderer), typeof(Asteroid)))).ToArray();
+        SceneData.Load(GameObject.Find("GalaxySpawner").GetComponent<GalaxySpawner>(), "GalaxySpawner");
         GameObject.Find("PWS_WaterSystem").transform.SetParent(Obj("Water", null).transform);
         var player = Obj("EmptyPlayerPrefab", null, typeof(Rigidbody), typeof(EngineManager), typeof(WeaponManager));
         SceneFiller.FillTree(player);

@@ -1,7 +1,7 @@
 // What a running level needs (issue 8): the player's control and input on the ship prefab, and
 // blank prefabs with the components and tags their code expects — bullets, rockets, the static
-// enemies of GalaxySpawner (asteroids 0-14, bugs 15-20, glow field 47-49, the rest mines), the ships of
-// EnemyCreator, the items and the explosion effects.
+// enemies of GalaxySpawner (asteroids 0-14, bugs 15-20, the worm 22, towers 23 and 24, glow field
+// 47-49, the rest mines), the ships of EnemyCreator, the items and the explosion effects.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -101,7 +101,9 @@ public static partial class Scenes
         gs.StaticEnemies = Enumerable.Range(0, 66).Select(i =>
         {
             if (i >= 47 && i <= 49) return Engine.Prefab(Obj("StaticEnemy" + i, null, typeof(MeshRenderer), typeof(Asteroid)));   // the glow field
-            var e = Body("StaticEnemy" + i, "Enemy", false, i < 15 ? typeof(AsteroidController) : i < 21 ? typeof(SFB_DemoBomberBug) : typeof(EnemyMineController));
+            if (i == 22) return Worm(enemyBullet, enemyRocket);
+            if (i == 23 || i == 24) return Tower("StaticEnemy" + i, i == 24 ? TurretController.TurretTypes.Rocket : TurretController.TurretTypes.Gatling, enemyBullet, enemyRocket, im.ItemCrapMetal, drops);
+            var e = Body("StaticEnemy" + i, "Enemy", false, i < 15 ? new[] { typeof(AsteroidController) } : i < 21 ? new[] { typeof(SFB_DemoBomberBug) } : new[] { typeof(SkinnedMeshRenderer), typeof(EnemyMineController) });
             if (i < 15) e.AddComponent<Fracture>().fractured = pieces;
             if (i < 15) Obj("Mesh", e.transform, typeof(MeshRenderer));   // SpaceManager recolours the first child's renderer
             e.AddComponent<ItemDropManager>().DropItems = drops;
@@ -124,8 +126,9 @@ public static partial class Scenes
         SceneFiller.FillTree(ship);
         ewm.LaserGO = null;
         Engine.Prefab(ship);
+        // Ships 102-105 and 107 carry guns on a pair of wings.
         ec.EnemySettings = new[] { 100, 101, 102, 103, 104, 105, 106, 107, 200, 203, 204, 210, 300 }
-            .Select(id => new EnemyCreator.CEnemySettings { EnemyID = id, Name = "Enemy" + id, EnemyPrefab = ship }).ToArray();
+            .Select(id => new EnemyCreator.CEnemySettings { EnemyID = id, Name = "Enemy" + id, EnemyPrefab = ship, WingsID = id >= 102 && id <= 107 && id != 106 ? 1 : -1 }).ToArray();
         ec.RaceParts = Enumerable.Range(0, 3).Select(r => new EnemyCreator.RacePart()).ToList();
         foreach (var r in ec.RaceParts)
             foreach (var f in typeof(EnemyCreator.RacePart).GetFields()) f.SetValue(r, new List<Globals.ShipPart>());
@@ -133,7 +136,16 @@ public static partial class Scenes
         var gun = Obj("EnemyGun", null, typeof(MeshRenderer));
         Obj("Muzzle", gun.transform, typeof(ParticleSystem));
         Engine.Prefab(gun);
-        foreach (var r in ec.RaceParts) r.WeaponsSmall.Add(new Globals.ShipPart { ID = 101, Part = gun });
+        // Each race's wing pair and the transport's cube (ship 100).
+        var wing = Engine.Prefab(Obj("EnemyWing", null, typeof(MeshRenderer)));
+        var cube = Engine.Prefab(Obj("TransportCube", null, typeof(MeshRenderer)));
+        foreach (var r in ec.RaceParts)
+        {
+            r.WeaponsSmall.Add(new Globals.ShipPart { ID = 101, Part = gun });
+            r.WingsLeft.Add(new Globals.ShipPart { ID = 1, Part = wing });
+            r.WingsRight.Add(new Globals.ShipPart { ID = 1, Part = wing });
+            r.TransportCube.Add(new Globals.ShipPart { ID = 0, Part = cube });
+        }
 
         // The HUDs' bars and score pop-up.
         var popup = Ready(Obj("ScoreTextPrefab", null, typeof(ScoreTextController)));
@@ -161,5 +173,57 @@ public static partial class Scenes
             new ExplosionsManager.Explosion { ExplosionType = t, ExplosionPS = Ready(Obj("Explosion" + t, null, typeof(ParticleSystem))) }).ToArray();
         explosions.RuinsParts = new[] { Ready(Body("RuinPart", null, false, typeof(ScrapController))) };
         explosions.FireParticles = new[] { effect };
+    }
+
+    // A weapon manager that fires the given shots from one gun (its muzzle a particle system).
+    static void Gun(WeaponManager wm, GameObject bullet, GameObject rocket)
+    {
+        (wm.Bullet, wm.BulletGatling, wm.SlowBullet, wm.Electro, wm.MineBullet, wm.Rocket) = (bullet, bullet, bullet, bullet, bullet, rocket);
+        SceneFiller.KeepEmpty.Add((wm, "LaserGO"));
+        var gun = Obj("Gun", wm.transform, typeof(ParticleSystem));
+        gun.transform.localRotation = Quaternion.Euler(0, 90, 0);   // shots fly along the gun's right: down the play area
+        wm.Weapons = new List<WeaponManager.WeaponPart> { new WeaponManager.WeaponPart { WeaponGO = gun, WeaponType = Globals.WeaponTypes.Default, Damage = 1 } };
+    }
+
+    // The space worm (22): a head that lays out seven segments behind it and fires the enemy gun.
+    // It flies 5 units above the play plane, so its colliders reach down through the plane.
+    static GameObject Worm(GameObject bullet, GameObject rocket)
+    {
+        GameObject Part(string name)
+        {
+            var go = Body(name, "Enemy", false, typeof(AudioSource), typeof(WeaponManager), typeof(SpacewormController));
+            go.GetComponent<BoxCollider>().size = new Vector3(1, 12, 1);
+            var worm = go.GetComponent<SpacewormController>();
+            worm.WeaponManager = go.GetComponent<WeaponManager>();
+            Gun(worm.WeaponManager, bullet, rocket);
+            return go;
+        }
+        var part = Part("SpacewormPart");
+        part.GetComponent<WeaponManager>().Weapons.Clear();
+        var head = Part("StaticEnemy22");
+        head.GetComponent<SpacewormController>().WormPartPrefab = Ready(part);
+        return Ready(head);
+    }
+
+    // A tower (23 gatling, 24 rocket): base, head, weapon holder and weapon, one fire point; it scrolls down with the ground.
+    static GameObject Tower(string name, TurretController.TurretTypes type, GameObject bullet, GameObject rocket, GameObject metal, ItemDropManager.DropItem[] drops)
+    {
+        var go = Obj(name, null, typeof(Rigidbody), typeof(CapsuleCollider), typeof(MeshRenderer), typeof(AudioSource), typeof(TurretController), typeof(ScrollDownWardsY));
+        go.tag = "Enemy";
+        go.GetComponent<Rigidbody>().useGravity = false;
+        go.GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = name };
+        (go.GetComponent<ScrollDownWardsY>().Speed, go.GetComponent<ScrollDownWardsY>().SpeedZ) = (0, 4);
+        var t = go.GetComponent<TurretController>();
+        (t.TurretType, t.Bullet, t.Rocket, t.MetalBigItemPrefab) = (type, bullet, rocket, metal);
+        Transform parent = go.transform;
+        foreach (var part in new[] { "TurretBase", "TurretHead", "TurretWeaponHolder", "TurretWeapon" })
+        {
+            parent = Obj(part, parent, typeof(MeshRenderer)).transform;
+            typeof(TurretController).GetField(part).SetValue(t, parent.gameObject);
+        }
+        t.FirePoints = new[] { Obj("FirePoint", parent) };
+        t.ShootFlarePS = Obj("ShootFlarePS", parent, typeof(ParticleSystem));
+        go.AddComponent<ItemDropManager>().DropItems = drops;
+        return Ready(go);
     }
 }

@@ -212,4 +212,39 @@ public class PlayTests3
         Assert.True(PlayTests.ValuesOf(output, "Globals.Players.0.Energy")[0] > 0, "the ship survives");
         PlayTests.NoExceptionIn(output);
     }
+
+    // Level 3 from 7 s on in real time: four mines (8 s) that the ship shoots at from the middle for 6 s, then
+    // with its guns off a gatling and a rocket tower (14 s) and the worm (20 s); one run for the two tests below.
+    const string Sample = "frames 10;where StaticEnemy2;where SpacewormPart;where EnemyBullet;where EnemyRocket;get Globals.ComboDestroyP1;";
+    static readonly Lazy<string> Level3 = new Lazy<string>(() => Mission(2, "seconds 7;realtime on;action PlayerFireHold;" + string.Concat(Enumerable.Repeat(Sample, 36)) +
+        "action PlayerFireHold;" + string.Concat(Enumerable.Repeat(Sample, 80)) + "realtime off;where ExplosionMine;get Globals.LevelStructures;get Globals.Players.0.MaxComboDestroy"));
+    static string[] Steps => Level3.Value.Split("> frames 10\n").Skip(1).ToArray();
+    static float[] Z(string name) => Steps.SelectMany(s => PlayTests.WhereOf(s, name)).Select(p => p[2]).ToArray();
+
+    [Fact]
+    public void MinesTowersAndTheWormFlyDownAndShootBackAndMinesDieByTheShipsShots()
+    {
+        var output = Level3.Value;
+        Assert.True(Z("StaticEnemy21(Clone)").Max() - Z("StaticEnemy21(Clone)").Min() > 20, "mines fly down");
+        Assert.True(PlayTests.WhereOf(output, "ExplosionMine(Clone)").Length > 0, "mines are shot");
+        Assert.Equal(2, PlayTests.ValuesOf(output, "Globals.LevelStructures")[0]);
+        Assert.True(Z("StaticEnemy23(Clone)").Max() - Z("StaticEnemy23(Clone)").Min() > 10, "the gatling tower scrolls down");
+        Assert.True(PlayTests.WhereOf(output, "EnemyRocket(Clone)").Length > 0, "the rocket tower fires");
+        Assert.True(PlayTests.WhereOf(output, "EnemyBullet(Clone)").Length > 0, "the worm and the gatling tower fire");
+        var worm = Steps.Where(s => PlayTests.WhereOf(s, "StaticEnemy22(Clone)").Length == 1).ToArray();
+        Assert.Equal(7, PlayTests.WhereOf(worm[0], "SpacewormPart(Clone)").Length);
+        Assert.True(Z("StaticEnemy22(Clone)").Max() - Z("StaticEnemy22(Clone)").Min() > 3, "the worm moves");
+        PlayTests.NoExceptionIn(output);
+    }
+
+    // The kills in a row are kept as the player's record; an enemy let through starts the count again.
+    [Fact]
+    public void AKillStreakIsKeptAsTheRecordAndAnEnemyLetThroughEndsIt()
+    {
+        var combo = PlayTests.ValuesOf(Level3.Value, "Globals.ComboDestroyP1");
+        int best = Array.IndexOf(combo, combo.Max());
+        Assert.True(combo[best] >= 1, "kills in a row");
+        Assert.Contains(0f, combo.Skip(best));
+        Assert.True(PlayTests.ValuesOf(Level3.Value, "Globals.Players.0.MaxComboDestroy")[0] >= combo[best]);
+    }
 }

@@ -89,6 +89,10 @@ public static partial class Scenes
         var gs = GameObject.Find("GalaxySpawner").GetComponent<GalaxySpawner>();
         (gs.ItemEnergy, gs.ItemEndurance, gs.ItemShipPart, gs.ItemMetal) = (im.ItemEnergyUp, im.ItemEnduranceUp, Item("ItemShipPart", ItemManager.ItemTypes.ShipPart), im.ItemCrapMetal);
         var drops = new[] { new ItemDropManager.DropItem { ItemPrefab = im.ItemCrapMetal, DropInPercent = 50 } };
+        // The levels' timed items: resources in turn, counted on the HUD when collected.
+        var resources = new[] { im.ItemCrapMetal, im.ItemTitanium, im.ItemPlasma, im.ItemIridium };
+        foreach (var level in gs.LevelDatas)
+            for (int i = 0; i < level.Items.Count; i++) level.Items[i].Item = resources[i % resources.Length];
 
         // GalaxySpawner's static enemies by type number; an asteroid breaks into two pieces that fall away.
         var pieces = Obj("Fractured", null);

@@ -213,6 +213,18 @@ public class PlayTests3
         PlayTests.NoExceptionIn(output);
     }
 
+    // Level 3's first timed item, metal at x -5 (16 s): the ship moves under it and the HUD counts it.
+    [Fact]
+    public void ALevelsItemIsAResourceThatTheHudCountsWhenCollected()
+    {
+        var output = Mission(2, "seconds 14;show;action PlayerMove -1,0;frames 18;action PlayerMove 0,0;seconds 13;get Globals.Players.0.TemporaryCrapMetal;show");
+        var shows = HostRun.Shows(output);
+        Assert.DoesNotContain("[MainCanvas] 1\n", shows[0]);
+        Assert.Equal(1, PlayTests.ValuesOf(output, "Globals.Players.0.TemporaryCrapMetal")[0]);
+        Assert.Contains("[MainCanvas] 1\n", shows[1]);
+        PlayTests.NoExceptionIn(output);
+    }
+
     // Level 3 from 7 s on in real time: four mines (8 s) that the ship shoots at from the middle for 6 s, then
     // with its guns off a gatling and a rocket tower (14 s) and the worm (20 s); one run for the two tests below.
     const string Sample = "frames 10;where StaticEnemy2;where SpacewormPart;where EnemyBullet;where EnemyRocket;get Globals.ComboDestroyP1;";

@@ -238,7 +238,7 @@ public class PlayTests3
     {
         var output = Level3.Value;
         Assert.True(Z("StaticEnemy21(Clone)").Max() - Z("StaticEnemy21(Clone)").Min() > 20, "mines fly down");
-        Assert.True(PlayTests.WhereOf(output, "ExplosionMine(Clone)").Length > 0, "mines are shot");
+        Assert.True(PlayTests.WhereOf(output, "ExplosionMine(Clone)").Any(p => p[2] > 5), "mines are shot far from the ship (at it they go off)");
         Assert.Equal(2, PlayTests.ValuesOf(output, "Globals.LevelStructures")[0]);
         Assert.True(Z("StaticEnemy23(Clone)").Max() - Z("StaticEnemy23(Clone)").Min() > 10, "the gatling tower scrolls down");
         Assert.True(PlayTests.WhereOf(output, "EnemyRocket(Clone)").Length > 0, "the rocket tower fires");

@@ -62,14 +62,13 @@ public static partial class Scenes
         pc.EngineManager = player.GetComponent<EngineManager>();
         pc.WeaponManager = player.GetComponent<WeaponManager>();
         var wm = pc.WeaponManager;
-        (wm.Bullet, wm.BulletGatling, wm.SlowBullet, wm.Electro, wm.MineBullet, wm.Rocket) = (bullet, bullet, bullet, bullet, bullet, rocket);
+        Arm(wm, bullet, rocket);
         wm.IsPlayer = true;
         // The laser special's beam: a long trigger ahead of the ship (LaserController marks its hits as the player's).
         var laser = Body("LaserPrefab", "PlayerBullet", true, typeof(LaserController));
         laser.GetComponent<BoxCollider>().size = new Vector3(1, 1, 40);
         wm.LaserPrefab = Ready(laser);
         SceneFiller.FillTree(player);
-        wm.LaserGO = null;
         // Part models are found on the ship by name: the cockpit, the first module.
         foreach (var part in creator.Cockpits) part.Part.name = "Cockpit" + part.ID;
         foreach (var part in creator.Bodies) part.Part.name = "Module0-" + part.ID;
@@ -126,9 +125,8 @@ public static partial class Scenes
         ship.GetComponent<EnemyController>().ShootDelay = 1000;   // the weakest gun's pace: a shot a second while not pausing
         ship.AddComponent<ItemDropManager>().DropItems = drops;
         var ewm = ship.GetComponent<WeaponManager>();
-        (ewm.Bullet, ewm.BulletGatling, ewm.SlowBullet, ewm.Electro, ewm.MineBullet, ewm.Rocket) = (enemyBullet, enemyBullet, enemyBullet, enemyBullet, enemyBullet, enemyRocket);
+        Arm(ewm, enemyBullet, enemyRocket);
         SceneFiller.FillTree(ship);
-        ewm.LaserGO = null;
         Engine.Prefab(ship);
         // Ships 102-105 and 107 carry guns on a pair of wings.
         ec.EnemySettings = new[] { 100, 101, 102, 103, 104, 105, 106, 107, 200, 203, 204, 210, 300 }
@@ -179,11 +177,17 @@ public static partial class Scenes
         explosions.FireParticles = new[] { effect };
     }
 
-    // A weapon manager that fires the given shots from one gun (its muzzle a particle system).
-    static void Gun(WeaponManager wm, GameObject bullet, GameObject rocket)
+    // A weapon manager's shot prefabs: the bullet for every gun type, the rocket. Its LaserGO (the live beam) stays empty.
+    static void Arm(WeaponManager wm, GameObject bullet, GameObject rocket)
     {
         (wm.Bullet, wm.BulletGatling, wm.SlowBullet, wm.Electro, wm.MineBullet, wm.Rocket) = (bullet, bullet, bullet, bullet, bullet, rocket);
         SceneFiller.KeepEmpty.Add((wm, "LaserGO"));
+    }
+
+    // A weapon manager that fires the given shots from one gun (its muzzle a particle system).
+    static void Gun(WeaponManager wm, GameObject bullet, GameObject rocket)
+    {
+        Arm(wm, bullet, rocket);
         var gun = Obj("Gun", wm.transform, typeof(ParticleSystem));
         gun.transform.localRotation = Quaternion.Euler(0, 90, 0);   // shots fly along the gun's right: down the play area
         wm.Weapons = new List<WeaponManager.WeaponPart> { new WeaponManager.WeaponPart { WeaponGO = gun, WeaponType = Globals.WeaponTypes.Default, Damage = 1 } };

@@ -51,14 +51,18 @@ public static partial class Scenes
         bench.ButtonStartAll = Btn(panel, "ButtonStartAll", "_BenchmarkAll", () => bench.StartBenchmark(true)).gameObject;
         bench.ButtonStartCurrent = Btn(panel, "ButtonStartCurrent", "_BenchmarkCurrent", () => bench.StartBenchmark(false)).gameObject;
         bench.ButtonQuit = Btn(panel, "ButtonQuit", "_Close", bench.QuitBenchmarks).gameObject;
-        // The start configuration's quality combo (GameManager's; its handler restarts a visible
-        // benchmark) sits on this panel; the benchmark's own combo is the options window's global
-        // quality: ChangeQuality moves it, so each step's ApplyAndSaveOptions keeps that level.
-        var quality = Obj("BenchmarkQualityCombo", panel, typeof(Dropdown)).GetComponent<Dropdown>();
-        quality.AddOptions(new[] { "Low", "Normal", "High", "Ultra" }.ToList());
-        quality.onValueChanged.AddListener(_ => GameOptions.Instance.SetQualityDropDownFromStartConfig(quality));
-        gm.DropDownQualityCombo = quality;
-        bench.DropDownQualityCombo = GameObject.Find("OptionsWindow").transform.Find("OptionsForm/GlobalQualityOption/GlobalQuality").GetComponent<Dropdown>();
+        bench.DropDownQualityCombo = QualityCombo(panel, "BenchmarkQualityCombo");
         Object.FindObjectsOfType<GameOptions>(true)[0].BenchmarkButton.onClick.AddListener(bench.ShowBenchmarkOptions);
+    }
+
+    // A quality combo (Low, Normal, High, Ultra; Normal at first, as the options' default) that applies the chosen
+    // preset, as the first-run configuration's and the benchmark panel's do.
+    static Dropdown QualityCombo(Transform parent, string name)
+    {
+        var quality = Obj(name, parent, typeof(Dropdown)).GetComponent<Dropdown>();
+        quality.AddOptions(new[] { "Low", "Normal", "High", "Ultra" }.ToList());
+        quality.SetValueWithoutNotify(1);
+        quality.onValueChanged.AddListener(_ => GameOptions.Instance.SetQualityDropDownFromStartConfig(quality));
+        return quality;
     }
 }

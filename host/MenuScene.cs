@@ -181,10 +181,15 @@ public static partial class Scenes
             t.onValueChanged.AddListener(on => { if (on) click(); });
         }
         (gm.SpriteDeutsch, gm.SpriteEnglish, gm.SpriteEspanol, gm.SpriteFrancais) = (flags[0], flags[1], flags[2], flags[3]);
-        gm.DeutschButton = p1.Find("DeutschToggle").gameObject;
-        gm.CloseLanguagesButton = Btn(Panel("GameOptionsPanel"), "CloseLanguagesButton", "_CloseLanguage", gm.CloseLanguage).gameObject;
+        // The language chooser over the start panel, which its Language button opens: GameOptions' form 0 (ShowLanguages shows it).
+        var languages = Obj("LanguagesPanel", Panel("StartPanel"), typeof(Image)).transform;
+        var ids = new[] { "Deutsch", "English", "Espanol", "Francais" };
+        for (int i = 0; i < 4; i++) Btn(languages, ids[i] + "Button", names[i], clicks[i], 1, 2).transform.Find("Icon1").GetComponent<Image>().sprite = flags[i];
+        gm.DeutschButton = languages.Find("DeutschButton").gameObject;
+        gm.CloseLanguagesButton = Btn(languages, "CloseLanguagesButton", "_CloseLanguage", () => { gm.CloseLanguage(); GameOptions.Instance.HideOptionForms(); }).gameObject;
         var p2 = Panel("StartConfigPanel2");
         Label(p2, "QualityLabel", "_ChooseQuality");
+        gm.DropDownQualityCombo = QualityCombo(p2, "QualityCombo");
         Btn(p2, "StartButton", "_LetsDoThis", gm.QuitStartConfig);
     }
 
@@ -200,6 +205,7 @@ public static partial class Scenes
         Btn(extras, "CreditsButton", "_Credits", gm.ShowCredits);
         Btn(extras, "GDRPButton", "_Privacy", gm.ShowGDRP);
         Btn(extras, "ManualButton", "_Manual", gm.ShowManual);
+        Btn(extras, "OptionsButton", "_Options", gm.OpenConfig);
         Btn(extras, "CloseExtras", "_Close", gm.ShowExtras);
         Label(Panel("TrophiesPanel"), "TrophiesTitle", "_Trophies");
         Btn(Panel("TrophiesPanel"), "CloseTrophies", "_Close", gm.CloseConfig);
@@ -220,7 +226,7 @@ public static partial class Scenes
         var go = Obj("GameOptions", null, typeof(GameOptions));
         var options = go.GetComponent<GameOptions>();
         options.postProcessing = new System.Collections.Generic.List<PostProcessProfile> { profile };
-        options.Forms = new System.Collections.Generic.List<Transform> { form.transform };
+        options.Forms = new System.Collections.Generic.List<Transform> { Panel("StartPanel").Find("LanguagesPanel") };
         options.optionsList = new System.Collections.Generic.List<OptionItem>();
         Set(options, "optionsWindow", win.transform);
         foreach (var line in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Data", "options.tsv")).Where(l => l.Length > 0 && !l.StartsWith("#")))

@@ -502,7 +502,7 @@ public partial class GameManager : MonoBehaviour
     private void SetLanguageButton()
     {
         // Only DE, EN, ES and FR change the sprites. Any other value leaves the button unchanged.
-        string optionVal = GameOptions.Instance.GetOptionValueByName("Language");
+        string optionVal = Globals.PlayerBinary.Language;
         if (optionVal == "DE")
         {
             // Index 1 is taken to be the flag image, because index 0 is the button's own Image.

@@ -616,9 +616,9 @@ public partial class GameManager : MonoBehaviour
             count++;
         }
 
-        // Option values are stored as strings, and these use a comma as the decimal separator.
-        GameOptions.Instance.SetOptionValueByName("Gamma", "0,5");
-        GameOptions.Instance.SetOptionValueByName("EffectStrength", "0,6");
+        // Option values are stored as strings, written here in the current culture's number format.
+        GameOptions.Instance.SetOptionValueByName("Gamma", 0.5f.ToString());
+        GameOptions.Instance.SetOptionValueByName("EffectStrength", 0.6f.ToString());
 
         GameOptions.Instance.SetQualitySettings(OptionQuality.Normal);
 

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -7,9 +8,14 @@ public class MenuTests
     public void FirstRunSetupThenLaterStartGoesStraightToMenuInSavedLanguage()
     {
         var data = HostRun.NewDataFolder();
-        var first = HostRun.Run("key F12\nseconds 35\nshow\ncall GameManager.DeutschClick\nshow\ncall GameManager.QuitStartConfig\nseconds 3\nstate\nshow\n", data);
+        var first = HostRun.Run("key F12\nseconds 35\nshow\ncall GameManager.DeutschClick\nshow\nset QualityCombo High\nget Globals.QualityLevel\n" +
+            "call GameManager.QuitStartConfig\nseconds 3\nstate\nshow\n", data);
         Assert.Contains("Wähle deine Sprache", first);
         Assert.Contains("Wähle die Grafikqualität", first);
+        Assert.Contains("Globals.QualityLevel = 2", first); // panel 2's quality choice
+        var options = File.ReadAllText(Path.Combine(data, "options.ini"));
+        Assert.Contains("Gamma-Bar=0.5000", options);
+        Assert.Contains("EffectStrength-Bar=0.6000", options);
         Assert.Contains("state Menu", first);
         Assert.Contains("[StartPanel] Neues Spiel", first);
         Assert.DoesNotContain("EXCEPTION", first);
@@ -19,14 +25,20 @@ public class MenuTests
         Assert.DoesNotContain("EXCEPTION", second);
     }
 
+    // The Language button shows the four flags; after closing, and after closing any other panel, the flag matches the language.
     [Fact]
     public void LanguageSwitchFromMenuRelabelsStartPanelAndIsKeptAcrossRestart()
     {
-        var data = HostRun.NewDataFolder();
-        var first = HostRun.Run("key F12\nseconds 35\ncall GameManager.EnglishClick\ncall GameManager.QuitStartConfig\nseconds 3\nshow\n" +
-            "call GameManager.ShowLanguages\ncall GameManager.FrancaisClick\ncall GameManager.CloseLanguage\nshow\n", data);
-        Assert.Contains("[StartPanel] New game", first);
-        Assert.Contains("[StartPanel] Nouvelle partie", first);
+        var data = HostRun.FirstRunDone();
+        var first = HostRun.Run("key F12\nseconds 3\nshow\nclick ConfigLanguagesButton\nshow\nclick FrancaisButton\nclick CloseLanguagesButton\nshow\n" +
+            "get GameManager.LanguageImage.sprite.name\nclick CreditsButton\nclick CloseCredits\nget GameManager.LanguageImage.sprite.name\n", data);
+        var shows = HostRun.Shows(first);
+        Assert.Contains("[StartPanel] New game", shows[0]);
+        Assert.DoesNotContain("[LanguagesPanel]", shows[0]);
+        foreach (var flag in new[] { "Deutsch", "English", "Español", "Français", "Close here" }) Assert.Contains("[LanguagesPanel] " + flag, shows[1]);
+        Assert.Contains("[StartPanel] Nouvelle partie", shows[2]);
+        Assert.DoesNotContain("[LanguagesPanel]", shows[2]);
+        Assert.Equal(2, first.Split("LanguageImage.sprite.name = Français").Length - 1);
         Assert.DoesNotContain("error:", first);
         Assert.DoesNotContain("EXCEPTION", first);
         var second = HostRun.Run("key F12\nseconds 3\nstate\nshow\n", data);

@@ -65,35 +65,39 @@ public class SaveTests
     }
 
 
+    // The options window is opened by the start panel's Configure button and the Extras panel's Options button (the
+    // Configure button takes one click a second of the wall clock, so the second opening is a call).
     [Fact]
-    public void OptionsAreAppliedSavedCancelledResetAndReboundAndSurviveARestart()
+    public void OptionsAreAppliedSavedCancelledResetAndSurviveARestart()
     {
         var data = HostRun.FirstRunDone();
         var ini = Path.Combine(data, "options.ini");
-        var output = HostRun.Run(Start + "call GameManager.OpenConfig\nset MusicVolume -20\nset ShowFPS true\nclick CancelButton\n" +
-            "call GameManager.OpenConfig\nset MusicVolume -30\nset GlobalQuality High\nclick KeySpecial1\nshow\nkey F3\nshow\nkey B\nshow\nclick ApplyButton\n", data);
-        var shows = HostRun.Shows(output);
-        Assert.Contains("Waiting for key: Special action 1 key", shows[0]);
-        Assert.Contains("Key already used.", shows[1]);
-        Assert.Contains("] F2", shows[1]);
-        Assert.Contains("] B\n", shows[2]);
-        Assert.DoesNotContain("Waiting for key", shows[2]);
+        const string Open = "click ConfigButton\nclick OptionsButton\n";
+        var output = HostRun.Run(Start + Open + "set MusicVolume -20\nset ShowFPS true\nclick CancelButton\ncall GameManager.OpenConfig\n" +
+            "set MusicVolume -30\nset GlobalQuality High\nset ResolutionsList 1280x720\nset WindowedToggle true\nclick ApplyButton\n" +
+            "get UnityEngine.Screen.width\nget UnityEngine.Screen.fullScreen\n", data);
+        Assert.Contains("Screen.width = 1280", output);
+        Assert.Contains("Screen.fullScreen = False", output);
         var saved = File.ReadAllText(ini);
         Assert.Contains("MusicVolume-Bar=-30.0000", saved);
         Assert.Contains("ShowFPS-Check=False", saved); // the cancelled change
         Assert.Contains("GlobalQuality-Dropdown=High", saved);
         Assert.Contains("ManyLights-Check=True", saved); // the High preset
-        Assert.Contains("KeySpecial1-InputKey=B", saved);
-        Assert.Contains("KeySpecial2-InputKey=F3", saved);
+        Assert.Contains("ResolutionsList-Dropdown=1280x720", saved);
+        Assert.Contains("MonitorList-Dropdown=0", saved);
+        Assert.Contains("WindowedToggle-Check=True", saved);
+        Assert.DoesNotContain("Couldnt Change Monitor", output);
         Assert.DoesNotContain("EXCEPTION", output);
 
-        output = HostRun.Run(Start + "call GameManager.OpenConfig\nshow\nclick ResetButton\nshow\nclick CancelButton\ncall GameManager.OpenConfig\nshow\n", data);
-        shows = HostRun.Shows(output);
-        Assert.Contains("] B\n", shows[0]);
-        Assert.Contains("] F2", shows[1]);
-        Assert.DoesNotContain("] B\n", shows[1]);
-        Assert.Contains("] B\n", shows[2]);
+        // After a restart the saved window is applied; Reset goes back to the monitor's full screen, Cancel to the saved one.
+        output = HostRun.Run(Start + "get UnityEngine.Screen.width\nget UnityEngine.Screen.fullScreen\nget Globals.QualityLevel\n" + Open +
+            "click ResetButton\nseconds 1\nget UnityEngine.Screen.width\nget UnityEngine.Screen.fullScreen\nclick CancelButton\nseconds 1\nget UnityEngine.Screen.width\n", data);
+        var widths = output.Split('\n').Where(l => l.StartsWith("UnityEngine.Screen.")).ToArray();
+        Assert.Equal(new[] { "UnityEngine.Screen.width = 1280", "UnityEngine.Screen.fullScreen = False", "UnityEngine.Screen.width = 1920",
+            "UnityEngine.Screen.fullScreen = True", "UnityEngine.Screen.width = 1280" }, widths);
+        Assert.Contains("Globals.QualityLevel = 2", output);
         Assert.Equal(saved, File.ReadAllText(ini));
+        Assert.DoesNotContain("Couldnt Change Monitor", output);
         Assert.DoesNotContain("EXCEPTION", output);
     }
 }

@@ -233,8 +233,12 @@ public class BenchmarkManager : MonoBehaviour
     totalFps += fps;
     CurrentFPS.text = "Current FPS: " + fps.ToString();
 
-    // Any level other than 0, 1 or 2 is recorded as Ultra.
-    if (Globals.QualityLevel == 0)
+    // Scores are recorded only while a run measures, not on the panel opened from the options
+    // nor after a run has ended. Any level other than 0, 1 or 2 is recorded as Ultra.
+    if (BenchMode == BenchModes.OpenFromOptions)
+    {
+    }
+    else if (Globals.QualityLevel == 0)
     {
       fpsLow = totalFps / FrameCount;
       scoreLow = (int)(totalFps / _timeElapsed);
@@ -258,9 +262,12 @@ public class BenchmarkManager : MonoBehaviour
     // 60 s in total. _testedQuality tracks the step apart from Globals.QualityLevel.
     if (BenchMode == BenchModes.All && _timeElapsed > 15)
     {
-      _timeElapsed = 0f;
       if (_testedQuality < 3)
       {
+        // Each level is measured on its own: time, frames and FPS sum start again.
+        _timeElapsed = 0f;
+        FrameCount = 0;
+        totalFps = 0;
         _testedQuality++;
         Globals.QualityLevel = _testedQuality;
         Instance.ChangeQuality(_testedQuality);
@@ -296,11 +303,14 @@ public class BenchmarkManager : MonoBehaviour
   }
 
   /// <summary>
-  /// Only the buttons and the frame cap are restored here. The object stays active, so Update keeps
-  /// counting frames.
+  /// Shows the run's scores and restores the buttons and the frame cap. The object stays active
+  /// (Escape still quits), but as a panel opened from the options it records no more scores, so
+  /// they stay as the run left them.
   /// </summary>
   private void EndBenchmark()
   {
+    FillScores();
+    BenchMode = BenchModes.OpenFromOptions;
     ButtonStartAll.SetActive(true);
     ButtonStartCurrent.SetActive(true);
     ButtonQuit.SetActive(true);

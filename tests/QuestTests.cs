@@ -129,30 +129,37 @@ public class QuestTests
         Assert.DoesNotContain("EXCEPTION", output);
     }
 
-    // The options window's benchmark: a run at the current quality, then a quality change shows
-    // that run's score (frames' FPS summed over the seconds: 60 FPS gives 3600), not a division by
-    // a zeroed time; Escape returns to the options window. A run of all levels ends on Ultra and
-    // saves its preset (target frame rate 120, 60 at Normal), which a second start reads back; each
-    // of its four steps is measured at its own level (the saved global quality follows the steps).
+    // The options window's benchmark: a run at the quality chosen on its panel shows its score when it ends (frames'
+    // FPS summed over the seconds: 60 FPS gives 3600) under that level, and keeps it; Escape returns to the options
+    // window. A run of all levels measures each level on its own (equal scores at a steady rate), shows them when it
+    // ends, keeps them, and saves the level it ends on (Ultra: target frame rate 120), which a second start reads back.
     [Fact]
-    public void BenchmarkFromOptionsShowsScoreOfTheRunAndEscapeQuits()
+    public void BenchmarkRunsShowTheirScoresKeepThemAndSaveTheQuality()
     {
         var data = HostRun.FirstRunDone();
-        const string fps = "get UnityEngine.Application.targetFrameRate\n";
-        var output = HostRun.Run("key F12\nseconds 3\n" + fps + "call GameManager.OpenConfig\nclick BenchmarkButton\nstate\nshow\nclick ButtonStartCurrent\n" +
-            "seconds 16\nset BenchmarkQualityCombo 2\nshow\nkey Escape\nshow\nclick BenchmarkButton\nclick ButtonStartAll\nseconds 62\n" +
-            "get BenchmarkManager.Instance.scoreLow\nget BenchmarkManager.Instance.scoreNormal\nget BenchmarkManager.Instance.scoreHigh\nget BenchmarkManager.Instance.scoreUltra\n", data);
+        const string fps = "get UnityEngine.Application.targetFrameRate\n", scores = "get BenchmarkManager.Instance.scoreNormal\nget BenchmarkManager.Instance.scoreHigh\n";
+        var output = HostRun.Run("key F12\nseconds 3\n" + fps + "call GameManager.OpenConfig\nclick BenchmarkButton\nstate\nshow\n" +
+            "set BenchmarkQualityCombo High\nclick ButtonStartCurrent\nseconds 16\nshow\n" + scores + "seconds 2\n" + scores + "key Escape\nshow\n" +
+            "click BenchmarkButton\nclick ButtonStartAll\nseconds 62\nshow\nget BenchmarkManager.Instance.scoreUltra\nseconds 2\nget BenchmarkManager.Instance.scoreUltra\n", data);
         var second = HostRun.Run("key F12\nseconds 3\n" + fps, data);
         var shows = HostRun.Shows(output);
         Assert.Contains("state Benchmark", output);
         Assert.Contains("[BenchmarkPanel] Current FPS: 60", shows[0]);
         Assert.Contains("[BenchmarkPanel] Score: 3600", shows[1]);
+        Assert.Equal(new[] { "0", "3600", "0", "3600" }, Values(output, "BenchmarkManager.Instance.score(Normal|High)"));
         Assert.DoesNotContain("[BenchmarkPanel]", shows[2]);
         Assert.Contains("Benchmark", shows[2]);
+        Assert.Contains("[BenchmarkPanel] Score: | Low 3600 | Normal 3600 | High 3600 |  Ultra 3600", shows[3]);
+        Assert.Contains("[BenchmarkPanel] FPS: | Low 60 | Normal 60 | High 60 |  Ultra 60", shows[3]);
+        Assert.Equal(new[] { "3600", "3600" }, Values(output, "BenchmarkManager.Instance.scoreUltra"));
         Assert.Contains("targetFrameRate = 60", output);
-        Assert.Contains("TargetFPS-Bar=120", File.ReadAllText(Path.Combine(data, "options.ini")));
+        var saved = File.ReadAllText(Path.Combine(data, "options.ini"));
+        Assert.Contains("GlobalQuality-Dropdown=Ultra", saved);
+        Assert.Contains("TargetFPS-Bar=120", saved);
         Assert.Contains("targetFrameRate = 120", second);
-        foreach (var level in new[] { "Low", "Normal", "High", "Ultra" }) Assert.True(int.Parse(Value(output, "BenchmarkManager.Instance.score" + level)) > 0, level);
         Assert.DoesNotContain("EXCEPTION", output + second);
     }
+
+    static string[] Values(string output, string name) =>
+        System.Text.RegularExpressions.Regex.Matches(output, "^" + name + " = \\S+$", System.Text.RegularExpressions.RegexOptions.Multiline).Select(m => m.Value.Split(" = ")[1]).ToArray();
 }

@@ -87,6 +87,10 @@ public static partial class Scenes
         var cutscenes = GameObject.Find("CutsceneParentGO").GetComponent<CutsceneInGameManager>();
         var instance = cutscenes.transform.Find("CutsceneInGame").GetComponent<CutsceneInGameManager>();
         instance.CutScenes = data.CutScenes;
+        // The pilots' radio lines in a level: a blank clip for each happening.
+        foreach (var f in new[] { "SpeechPlayer1InGame", "SpeechPlayer1FemaleInGame", "SpeechPlayer2InGame" })
+            typeof(CutsceneInGameManager).GetField(f).SetValue(instance, System.Enum.GetValues(typeof(CutsceneInGameManager.Happenings)).Cast<CutsceneInGameManager.Happenings>()
+                .Select(h => new CutsceneInGameManager.HappeningAudios { Happening = h, Clip = new AudioClip { name = f + h } }).ToArray());
         cutscenes.CutSceneHeader = instance.CutSceneHeader = data.Headers.Select((h, i) =>
         {
             var header = Obj("CutSceneHeader" + i, null, typeof(CutsceneInGameManager));

@@ -118,19 +118,29 @@ public static partial class Scenes
         (bomb.GetComponent<EnemyMineController>().Range, bomb.GetComponent<EnemyMineController>().ExplodeDamage) = (3, 2);
         foreach (var bug in gs.StaticEnemies.Skip(15).Take(6)) bug.GetComponent<SFB_DemoBomberBug>().Bomb = bomb;
 
-        // EnemyCreator: one blank ship prefab for each enemy number the levels use, three races whose only part is a small gun.
+        // EnemyCreator: a blank ship prefab for the enemy numbers the levels use, three races whose only part is a small gun.
+        // A ship fires its gun only: its laser and rocket clips stay empty (a set clip fires that weapon), and so does its
+        // shield sphere (a set one raises a shield), but on ship 106, whose code raises its shield.
         var ec = GameObject.Find("EnemyCreator").GetComponent<EnemyCreator>();
-        var ship = Body("EnemyShip", "Enemy", false, typeof(EngineManager), typeof(WeaponManager), typeof(EnemyController));
-        ship.GetComponent<BoxCollider>().size = new Vector3(2, 3, 2);
-        ship.GetComponent<EnemyController>().ShootDelay = 1000;   // the weakest gun's pace: a shot a second while not pausing
-        ship.AddComponent<ItemDropManager>().DropItems = drops;
-        var ewm = ship.GetComponent<WeaponManager>();
-        Arm(ewm, enemyBullet, enemyRocket);
-        SceneFiller.FillTree(ship);
-        Engine.Prefab(ship);
+        GameObject Ship(string name, bool shield)
+        {
+            var ship = Body(name, "Enemy", false, typeof(EngineManager), typeof(WeaponManager), typeof(EnemyController));
+            ship.GetComponent<BoxCollider>().size = new Vector3(2, 3, 2);
+            var ctl = ship.GetComponent<EnemyController>();
+            ctl.ShootDelay = 1000;   // the weakest gun's pace: a shot a second while not pausing
+            foreach (var f in new[] { "SFXLaserShot", "SFXRocketShot" }) SceneFiller.KeepEmpty.Add((ctl, f));
+            if (shield) ctl.ShieldSphere = Obj("ShieldSphere", ship.transform, typeof(MeshRenderer));
+            else SceneFiller.KeepEmpty.Add((ctl, "ShieldSphere"));
+            ship.AddComponent<ItemDropManager>().DropItems = drops;
+            Arm(ship.GetComponent<WeaponManager>(), enemyBullet, enemyRocket);
+            SceneFiller.FillTree(ship);
+            return Engine.Prefab(ship);
+        }
+        var plain = Ship("EnemyShip", false);
+        var shielded = Ship("EnemyShip106", true);
         // Ships 102-105 and 107 carry guns on a pair of wings.
         ec.EnemySettings = new[] { 100, 101, 102, 103, 104, 105, 106, 107, 200, 203, 204, 210, 300 }
-            .Select(id => new EnemyCreator.CEnemySettings { EnemyID = id, Name = "Enemy" + id, EnemyPrefab = ship, WingsID = id >= 102 && id <= 107 && id != 106 ? 1 : -1 }).ToArray();
+            .Select(id => new EnemyCreator.CEnemySettings { EnemyID = id, Name = "Enemy" + id, EnemyPrefab = id == 106 ? shielded : plain, WingsID = id >= 102 && id <= 107 && id != 106 ? 1 : -1 }).ToArray();
         ec.RaceParts = Enumerable.Range(0, 3).Select(r => new EnemyCreator.RacePart()).ToList();
         foreach (var r in ec.RaceParts)
             foreach (var f in typeof(EnemyCreator.RacePart).GetFields()) f.SetValue(r, new List<Globals.ShipPart>());
@@ -165,6 +175,18 @@ public static partial class Scenes
                 typeof(PlayerHUD).GetField(f).SetValue(h, img.GetComponent<Image>());
             }
         }
+
+        // The boss's bar and name, inside its HUD so that they hide with it.
+        var boss = Obj("BossHUD", canvas, typeof(Image));
+        (gm.BossHUD, gm.BossBar, gm.BossText) = (boss, Obj("BossBar", boss.transform, typeof(Image)), Label(boss.transform, "BossText", ""));
+        boss.SetActive(false);
+        // The pause labels: the pause text and its "ESC to continue" line, and the missing-joystick line.
+        gm.LabelPaused = Obj("LabelPaused", canvas);
+        Label(gm.LabelPaused.transform, "PausedText", "_Paused");
+        Label(gm.LabelPaused.transform, "ContinueText", "_ESCContinue");
+        gm.LabelPaused.SetActive(false);
+        gm.LabelPausedNoJoystick = Label(canvas, "LabelPausedNoJoystick", "_NoJoystick").gameObject;
+        gm.LabelPausedNoJoystick.SetActive(false);
 
         // The one-way bomb (F2/F3).
         gm.SuperBomb = Ready(Obj("SuperBomb", null, typeof(SuperBombController)));

@@ -59,6 +59,8 @@ public static partial class Scenes
             typeof(EnviroRenderer), typeof(MKGlow), typeof(PostProcessLayer), typeof(CameraController));
         cam.tag = "MainCamera";
         foreach (var (name, type) in Managers) Obj(name, null, type);
+        // The spawner lives in the space scene: off with it on the map, so no level's end check runs there.
+        GameObject.Find("GalaxySpawner").transform.SetParent(GameObject.Find("SpaceManagerGO").transform);
         var main = Obj("MainCanvas", null, typeof(Canvas));
         canvas = main.transform;
         foreach (var p in Panels) Obj(p, canvas, typeof(Image));

@@ -407,6 +407,7 @@ public partial class GameManager : MonoBehaviour {
             Globals.Players[Globals.ConfigurePlayerIndex].PilotGimmickIndex = _gimmick4;
         }
         Globals.Players[Globals.ConfigurePlayerIndex].PilotIndex = index;
+        SetPlayerData();
         FillPlayerControls();
         Globals.SetGUI(Globals.SelectControlPanel);
     }
@@ -483,6 +484,7 @@ public partial class GameManager : MonoBehaviour {
     public void ChooseControls(int index) {
         PlaySFX(SFXClick);
         Globals.Players[Globals.ConfigurePlayerIndex].InputIndex = index;
+        SetPlayerData();
         FillPlayerControls();
         Globals.SetGUI(Globals.SelectControlPanel);
     }

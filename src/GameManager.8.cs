@@ -453,6 +453,7 @@ public partial class GameManager : MonoBehaviour
         if (ToggleDiffEasy.isOn)
             Globals.Difficulty = -1f;
 
+        SetPlayerData();
         FillPlayerControls();
     }
 
@@ -511,6 +512,7 @@ public partial class GameManager : MonoBehaviour
         if (ToggleDiffNormal.isOn)
             Globals.Difficulty = 0f;
 
+        SetPlayerData();
         FillPlayerControls();
     }
 
@@ -519,6 +521,7 @@ public partial class GameManager : MonoBehaviour
         if (ToggleDiffHard.isOn)
             Globals.Difficulty = 1f;
 
+        SetPlayerData();
         FillPlayerControls();
     }
     public void CloseHelp()

@@ -248,10 +248,11 @@ public class PlayerCreator : MonoBehaviour
                     }
                 }
 
-                // Ship data is seeded only once per player. The fixed starter ids go into
+                // Ship data is seeded once per player, and again for a ship with no parts (as
+                // Globals.InitPlayer makes it after ClearPlayerStuff). The fixed starter ids go into
                 // PartsActive, and slot 201 is always added last. Front slots 106 and 101 are at
                 // most 150, so they resolve in WeaponsSmall.
-                if (Globals.Players[playerIndex].SpaceShips == null || Globals.Players[playerIndex].SpaceShips.Count == 0)
+                if (Globals.Players[playerIndex].SpaceShips == null || Globals.Players[playerIndex].SpaceShips.Count == 0 || Globals.Players[playerIndex].SpaceShips[0].PartsActive.Count == 0)
                 {
                     Globals.InitPlayer(playerIndex);
                     if (fullEquipped)

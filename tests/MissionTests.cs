@@ -127,6 +127,20 @@ public class MissionTests
         Assert.False(HostRun.SavedPlayers(data, 1)[0].Planets[0].HasFinished);
     }
 
+    // A training abandoned with Escape and X saves no ship; Continue then builds the whole starter ship for mission 1.
+    [Fact]
+    public void ContinueAfterAnAbandonedTrainingPlaysMissionOne()
+    {
+        var data = HostRun.FirstRunDone();
+        Assert.Contains("state Map", HostRun.Run(Start + NewStory + "seconds 20\nkey Escape\nkey X\nseconds 25\nstate\n", data));
+        var output = HostRun.Run(Start + "call GameManager.Continue\ncall Navigator.ClickMissionButton 0\ncall Navigator.ClickMissionButton 0\nseconds 3\nstate\nwhere Player1\n", data);
+        Assert.Contains("state Game", output);
+        Assert.Contains("  Player1 ", output);
+        Assert.DoesNotContain("Null in AddCollider", output);
+        Assert.DoesNotContain("Error in StartLevel", output);
+        Assert.DoesNotContain("EXCEPTION", output);
+    }
+
     [Fact]
     public void AMissionWithAStartCutscenePlaysItFirstThenStartsTheLevel()
     {

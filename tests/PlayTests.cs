@@ -125,6 +125,27 @@ public class PlayTests
         Assert.Equal("state Menu", Regex.Matches(output, "state \\w+")[1].Value);
         NoException(output);
     }
+
+    // A name typed in the setup stays when the controls and the difficulty are chosen next; with a gamepad chosen and
+    // none present the level stands paused and says so, and X still abandons it (the rest of the frame runs).
+    [Fact]
+    public void ATypedNameIsKeptAndAMissingGamepadPausesTheLevelWithItsLabels()
+    {
+        var output = Play("get GameManager.Instance._isPaused;show;key X;seconds 2;state", "set InputPilotName Zed\nclick Controls2\nset ToggleDiffHard true\n");
+        Assert.Contains("_isPaused = True", output);
+        foreach (var text in new[] { "] Zed | (Excelsior)", "] Paused", "] ESC to continue", "] No joystick found" }) Assert.Contains(text, output);
+        Assert.Contains("state Menu", output);
+        NoException(output);
+    }
+
+    // The boss's name shows with its bar and goes with it.
+    [Fact]
+    public void TheBossNameHidesWithItsBar()
+    {
+        var shows = HostRun.Shows(Play("call GameManager.ShowBossBar 10 20 Queen Player1 false;show;call GameManager.ShowBossBar 0 20 Queen Player1 false;show"));
+        Assert.Contains("] Queen", shows[0]);
+        Assert.DoesNotContain("Queen", shows[1]);
+    }
 }
 
 // What is left of issue 8: enemies shoot back, the arcade's waves, combos, the other specials, the two HUDs.

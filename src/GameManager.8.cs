@@ -485,19 +485,22 @@ public partial class GameManager : MonoBehaviour
     {
         if(isStart)
         {
-            Globals.Players[0].AscIIRetro = ToggleRetroStart.isOn;
+            if(Globals.Players.Count > 0)
+                Globals.Players[0].AscIIRetro = ToggleRetroStart.isOn;
             ToggleRetroStart.enabled = false;
         }
         else
         {
-            Globals.Players[0].AscIIRetro = ToggleRetro.isOn;
+            if(Globals.Players.Count > 0)
+                Globals.Players[0].AscIIRetro = ToggleRetro.isOn;
             ToggleRetro.enabled = false;
         }
         Globals.SaveGame();
         yield return new WaitForSeconds(0.5f);
 
-        // Reads the saved flag rather than the toggle, so both entry points apply the same value.
-        Camera.main.GetComponent<ASCII>().enabled = Globals.Players[0].AscIIRetro;
+        // Reads the saved flag rather than the toggle, so both entry points apply the same value;
+        // with no game loaded there is no flag, and the clicked toggle's value applies.
+        Camera.main.GetComponent<ASCII>().enabled = Globals.Players.Count > 0 ? Globals.Players[0].AscIIRetro : (isStart ? ToggleRetroStart : ToggleRetro).isOn;
 
         ToggleRetro.enabled = true;
         ToggleRetroStart.enabled = true;

@@ -536,10 +536,10 @@ public partial class GameManager : MonoBehaviour
     /// </summary>
     public void ShowGameplayOptions()
     {
-        if (!SpeechPlayed[5])
-            ShowHelp(5, 3);
         ConfigButton.gameObject.SetActive(true);
         Globals.SetGUI(Globals.GameOptionsPanel);
+        if (!SpeechPlayed[5])
+            ShowHelp(5, 3);
     }
 
     public void BackToStartClick()

@@ -58,7 +58,7 @@ public static class Program
             case "action": PlayerInput.Send(arg, parts.Length > 2 ? Value(parts[2]) : null); Engine.Frame(); break;
             case "call": Call(arg, parts.Length > 2 ? parts[2] : null); Engine.Frame(); break;
             case "click": Click(Control<UnityEngine.UI.Button>(arg)); Engine.Frame(); break;
-            case "set": Set(arg, parts[2]); Engine.Frame(); break;
+            case "set": Set(arg, parts.Length > 2 ? parts[2] : ""); Engine.Frame(); break;
             case "show": Show(); break;
             case "scene": Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex + " " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name); break;
             case "state": Console.WriteLine("state " + GameManager.Instance?.State); break;

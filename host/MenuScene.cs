@@ -58,6 +58,7 @@ public static partial class Scenes
         var cam = Obj("Main Camera", null, typeof(Camera), typeof(SineWave), typeof(ASCII), typeof(FPSCounter),
             typeof(EnviroRenderer), typeof(MKGlow), typeof(PostProcessLayer), typeof(CameraController));
         cam.tag = "MainCamera";
+        cam.GetComponent<ASCII>().enabled = false; // the retro effect is on only when chosen (AscIIRetro)
         foreach (var (name, type) in Managers) Obj(name, null, type);
         var main = Obj("MainCanvas", null, typeof(Canvas));
         canvas = main.transform;
@@ -157,7 +158,14 @@ public static partial class Scenes
         Btn(p, "CreditsButton", "_Credits", gm.ShowCredits);
         Btn(p, "HelpButton", "_Help", () => gm.HelpClicked(7));
         Btn(p, "QuitButton", "_Quit", gm.QuitApp);
-        gm.ToggleRandomize = Obj("ToggleRandomize", p, typeof(Toggle)).GetComponent<Toggle>();
+        // The randomize and retro toggles of the start panel and of the map's gameplay options.
+        foreach (var (panel, name, change) in new (string, string, Action)[] { ("StartPanel", "ToggleRandomize", gm.ChangeRandomizes),
+            ("StartPanel", "ToggleRetroStart", gm.ClickAscIIRetroFromStart), ("GameOptionsPanel", "ToggleRandomize2", gm.ChangeRandomizes2), ("GameOptionsPanel", "ToggleRetro", gm.ClickAscIIRetro) })
+        {
+            var t = Obj(name, Panel(panel), typeof(Toggle)).GetComponent<Toggle>();
+            t.onValueChanged.AddListener(_ => change());
+            Set(gm, name, t);
+        }
         gm.TextVersion = Label(Panel("TitlePanel"), "TextVersion", "");
         var colors = Panel("ConfigureColorPanel");
         for (int i = 0; i < 20; i++) Btn(colors, "Color" + i, "");

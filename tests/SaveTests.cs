@@ -65,6 +65,34 @@ public class SaveTests
     }
 
 
+    // Retro from the start panel with no game loaded switches the camera effect on and off. Cleared name fields keep
+    // the new player's names. On the map the gameplay options show their help; the retro and randomize toggles there
+    // and the start panel's randomize set the loaded game; after a restart, loading the game turns retro on again.
+    [Fact]
+    public void RetroAndRandomizeTogglesSetTheGameAndLoadingItTurnsRetroOn()
+    {
+        var data = HostRun.CopyDataFolder(Saved.Value);
+        const string retro = "seconds 1\nget ASCII.enabled\n", load = "click LoadGameButton\nclick Slot2\nstate\nseconds 2\n";
+        var output = HostRun.Run(Start + "get ASCII.enabled\nget Globals.Players.Count\nset ToggleRetroStart true\n" + retro + "set ToggleRetroStart false\n" + retro +
+            "call GameManager.NewGameStory\ncall GameManager.ChoosePlayers 1\nset InputPilotName\nset InputInitialShipName\ncall GameManager.ShowColorPanel\n" +
+            "get Globals.Players.0.PilotName\nget Globals.Players.0.InitShipName\ncall GameManager.BackToStartClick\n" + load + "get ASCII.enabled\n" +
+            "call GameManager.ShowGameplayOptions\nseconds 1\nshow\nset ToggleRetro true\nset ToggleRandomize2 true\n" + retro + "get Globals.Players.0.RandomGameplay\n" +
+            "call GameManager.BackToStartClick\nset ToggleRandomize true\nset ToggleRandomize false\nget Globals.Players.0.RandomGameplay\n", data);
+        Assert.Equal(new[] { "False", "True", "False", "False", "True" }, output.Split('\n').Where(l => l.StartsWith("ASCII.enabled")).Select(l => l.Split(" = ")[1]));
+        Assert.Contains("Globals.Players.Count = 0", output);
+        Assert.Contains("PilotName = P1", output);
+        Assert.Contains("InitShipName = Excelsior", output);
+        Assert.Contains("state Map", output);
+        Assert.Contains("[HelpPanel] Set controls, difficulty and the way you play here.", HostRun.Shows(output)[0]);
+        Assert.Equal(new[] { "True", "False" }, output.Split('\n').Where(l => l.StartsWith("Globals.Players.0.RandomGameplay")).Select(l => l.Split(" = ")[1]));
+        Assert.DoesNotContain("EXCEPTION", output);
+        Assert.DoesNotContain("error:", output);
+        output = HostRun.Run(Start + "get ASCII.enabled\n" + load + "get ASCII.enabled\nget Globals.Players.0.RandomGameplay\n", data);
+        Assert.Contains("ASCII.enabled = False\n> click LoadGameButton", output);
+        Assert.Contains("ASCII.enabled = True\n", output);
+        Assert.Contains("RandomGameplay = True", output);
+    }
+
     // The options window is opened by the start panel's Configure button and the Extras panel's Options button (the
     // Configure button takes one click a second of the wall clock, so the second opening is a call).
     [Fact]

@@ -3,6 +3,8 @@
 // (module sockets, power sliders), the module picker and the base buildings.
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -19,6 +21,8 @@ public static partial class Scenes
             b.gameObject.AddComponent<ToolTip>();
             return b;
         }
+        // The one tooltip panel that the buttons' ToolTips show, with the Text they write.
+        Label(Obj("ToolTipPanel", canvas, typeof(Image)).transform, "ToolTipText", "").transform.parent.gameObject.SetActive(false);
 
         var sum = Panel("HangarSummaryPanel");
         gm.TextMetal = Label(sum, "TextMetal", ""); gm.TextPlasma = Label(sum, "TextPlasma", ""); gm.TextTitanium = Label(sum, "TextTitanium", "");
@@ -134,8 +138,16 @@ public static partial class Scenes
         // The station model: buildings found by name, bots by tag, the rocket platform and its
         // robot; the escape rocket shows one child per built part.
         var station = Obj("HangarHumanPrefab", null);
-        foreach (var n in new[] { "hangar", "landeplattform", "wohnmodul", "schildgenerator", "funkturm", "basis-modul-plattform (1)" })
-            Obj(n, station.transform, typeof(MeshRenderer));
+        // Pointing at a building frames it with the camera, pointing away the whole station (the living module has no handler).
+        foreach (var (n, over) in new (string, UnityAction)[] { ("hangar", gm.MouseOverHangar), ("landeplattform", gm.MouseOverLandplat), ("wohnmodul", null),
+            ("schildgenerator", gm.MouseOverShild), ("funkturm", gm.MouseOverFunk), ("basis-modul-plattform (1)", gm.MouseOverEscapeRocket) })
+        {
+            var building = Obj(n, station.transform, typeof(MeshRenderer));
+            if (over == null) continue;
+            var pointer = building.AddComponent<PointerTrigger>();
+            pointer.Enter.AddListener(over);
+            pointer.Exit.AddListener(gm.MouseLeftHangarEtc);
+        }
         for (int i = 0; i < 6; i++)
         {
             var bot = Obj(i < 5 ? "Robot" + i : "Robot_EvasionRocket", station.transform, typeof(Rigidbody), typeof(RandomFlying));
@@ -156,5 +168,13 @@ public static partial class Scenes
             Set(ab, "TxtCost" + n, Label(ab.transform, "TxtCost" + n, ""));
             Set(ab, "Btn" + n, Btn(ab.transform, "Build" + n, "", click).GetComponentInChildren<Text>());
         }
+    }
+
+    // A scene object's pointer enter and exit wired to handlers, as Unity's EventTrigger does.
+    class PointerTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+    {
+        public UnityEvent Enter = new UnityEvent(), Exit = new UnityEvent();
+        public void OnPointerEnter(PointerEventData eventData) => Enter.Invoke();
+        public void OnPointerExit(PointerEventData eventData) => Exit.Invoke();
     }
 }

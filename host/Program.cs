@@ -59,6 +59,7 @@ public static class Program
             case "call": Call(arg, parts.Length > 2 ? parts[2] : null); Engine.Frame(); break;
             case "click": Click(Control<UnityEngine.UI.Button>(arg)); Engine.Frame(); break;
             case "set": Set(arg, parts.Length > 2 ? parts[2] : ""); Engine.Frame(); break;
+            case "hover": Hover(string.Join(" ", parts.Skip(1))); Engine.Frame(); break;
             case "show": Show(); break;
             case "scene": Console.WriteLine("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex + " " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name); break;
             case "state": Console.WriteLine("state " + GameManager.Instance?.State); break;
@@ -141,6 +142,16 @@ public static class Program
     {
         if (b.isActiveAndEnabled && b.interactable) b.onClick.Invoke();
         else Console.WriteLine("click refused: " + b.name + " is disabled");
+    }
+
+    // "hover NAME": the pointer moves onto that object (pointer enter on its components) and off the one before (pointer exit).
+    static GameObject hovered;
+    static void Hover(string name)
+    {
+        var e = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+        if (hovered != null) foreach (var h in hovered.GetComponents<UnityEngine.EventSystems.IPointerExitHandler>()) h.OnPointerExit(e);
+        hovered = Control<Transform>(name).gameObject;
+        foreach (var h in hovered.GetComponents<UnityEngine.EventSystems.IPointerEnterHandler>()) h.OnPointerEnter(e);
     }
 
     static void Set(string name, string value)

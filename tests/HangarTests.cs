@@ -208,4 +208,21 @@ public class HangarTests
         AssertClean(after);
         Assert.Equal(Panel(s[1], "AbilitiesPanel"), Panel(HostRun.Shows(after)[0], "AbilitiesPanel"));
     }
+
+    // Pointing at a station building frames it, pointing away frames the whole station; a shop button's tooltip
+    // shows while the pointer is on it.
+    [Fact]
+    public void HoverFramesStationBuildingsAndShowsTooltips()
+    {
+        var data = SavedGame(p => { p.Metal = 100; p.Plasma = 60; });
+        const string target = "get CameraController.Target.name\n";
+        var run = HostRun.Run(Load + "call GameManager.OpenAbilities\nseconds 4\nhover landeplattform\n" + target + "hover basis-modul-plattform (1)\n" + target +
+            "hover BuildHangar\n" + target + "call GameManager.StartHangarParts\nclick ButtonBody\nhover ButtonBuy\nshow\nhover ButtonBody\nshow\n", data);
+        AssertClean(run);
+        Assert.Equal(new[] { "landeplattform", "basis-modul-plattform (1)", "HangarHumanPrefab(Clone)" },
+            run.Split('\n').Where(l => l.StartsWith("CameraController.Target.name")).Select(l => l.Split(" = ")[1]));
+        var s = HostRun.Shows(run);
+        Assert.Contains("[ToolTipPanel] Buy part", s[0]);
+        Assert.DoesNotContain("[ToolTipPanel]", s[1]);
+    }
 }

@@ -2514,11 +2514,6 @@ public class ShipPartViewer : MonoBehaviour
                 Globals.Players[0].Plasma -= newPart.CostUpdatePlasma * (level + 1);
                 Globals.Players[0].Titanium -= newPart.CostUpdateTitanium * (level + 1);
 
-                newPart.Damage += newPart.DamageUpdate;
-                newPart.Endurance += newPart.EnduranceUpdate;
-                newPart.Energy += newPart.EnergyUpdate;
-                newPart.Speed += newPart.SpeedUpdate;
-
                 Globals.SaveGame();
             }
             else

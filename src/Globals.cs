@@ -1119,7 +1119,7 @@ public static class Globals
 						Players[index].Speed = Players[index].Speed + Players[index].Speed * 10 / 100;
 					}
 				}
-				Players[0].Rating = (Players[index].MaxSpeed - 12000) / 8000 + Players[index].MaxArmor - 8 +
+				Players[index].Rating = (Players[index].MaxSpeed - 12000) / 8000 + Players[index].MaxArmor - 8 +
 				                    ((Players[index].MaxEndurance - 2) * 1.5f) + Players[index].MaxEnergy - 10 +
 				                    damage;
 				return string.Format("{0}: {1}", GUITranslator.Instance.GetLocalisedText("_Armor"), Players[index].MaxArmor) + "\n" +

@@ -138,6 +138,25 @@ public class HangarTests
             Assert.Contains(v, after);
     }
 
+    // Player 1's light hull upgraded once and player 2's fitted new: each ship's stats and rating are
+    // its own (the upgrade counted once, for player 1 only) and read the same after a restart.
+    [Fact]
+    public void AnUpgradeCountsOnceForItsPlayerAndEachPlayersStatsAndRatingStayAfterRestart()
+    {
+        var data = SavedGame(p => { p.Metal = 100; p.Plasma = 60; });
+        const string both = "show\nclick ButtonNextShip\nshow\n";
+        var run = HostRun.Run(Load + "call GameManager.StartHangarParts\nclick ButtonBody\nclick ButtonBuy\nclick ButtonUse\nclick ButtonEnhance\n" +
+            "click ButtonNextShip\nclick ButtonBuy\nclick ButtonUse\nclick ButtonNextShip\n" + both, data);
+        var after = HostRun.Run(Load + "call GameManager.StartHangarParts\nclick ButtonBody\n" + both, data);
+        AssertClean(run);
+        AssertClean(after);
+        var (s, r) = (HostRun.Shows(run), HostRun.Shows(after));
+        Assert.Contains("P1 / Excelsior\n  [ConfigureShipPartsPanel] Score: 0\n  [ConfigureShipPartsPanel] Rating: 10.3\n  [ConfigureShipPartsPanel] Armor: 12 | Energy: 12.9+1.4", s[0]);
+        Assert.Contains("P2 / Falcon Crash\n  [ConfigureShipPartsPanel] Score: 0\n  [ConfigureShipPartsPanel] Rating: 8.5\n  [ConfigureShipPartsPanel] Armor: 11 | Energy: 12.4+1.4", s[1]);
+        Assert.Equal(Panel(s[0], "ConfigureShipPartsPanel"), Panel(r[0], "ConfigureShipPartsPanel"));
+        Assert.Equal(Panel(s[1], "ConfigureShipPartsPanel"), Panel(r[1], "ConfigureShipPartsPanel"));
+    }
+
     static int[] Split(string output, int skip) =>
         new[] { "Movement", "LifeEnergy", "ShootSpeed" }.Select(n => System.Text.RegularExpressions.Regex.Matches(output, n + @"Percentage = (\d+)")[skip])
             .Select(m => int.Parse(m.Groups[1].Value)).ToArray();

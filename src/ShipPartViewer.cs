@@ -1114,7 +1114,7 @@ public class ShipPartViewer : MonoBehaviour
         // whatever the previous refresh left.
         if (ButtonBuy.enabled)
         {
-            TextCostLabel.text = GUITranslator.Instance.GetLocalisedText("_Cost") + ":";
+            TextCostLabel.text = GUITranslator.Instance.GetLocalisedText("_Cost");
             CostPanel.GetComponent<RectTransform>().anchoredPosition = new Vector2(-200, -340);
             SetCostText(part);
 

@@ -57,6 +57,7 @@ public class HangarTests
         Assert.Contains("state Hangar", run);
         var s = HostRun.Shows(run);
         Assert.Contains("[ConfigureShipPartDetailsPanel] Light hull", s[0]);
+        Assert.Contains("[CostPanel] Cost:\n", s[0]);
         Assert.Contains("Metal: 6", Panel(s[0], "CostPanel"));
         Assert.Contains("Benefits of the new part: | Armor 3", s[0]);
         // The armored hull needs a repaired hangar: the purchase is refused.

@@ -694,7 +694,7 @@ public partial class GameManager : MonoBehaviour
             {
                 // Board n shows mission n − 1, and its title is the part of that level's hint
                 // before the first ':'.
-                LeaderBoardIndexText.text = GUITranslator.Instance.GetLocalisedText("_HiscoresForMission") + " " + (levelIndex - 1).ToString() + ": " + GalaxySpawner.Instance.LevelDatas[levelIndex - 1].Hint.Split(":")[0];
+                LeaderBoardIndexText.text = GUITranslator.Instance.GetLocalisedText("_HiscoresForMission") + " " + (levelIndex - 1).ToString() + ": " + GUITranslator.Instance.GetLocalisedText(GalaxySpawner.Instance.LevelDatas[levelIndex - 1].Hint).Split(":")[0];
             }
         }
         if (GameOptions.Instance.GetOptionValueByName("AllowOnlineHigh").ToLower() == "true" && !_steamLeaderBoards)

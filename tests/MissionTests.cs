@@ -101,7 +101,7 @@ public class MissionTests
         Assert.DoesNotContain("EXCEPTION", output);
         // The mission's score enters its local table (slot 2: mission 1) beside the three seeds.
         var planets = HostRun.SavedPlayers(data, 1)[0].Planets;
-        Assert.Contains("[LeaderBoardPanel] High scores for mission 1", shows[5]);
+        Assert.Contains("[LeaderBoardPanel] High scores for mission 1: Asteroids and pirate scouts. Shoot everything that comes too close.\n", shows[5]);
         var rows = shows[5].Split('\n').Where(l => l.StartsWith("  [LeaderBoardPanel] ")).Select(l => l.Substring(21).Split(" | ")).ToList();
         var names = rows.First(r => r.Contains("Magic Storm 1"));
         Assert.Equal(planets[0].Hiscore.ToString(), rows[rows.IndexOf(names) + 1][Array.IndexOf(names, "Ace")]);

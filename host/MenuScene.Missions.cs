@@ -171,7 +171,7 @@ public static partial class Scenes
         }
         Btn(done, "EndLevelButton", "_Continue", gm.EndLevel);
         var scoreInfo = Panel("ScoreInfoPanel");
-        foreach (var n in new[] { "TextYourScore", "TextYourScoreOverall", "TextYourScoreInfo", "TextLocalOaPlace", "TextLocalOaHi", "TextLocalMiPlace", "TextLocalMiHi" })
+        foreach (var n in new[] { "TextYourScore", "TextYourScoreOverall", "TextYourScoreInfo", "TextLocalOaPlace", "TextLocalOaHi", "TextLocalMiPlace", "TextLocalMiHi", "TextOnlineOaPlace", "TextOnlineOaHi", "TextOnlineMiPlace", "TextOnlineMiHi" })
             typeof(GameManager).GetField(n).SetValue(gm, Label(scoreInfo, n, ""));
         var over = Panel("GameOverPanel");
         gm.GamoverTitle = Label(over, "GamoverTitle", "");

@@ -797,6 +797,7 @@ public partial class GameManager : MonoBehaviour
                     LeaderBoard.AddScore(Globals.Players[1].PilotName + "#" + currentLevelIndex, score, (int)Globals.Difficulty, (int)Globals.Players[1].Rating, Globals.Players[1].InitShipName);
                 }
             }
+            StartCoroutine(FillScoreOnline(Globals.GameMode == GameModes.Arcade ? new[] { "AR" } : new[] { "OA", currentLevelIndex.ToString() }, pilotName));
         }
 
         CheckOrAddHighscoreTables();

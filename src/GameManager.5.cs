@@ -630,6 +630,18 @@ public partial class GameManager : MonoBehaviour
         }
     }
 
+    // Reads the boards back after AddHighScore sent the scores: the player's place and the top
+    // score of each board named by its tag ("AR", "OA" or a level index); rows come best first.
+    IEnumerator FillScoreOnline(string[] flags, string pilotName)
+    {
+        yield return GetRequest(dreamloWebserviceURL + LeaderBoard.publicCode + "/pipe");
+        foreach (var flag in flags)
+        {
+            var board = highScores.Split('\n').Where(row => row != "" && row.Split('|')[0].Split('#')[1] == flag).ToList();
+            FillScoreInfoOnline((board.FindIndex(row => row.Split('|')[0].Split('#')[0] == pilotName) + 1).ToString(), board[0].Split('|')[1], flag);
+        }
+    }
+
     public void ShowLeaderboards()
     {
         PlaySFX(SFXClick);

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -44,5 +45,19 @@ public class LeaderboardTests
         int row = Array.IndexOf(gm.HiscoresNameText.text.Split('\n'), pilot);
         Assert.True(row >= 0, "the pilot is on the online arcade board");
         Assert.Equal("4321", gm.HiscoresScoreText.text.Split('\n')[row]);
+    }
+
+    // With online high scores turned on in the options window, the end of an arcade run (the ship
+    // destroyed) reads the service's boards back: the score panel shows the pilot's place on the
+    // arcade board and that board's top score; the overall board's higher score is not counted.
+    [Fact]
+    public void ArcadeRunShowsItsOnlinePlaceAndTopScoreOnTheScorePanel()
+    {
+        var data = HostRun.FirstRunDone();
+        File.WriteAllText(Path.Combine(data, "leaderboard.txt"), "Rival#AR|9000|5|Hawk|2024-01-01 00:00:00|0\nChamp#OA|99999|5|Hawk|2024-01-01 00:00:00|0\n");
+        var output = HostRun.Run("key F12\nseconds 3\ncall GameManager.OpenConfig\nset AllowOnlineHigh true\nclick ApplyButton\ncall GameManager.NewGameArcade\n" +
+            "call GameManager.ChoosePlayers 1\ncall GameManager.StartGame\nseconds 3\ncall PlayerControl.Hit 50 Player1\nseconds 6\nshow\n", data);
+        Assert.Contains("[ScoreInfoPanel] Online arcade place: 2\n  [ScoreInfoPanel] Online arcade top score: 9000\n", output);
+        Assert.DoesNotContain("EXCEPTION", output);
     }
 }

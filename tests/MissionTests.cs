@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -78,7 +79,9 @@ public class MissionTests
     public void MapStartsOnlyFreeMissionsAndACompletedMissionIsSavedAndUnlocksTheNext()
     {
         var data = HostRun.CopyDataFolder(Story.Value.data);
-        var output = HostRun.Run(Start + "call GameManager.Continue\nstate\ncall Navigator.ClickMissionButton 2\ncall Navigator.ClickMissionButton 2\nstate\n" +
+        // Online high scores on, the service holding a higher overall score and a lower mission score.
+        File.WriteAllText(Path.Combine(data, "leaderboard.txt"), "Rival#OA|1000000|5|Hawk|2024-01-01 00:00:00|0\nRival#1|1|5|Hawk|2024-01-01 00:00:00|0\nChamp#2|2000000|5|Hawk|2024-01-01 00:00:00|0\n");
+        var output = HostRun.Run(Start + "call GameManager.OpenConfig\nset AllowOnlineHigh true\nclick ApplyButton\ncall GameManager.Continue\nstate\ncall Navigator.ClickMissionButton 2\ncall Navigator.ClickMissionButton 2\nstate\n" +
             "call Navigator.ClickMissionButton 0\ncall Navigator.ClickMissionButton 0\nseconds 1\nshow\nstate\nget MusicPlayerManager.MusixSource.clip.name\n" + Survive(105) + "seconds 1\nshow\nget MusicPlayerManager.MusixSource.clip.name\nget MusicPlayerManager.MusixSource2.clip.name\n" +
             "call GameManager.EndLevel\nseconds 1\nshow\nstate\nkey Escape\nseconds 1\nshow\nstate\ncall Navigator.ClickMissionButton 0\nshow\n" +
             "call GameManager.ShowLeaderboards\nclick HiscoreNext\nclick HiscoreNext\nshow\n", data);
@@ -105,6 +108,9 @@ public class MissionTests
         var rows = shows[5].Split('\n').Where(l => l.StartsWith("  [LeaderBoardPanel] ")).Select(l => l.Substring(21).Split(" | ")).ToList();
         var names = rows.First(r => r.Contains("Magic Storm 1"));
         Assert.Equal(planets[0].Hiscore.ToString(), rows[rows.IndexOf(names) + 1][Array.IndexOf(names, "Ace")]);
+        // The score panel's online lines: the overall board's place and top score, the mission board's.
+        Assert.Contains("[ScoreInfoPanel] Online overall place: 2\n  [ScoreInfoPanel] Online overall top score: 1000000\n" +
+            "  [ScoreInfoPanel] Online mission place: 1\n  [ScoreInfoPanel] Online mission top score: " + planets[0].Hiscore + "\n", shows[1]);
         Assert.True(planets[0].HasFinished);
         Assert.True(planets[1].IsFreeToPlay && planets[2].IsFreeToPlay);
         Assert.False(planets[3].IsFreeToPlay);

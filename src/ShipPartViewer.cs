@@ -1114,7 +1114,7 @@ public class ShipPartViewer : MonoBehaviour
         // whatever the previous refresh left.
         if (ButtonBuy.enabled)
         {
-            TextCostLabel.text = GUITranslator.Instance.GetLocalisedText("_Cost") + ":";
+            TextCostLabel.text = GUITranslator.Instance.GetLocalisedText("_Cost");
             CostPanel.GetComponent<RectTransform>().anchoredPosition = new Vector2(-200, -340);
             SetCostText(part);
 
@@ -2513,11 +2513,6 @@ public class ShipPartViewer : MonoBehaviour
                 Globals.Players[0].Iridium -= newPart.CostUpdateIridium * (level + 1);
                 Globals.Players[0].Plasma -= newPart.CostUpdatePlasma * (level + 1);
                 Globals.Players[0].Titanium -= newPart.CostUpdateTitanium * (level + 1);
-
-                newPart.Damage += newPart.DamageUpdate;
-                newPart.Endurance += newPart.EnduranceUpdate;
-                newPart.Energy += newPart.EnergyUpdate;
-                newPart.Speed += newPart.SpeedUpdate;
 
                 Globals.SaveGame();
             }

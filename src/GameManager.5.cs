@@ -492,6 +492,7 @@ public partial class GameManager : MonoBehaviour
 
     private void FillScoreInfo()
     {
+        CheckOrAddHighscoreTables();
         try
         {
             if (Globals.GameMode == GameModes.Arcade)
@@ -566,8 +567,7 @@ public partial class GameManager : MonoBehaviour
                     TextLocalMiPlace.text = GUITranslator.Instance.GetLocalisedText("_NoLocalMissionPlace");
                 }
 
-                // This assumes the overall table holds at least one row; an empty table throws
-                // here and is caught below.
+                // The overall table holds at least its seed rows, made above when none existed.
                 TextLocalOaHi.text = GUITranslator.Instance.GetLocalisedText("_OverallLevelTopScore") + ": " + Globals.PlayerBinary.LevelHighScores[0][0].Score.ToString();
                 int TopScoreAmount = 0;
                 if (Globals.PlayerBinary.LevelHighScores[(Globals.LevelIndex + 1)].Count > 0)

@@ -13,13 +13,16 @@ public class MissionTests
     static string Survive(int seconds) => string.Concat(Enumerable.Range(1, seconds).Select(i =>
         "seconds 1\ncall PlayerHUD.AddEnergy 100\n" + (i >= 14 && i <= 40 ? "action PlayerTriggerRight\n" : "")));
 
-    // A new story game played from the start panel through the intro and the tutorial (survived
-    // idle on Easy) onto the map, made once: its output and its data folder (a saved story game on the map).
+    // A new story game played from the start panel through the intro and the training (as its script
+    // asks: a steer, guns on, a fly through the dropped crate) onto the map, made once: its output and its
+    // data folder (a saved story game on the map).
     static readonly Lazy<(string output, string data)> Story = new Lazy<(string, string)>(() =>
     {
         var data = HostRun.FirstRunDone();
-        var output = HostRun.Run(Start + NewStory + "state\nseconds 3\nshow\nseconds 10\nshow\nstate\nseconds 96\n" +
-            string.Concat(Enumerable.Repeat("seconds 1\nshow\nstate\n", 24)) + "seconds 9\nshow\nstate\n", data);
+        var output = HostRun.Run(Start + NewStory + "state\nseconds 3\nshow\nseconds 10\nshow\nstate\nseconds 11\nshow\n" +
+            "action PlayerMove 1,0\nframes 30\naction PlayerMove -1,0\nframes 60\naction PlayerMove 1,0\nframes 30\naction PlayerMove 0,0\n" +
+            "seconds 43.5\naction PlayerFireHold\nshow\nseconds 11\nshow\nwhere ItemGoodMetal\nseconds 10\naction PlayerMove -1,0\nframes 60\naction PlayerMove 0,0\n" +
+            "get Globals.Players.0.TemporaryGoodMetal\nseconds 14\nshow\nstate\nget Globals.Players.0.IsDead\nseconds 5\nshow\nstate\nseconds 9\nshow\nstate\n", data);
         return (output, data);
     });
 
@@ -60,13 +63,25 @@ public class MissionTests
         shows = shows.Skip(1).ToArray();
         Assert.Contains("The colonies have been silent for weeks.", shows[0]);
         Assert.Contains("[SubtitlesPanel] Everything is rusty, but it flies.", shows[0]);
+        // The training's script (level 0's dialogue): its key names filled in for the cursor keys,
+        // the crate of metal that entry 17 drops at the top and the ship flies through, entry 22's
+        // end with every player dead, then the story goes on to the map.
         Assert.Contains("[SubtitlesPanel] This is the training course. Follow my instructions.", shows[1]);
         Assert.Contains("state Game", shows[1]);
-        Assert.Contains(shows, s => s.Contains("Training is over. Choose your first target on the star map.") && s.Contains("state CutScene"));
-        Assert.Contains("[OverviewMapPanel] Kepler Gate\n  [OverviewMapPanel] New", shows.Last());
-        Assert.Contains("state Map", shows.Last());
-        Assert.Contains("[OverviewMapPanel] Start mission", shows.Last());
+        Assert.Contains("[SubtitlesPanel] Steering check: Cursor keys. She answers well.", shows[2]);
+        Assert.Contains("[SubtitlesPanel] Guns on and off: Left Ctrl.", shows[3]);
+        Assert.Contains("[SubtitlesPanel] I am dropping a crate of metal ahead of you.", shows[4]);
+        Assert.Contains("ItemGoodMetal(Clone) 0.0,0.0,20.", shows[4]);
+        Assert.Contains("TemporaryGoodMetal = 1", shows[4]);
+        Assert.Contains("[SubtitlesPanel] Not quite. Every training ends with a bang. End of simulation!", shows[5]);
+        Assert.Contains("state Game\n> get Globals.Players.0.IsDead\nGlobals.Players.0.IsDead = True", shows[5]);
+        Assert.Contains("Training is over. Choose your first target on the star map.", shows[6]);
+        Assert.Contains("state CutScene", shows[6]);
+        Assert.Contains("[OverviewMapPanel] Kepler Gate\n  [OverviewMapPanel] New", shows[7]);
+        Assert.Contains("state Map", shows[7]);
+        Assert.Contains("[OverviewMapPanel] Start mission", shows[7]);
         Assert.DoesNotContain("EXCEPTION", output);
+        Assert.DoesNotContain("Error in FillScoreInfo", output); // the training's end reads the high-score tables
         var player = HostRun.SavedPlayers(data, 1)[0]; // slot 1's save
         Assert.True(player.Planets[0].IsFreeToPlay);
         Assert.False(player.Planets[1].IsFreeToPlay);

@@ -127,7 +127,7 @@ public static partial class Scenes
             var ship = Body(name, "Enemy", false, typeof(EngineManager), typeof(WeaponManager), typeof(EnemyController));
             ship.GetComponent<BoxCollider>().size = new Vector3(2, 3, 2);
             var ctl = ship.GetComponent<EnemyController>();
-            ctl.ShootDelay = 1000;   // the weakest gun's pace: a shot a second while not pausing
+            (ctl.ShootDelay, ctl.ShootPause) = (3000, 3000);   // a pirate's pace: a shot in each three-second spell of fire, spells three seconds apart
             foreach (var f in new[] { "SFXLaserShot", "SFXRocketShot" }) SceneFiller.KeepEmpty.Add((ctl, f));
             if (shield) ctl.ShieldSphere = Obj("ShieldSphere", ship.transform, typeof(MeshRenderer));
             else SceneFiller.KeepEmpty.Add((ctl, "ShieldSphere"));

@@ -135,9 +135,10 @@ public class PlayTests2
     [Fact]
     public void EnemyShipsShootAtThePlayerAndTheArcadeSpawnsEveryEnemyOfAWave()
     {
-        // Level 0's first wave holds five asteroids: the second wave starts after the fifth spawn.
+        // Level 0's first wave holds five asteroids: the second wave starts after the fifth spawn. The ships' guns keep
+        // the wall clock: their part runs in real time.
         var output = PlayTests.PlayRun("get Globals.Players.0.DamageTaken;" + string.Concat(Enumerable.Repeat("seconds 1;get GalaxySpawner.Instance._waveIndex;get GalaxySpawner.Instance._arcadeEnemyIndex;", 20)) +
-            string.Concat(Enumerable.Repeat("frames 3;where EnemyBullet;where Player1;", 600)) + "get Globals.Players.0.DamageTaken");
+            "realtime on;" + string.Concat(Enumerable.Repeat("frames 3;where EnemyBullet;where Player1;", 600)) + "realtime off;get Globals.Players.0.DamageTaken");
         var waves = PlayTests.ValuesOf(output, "GalaxySpawner.Instance._waveIndex");
         var spawned = PlayTests.ValuesOf(output, "GalaxySpawner.Instance._arcadeEnemyIndex");
         int first = Array.FindIndex(waves, w => w == 1);

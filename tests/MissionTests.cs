@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using Xunit;
 
 public class MissionTests
@@ -9,9 +11,29 @@ public class MissionTests
     const string NewStory = "call GameManager.NewGameStory\ncall GameManager.ChoosePlayers 1\nset ToggleDiffEasy true\ncall GameManager.ShowColorPanel\nclick Color2\n" +
         "call GameManager.SelectPilot\ncall GameManager.ChoosePilot 1\nset InputPilotName Ace\nclick StartGameButton\nshow\nclick Slot1\n";
 
-    // Mission 1 only: on Easy its wave-2 ships (never hit by the player's shots) ram the ship dead at 20-40 s whatever it does; rolls + energy carry it.
-    static string Survive(int seconds) => string.Concat(Enumerable.Range(1, seconds).Select(i =>
-        "seconds 1\ncall PlayerHUD.AddEnergy 100\n" + (i >= 14 && i <= 40 ? "action PlayerTriggerRight\n" : "")));
+    // A saved game keeps no difficulty: Easy is chosen on the setup panel, then the saved game is continued.
+    const string Easy = "call GameManager.NewGameStory\ncall GameManager.ChoosePlayers 1\nset ToggleDiffEasy true\n";
+
+    // Mission 1 played by stick and fire only, in real time (the guns keep the wall clock), from 1 s to 105 s of the
+    // level: the ship fires from the middle, flies right out of the scouts' V (12 s) and back, right of the line of
+    // ships (32 s) and back before the next ships (46 s), braking each move with the opposite stick; Space closes the
+    // jam hint when it shows. Each second it looks for the enemies' objects and a laser.
+    static string Fight()
+    {
+        var plan = new List<(float at, string command)> { (4.5f, "action PlayerFireHold") };
+        foreach (var (at, dir, push, brake) in new[] { (16.5f, 1, 3.6f, 1.5f), (25f, -1, 3.35f, 1.47f), (35f, 1, 2.25f, 1.22f), (47f, -1, 2.25f, 1.22f) })
+            plan.AddRange(new[] { (at, "action PlayerFireHold"), (at, $"action PlayerMove {dir},0"), (at + push, $"action PlayerMove {-dir},0"),
+                (at + push + brake, "action PlayerMove 0,0"), (at + push + brake, "action PlayerFireHold") });
+        var s = new StringBuilder("realtime on\n");
+        for (int f = 61, i = 0; f < 105 * 60;)   // f: the level's frames
+        {
+            for (; i < plan.Count && plan[i].at * 60 <= f; i++, f++) s.Append(plan[i].command + "\n");
+            int next = Math.Min(i < plan.Count ? (int)Math.Ceiling(plan[i].at * 60) : int.MaxValue, f / 60 * 60 + 60);
+            s.Append($"frames {next - f}\nkey Space\nwhere Enemy\nwhere LaserPrefab\n");
+            f = next + 1;
+        }
+        return s + "realtime off\nget Globals.Players.0.Energy\n";
+    }
 
     // A new story game played from the start panel through the intro and the tutorial (survived
     // idle on Easy) onto the map, made once: its output and its data folder (a saved story game on the map).
@@ -78,20 +100,28 @@ public class MissionTests
     public void MapStartsOnlyFreeMissionsAndACompletedMissionIsSavedAndUnlocksTheNext()
     {
         var data = HostRun.CopyDataFolder(Story.Value.data);
-        var output = HostRun.Run(Start + "call GameManager.Continue\nstate\ncall Navigator.ClickMissionButton 2\ncall Navigator.ClickMissionButton 2\nstate\n" +
-            "call Navigator.ClickMissionButton 0\ncall Navigator.ClickMissionButton 0\nseconds 1\nshow\nstate\nget MusicPlayerManager.MusixSource.clip.name\n" + Survive(105) + "seconds 1\nshow\nget MusicPlayerManager.MusixSource.clip.name\nget MusicPlayerManager.MusixSource2.clip.name\n" +
+        var output = HostRun.Run(Start + Easy + "call GameManager.Continue\nstate\ncall Navigator.ClickMissionButton 2\ncall Navigator.ClickMissionButton 2\nstate\n" +
+            "call Navigator.ClickMissionButton 0\ncall Navigator.ClickMissionButton 0\nseconds 1\nshow\nstate\nget MusicPlayerManager.MusixSource.clip.name\nget Globals.DifficultyFactor\n" + Fight() + "seconds 1\nshow\nget MusicPlayerManager.MusixSource.clip.name\nget MusicPlayerManager.MusixSource2.clip.name\n" +
             "call GameManager.EndLevel\nseconds 1\nshow\nstate\nkey Escape\nseconds 1\nshow\nstate\ncall Navigator.ClickMissionButton 0\nshow\n" +
-            "call GameManager.ShowLeaderboards\nclick HiscoreNext\nclick HiscoreNext\nshow\n", data);
+            "call GameManager.ShowLeaderboards\nclick HiscoreNext\nclick HiscoreNext\nshow\nclick CloseLeaderboard\n" +
+            "call Navigator.ClickMissionButton 1\ncall Navigator.ClickMissionButton 1\nseconds 8\nstate\nget GameManager.Instance.Completed\nwhere EnemyShip\n", data);
         var shows = HostRun.Shows(output);
         Assert.Matches("state Map\n(.|\n)*ClickMissionButton 2\n(.|\n)*state Map\n(.|\n)*ClickMissionButton 0", output);
         Assert.Contains("state Game", shows[0]);
         Assert.Contains("Asteroids and pirate scouts. Shoot everything that comes too close.", shows[0]);
         Assert.Contains("[SubtitlesPanel] Pirate scouts ahead. Stay sharp.", shows[0]);
         Assert.Contains("clip.name = LevelMusic1", shows[0]);
+        Assert.Contains("Globals.DifficultyFactor = 0.5", shows[0]);
+        // The fight: ships come and fire, but neither rockets nor a laser; the ship is alive at the end.
+        var fight = shows[0].Substring(shows[0].IndexOf("realtime on"));
+        Assert.Contains("EnemyShip(Clone)", fight);
+        Assert.DoesNotContain("EnemyRocket(Clone)", fight);
+        Assert.DoesNotContain("LaserPrefab(Clone)", fight);
+        Assert.True(float.Parse(fight.Split("Globals.Players.0.Energy = ")[1].Split('\n')[0], System.Globalization.CultureInfo.InvariantCulture) > 0);
         Assert.Contains("[MissionCompletedPanel] Continue", shows[1]);
         Assert.Contains("[ScoreInfoPanel] Mission score:", shows[1]);
         Assert.Contains("MusixSource.clip.name = MusicMenu", shows[1]); // MissionCompleted ends with the menu music
-        Assert.Contains("MusixSource2.clip.name = FanfareMissionCompleted", shows[1]);
+        Assert.Matches("MusixSource2.clip.name = Fanfare(MissionCompleted|Combo)", shows[1]);   // a streak's fanfare less than 16 s before drops the mission's
         Assert.Contains("The scouts were only the beginning.", shows[2]);
         Assert.Contains("state CutScene", shows[2]);
         Assert.Contains("state Map", shows[3]);
@@ -99,6 +129,7 @@ public class MissionTests
         Assert.Contains("[OverviewMapPanel] Estimated difficulty: *", shows[4]); // a finished mission's details
         Assert.Contains("[OverviewMapPanel] Loot factor (100 = normal) 95", shows[4]);
         Assert.DoesNotContain("EXCEPTION", output);
+        Assert.DoesNotContain("AudioClip not found", output);
         // The mission's score enters its local table (slot 2: mission 1) beside the three seeds.
         var planets = HostRun.SavedPlayers(data, 1)[0].Planets;
         Assert.Contains("[LeaderBoardPanel] High scores for mission 1", shows[5]);
@@ -108,6 +139,11 @@ public class MissionTests
         Assert.True(planets[0].HasFinished);
         Assert.True(planets[1].IsFreeToPlay && planets[2].IsFreeToPlay);
         Assert.False(planets[3].IsFreeToPlay);
+        // The next mission starts and plays: its first ships are out and it is not over.
+        var next = output.Substring(output.LastIndexOf("ClickMissionButton 1"));
+        Assert.Contains("state Game", next);
+        Assert.Contains("GameManager.Instance.Completed = False", next);
+        Assert.Contains("EnemyShip(Clone)", next);
     }
 
     [Fact]

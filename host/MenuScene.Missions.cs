@@ -87,6 +87,9 @@ public static partial class Scenes
         var cutscenes = GameObject.Find("CutsceneParentGO").GetComponent<CutsceneInGameManager>();
         var instance = cutscenes.transform.Find("CutsceneInGame").GetComponent<CutsceneInGameManager>();
         instance.CutScenes = data.CutScenes;
+        // The pause hint's picture and text sit on its panel, so that they go with it.
+        var hint = Panel("HintWithPausePanel");
+        (instance.HintWithPauseImage, instance.HintWithPauseText) = (Obj("HintWithPauseImage", hint, typeof(RawImage)).GetComponent<RawImage>(), Label(hint, "HintWithPauseText", ""));
         // The pilots' radio lines in a level: a blank clip for each happening.
         foreach (var f in new[] { "SpeechPlayer1InGame", "SpeechPlayer1FemaleInGame", "SpeechPlayer2InGame" })
             typeof(CutsceneInGameManager).GetField(f).SetValue(instance, System.Enum.GetValues(typeof(CutsceneInGameManager.Happenings)).Cast<CutsceneInGameManager.Happenings>()

@@ -146,12 +146,13 @@ public class QuestTests
         Assert.Contains("state Benchmark", output);
         Assert.Contains("[BenchmarkPanel] Current FPS: 60", shows[0]);
         Assert.Contains("[BenchmarkPanel] Score: 3600", shows[1]);
-        Assert.Equal(new[] { "0", "3600", "0", "3600" }, Values(output, "BenchmarkManager.Instance.score(Normal|High)"));
+        Assert.Equal(new[] { 0f, 0f }, PlayTests.ValuesOf(output, "BenchmarkManager.Instance.scoreNormal"));
+        Assert.Equal(new[] { 3600f, 3600f }, PlayTests.ValuesOf(output, "BenchmarkManager.Instance.scoreHigh"));
         Assert.DoesNotContain("[BenchmarkPanel]", shows[2]);
         Assert.Contains("Benchmark", shows[2]);
         Assert.Contains("[BenchmarkPanel] Score: | Low 3600 | Normal 3600 | High 3600 |  Ultra 3600", shows[3]);
         Assert.Contains("[BenchmarkPanel] FPS: | Low 60 | Normal 60 | High 60 |  Ultra 60", shows[3]);
-        Assert.Equal(new[] { "3600", "3600" }, Values(output, "BenchmarkManager.Instance.scoreUltra"));
+        Assert.Equal(new[] { 3600f, 3600f }, PlayTests.ValuesOf(output, "BenchmarkManager.Instance.scoreUltra"));
         Assert.Contains("targetFrameRate = 60", output);
         var saved = File.ReadAllText(Path.Combine(data, "options.ini"));
         Assert.Contains("GlobalQuality-Dropdown=Ultra", saved);
@@ -159,7 +160,4 @@ public class QuestTests
         Assert.Contains("targetFrameRate = 120", second);
         Assert.DoesNotContain("EXCEPTION", output + second);
     }
-
-    static string[] Values(string output, string name) =>
-        System.Text.RegularExpressions.Regex.Matches(output, "^" + name + " = \\S+$", System.Text.RegularExpressions.RegexOptions.Multiline).Select(m => m.Value.Split(" = ")[1]).ToArray();
 }

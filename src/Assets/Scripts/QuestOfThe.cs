@@ -572,11 +572,12 @@ namespace Assets.Scripts
             MusicPlayerManager.instance.PlayMusic(MusicPlayerManager.instance.FanfareQuest,true);
             string questText="";
             string awardText="";
-            // CheckQuests runs before the DayDone test, so its reset side effect happens even when
-            // the slot is already done. Only one quest is resolved per call. UpdateButton
+            // The first slot is tested without reset, so an unmet or done first slot leaves
+            // LevelSuccessful for the second slot. Only one quest is resolved per call. UpdateButton
             // re-enables the button if another quest is still claimable.
-            if (CheckQuests(_dayIndex1) && !Globals.Players[0].DayDone1)
+            if (!Globals.Players[0].DayDone1 && CheckQuests(_dayIndex1, reset: false))
             {
+                CheckQuests(_dayIndex1);
                 questText = DayQuests[_dayIndex1];
                 awardText = GetDayAward(_dayIndex1);
                 Globals.Players[0].DayDone1 = true;
@@ -584,8 +585,9 @@ namespace Assets.Scripts
                 Globals.Players[0].DayDone1Date = DateTime.Now.Date;
                 Globals.SaveGame();
             }
-            else if (CheckQuests(_dayIndex2) && !Globals.Players[0].DayDone2)
+            else if (!Globals.Players[0].DayDone2 && CheckQuests(_dayIndex2, reset: false))
             {
+                CheckQuests(_dayIndex2);
                 questText = DayQuests[_dayIndex2];
                 awardText = GetDayAward(_dayIndex2);
                 Globals.Players[0].DayDone2 = true;

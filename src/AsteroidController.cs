@@ -144,22 +144,6 @@ public class AsteroidController : MonoBehaviour
             }
             else if (!Globals.IsSideScroller && transform.position.z < -Globals.ZMax - 40f)
             {
-                Globals.ComboDestroyP1 = 0;
-
-                if (Globals.LevelIndex > 0)
-                    Globals.IncPlayerNotHitCombo();
-
-                if (Globals.Players.Count > 0)
-                {
-                    Globals.Players[0].DayPassedAsteroids++;
-
-                    Globals.PlayerHUDLeft.CheckCombos();
-                    if (Globals.Players.Count > 1)
-                    {
-                        Globals.PlayerHUDRight.CheckCombos();
-                    }
-                }
-
                 Destroy(this.gameObject);
             }
         } else
@@ -168,7 +152,7 @@ public class AsteroidController : MonoBehaviour
             {
                 Destroy(this.gameObject);
             }
-            else if (!Globals.IsSideScroller && transform.position.z < -Globals.XMax - 40f)
+            else if (IsBack && transform.position.z < -Globals.XMax - 40f)
             {
                 Destroy(this.gameObject);
             }
@@ -401,8 +385,6 @@ public class AsteroidController : MonoBehaviour
                         Globals.Players[0].WeekAsteroidsDestroyed++;
                     }
                 }
-
-                Globals.PlayerHUDLeft.AddScore(Score, this.transform.position);
 
                 Globals.QuestOfDayPanel.GetComponent<QuestOfThe>().CheckQuestsForInfo(true);
             }

@@ -183,8 +183,8 @@ public class BenchmarkManager : MonoBehaviour
     }
     else
     {
-      Score.text = $"Score: {(int)(totalFps / _timeElapsed)}";
-      FPS.text = $"FPS: {totalFps}";
+      Score.text = $"Score: {(_timeElapsed > 0f ? (int)(totalFps / _timeElapsed) : 0)}";
+      FPS.text = $"FPS: {(FrameCount > 0 ? totalFps / FrameCount : 0)}";
     }
   }
 

@@ -497,6 +497,7 @@ public class CameraController : MonoBehaviour
 
         Globals.SetDepthOfField(5, 2, 40f);
 
+        TimeElapsed = 0;
         _focusTime = 6;
     }
 

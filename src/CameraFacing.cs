@@ -62,10 +62,10 @@ public class CameraFacing : MonoBehaviour
         transform.parent = null;
         transform.localScale = VectorSize;
         transform.parent = savParent;
-        // Set after reparenting, so the offset is in the parent's local space: always length 1.6
-        // along the last camera direction.
-        transform.localPosition =
-            (referenceCamera.transform.position - transform.position).normalized * 1.6f;
+        // Set in world space from the parent's position: always 1.6 units from the parent
+        // toward the camera.
+        transform.position = savParent.position +
+            (referenceCamera.transform.position - savParent.position).normalized * 1.6f;
         
     }
 }

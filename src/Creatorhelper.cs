@@ -67,6 +67,7 @@ public class Creatorhelper {
 							break;
 						}
 					}
+					if (gotSnap) break;
 				}
 			}
 			if (!gotSnap) {
@@ -109,11 +110,12 @@ public class Creatorhelper {
 							gotSnap = true;
 							break;
 						} else if (child2.name.ToLower().Contains (snapName.ToLower ())) {
-							localPosition =new Vector3 (1, 1, -1.4f);
+							localPosition = child2.localPosition;
 							gotSnap = true;
 							break;
 						}
 					}
+					if (gotSnap) break;
 				}
 			}
 			foreach (Transform child in transform2) {
@@ -131,6 +133,7 @@ public class Creatorhelper {
 							break;
 						}
 					}
+					if (gotOpposite) break;
 				}
 			}
 			if (!gotSnap || !gotOpposite) {

@@ -63,9 +63,9 @@ public class DestroyWhileInSpace : MonoBehaviour
                             for (var i = 0; i < particles.Length; i++)
                             {
                                 var color = particles[i].startColor;
-                                // Alpha falls from 1 to 0 over the last second: with MaxLifeTime 5
-                                // and _lifeTime 4.5 it is 0.5.
-                                color.a = MaxLifeTime - _lifeTime;
+                                // Alpha falls from full to 0 over the last second: with MaxLifeTime 5
+                                // and _lifeTime 4.5 it is half.
+                                color.a = (byte)(Mathf.Clamp01(MaxLifeTime - _lifeTime) * 255f);
 
                                 particles[i].startColor = color;
                             }

@@ -301,6 +301,11 @@ namespace UnityEngine
         public static bool Approximately(float a, float b) => MathF.Abs(b - a) < MathF.Max(1e-6f * MathF.Max(MathF.Abs(a), MathF.Abs(b)), Epsilon * 8);
     }
 
+    public struct Color32
+    {
+        public byte r, g, b, a;
+    }
+
     public struct Color
     {
         public float r, g, b, a;

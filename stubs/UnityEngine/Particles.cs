@@ -41,7 +41,7 @@ namespace UnityEngine
 
         public struct Particle
         {
-            public Color startColor { get; set; }
+            public Color32 startColor { get; set; }
         }
 
         public struct MinMaxCurve

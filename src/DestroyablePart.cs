@@ -136,13 +136,13 @@ public class DestroyablePart : MonoBehaviour
                     {
                         ReduceEnergy(other.GetComponent<BulletController>().Hurt, playerIndex);
                     }
-                    Globals.PlayerHUDLeft.AddScore(1, transform.position);
+                    (playerIndex == 0 ? Globals.PlayerHUDLeft : Globals.PlayerHUDRight).AddScore(1, transform.position);
                 }
                 else
                 {
                     playerIndex = other.GetComponent<RocketController>().PlayerIndex;
                     ReduceEnergy(4, playerIndex);
-                    Globals.PlayerHUDLeft.AddScore(3, transform.position);
+                    (playerIndex == 0 ? Globals.PlayerHUDLeft : Globals.PlayerHUDRight).AddScore(3, transform.position);
                 }
             }
             else if (other.gameObject.CompareTag("EnemyBullet") || other.gameObject.CompareTag("TerrainMesh") || other.gameObject.CompareTag("Building"))

@@ -201,7 +201,6 @@ public class DestryableController : MonoBehaviour
             // IsDead stops a second Die when ReduceEnergy has already killed the structure.
             if (Energy <= 0 && !IsDead)
             {
-                Globals.DestroyedEnemiesCount++;
                 Die(newOwnerIndex);
             }
         }

@@ -242,6 +242,7 @@ public class EnemyController : MonoBehaviour
                         movable.SkinnedMeshRenderer = movable.PartGameObject.GetComponent<SkinnedMeshRenderer>();
                     if (movable.SkinnedMeshRenderer == null)
                         movable.SkinnedMeshRenderer = movable.PartGameObject.GetComponentInChildren<SkinnedMeshRenderer>();
+                    Movables[i] = movable;
                 }
             }
             if (EnemyType == CutsceneInGameManager.EnemyTypes.BossLeviathan || EnemyIndex == 55 || EnemyIndex == 56)
@@ -881,7 +882,7 @@ public class EnemyController : MonoBehaviour
                         }
                         else
                         {
-                            transform.position -= FlightCurvesX[_phaseCount].Evaluate(_phaseTime / FlightCurvePhaseLength) * Vector3.up * 16 * Time.deltaTime;
+                            transform.position -= FlightCurvesX[_phaseCount].Evaluate(_phaseTime / FlightCurvePhaseLength) * Vector3.right * 16 * Time.deltaTime;
                         }
 
                         if (_turnY)
@@ -1187,7 +1188,7 @@ public class EnemyController : MonoBehaviour
                         {
                             if (!Globals.IsSideScroller)
                             {
-                                transformforward = new Vector3(transformforward.x, transformforward.y - 180, transformforward.z);
+                                transformforward = Vector3.forward;
                             }
                             else
                             {
@@ -1204,7 +1205,7 @@ public class EnemyController : MonoBehaviour
                         {
                             if (!Globals.IsSideScroller)
                             {
-                                transformforward = new Vector3(transformforward.x, transformforward.y + 180, transformforward.z);
+                                transformforward = Vector3.back;
                             }
                             else
                             {
@@ -2240,12 +2241,15 @@ public class EnemyController : MonoBehaviour
             else if (other.gameObject.CompareTag("TerrainMesh") || other.gameObject.CompareTag("Building"))
             {
                 // One particle follows the enemy and one stays with the obstacle.
-                var particle = Instantiate(PSImpact, other.gameObject.GetComponent<Collider>().ClosestPointOnBounds(transform.position), transform.rotation, transform);
-                var particle2 = Instantiate(PSImpact, other.gameObject.GetComponent<Collider>().ClosestPointOnBounds(transform.position), transform.rotation, other.transform);
+                if (PSImpact != null)
+                {
+                    var particle = Instantiate(PSImpact, other.gameObject.GetComponent<Collider>().ClosestPointOnBounds(transform.position), transform.rotation, transform);
+                    var particle2 = Instantiate(PSImpact, other.gameObject.GetComponent<Collider>().ClosestPointOnBounds(transform.position), transform.rotation, other.transform);
 
-                float num = UnityEngine.Random.Range(1.5f, 2.5f);
-                particle.transform.localScale = new Vector3(num, num, num);
-                particle2.transform.localScale = new Vector3(num, num, num);
+                    float num = UnityEngine.Random.Range(1.5f, 2.5f);
+                    particle.transform.localScale = new Vector3(num, num, num);
+                    particle2.transform.localScale = new Vector3(num, num, num);
+                }
 
                 if (DoReturn)
                 {
@@ -2279,7 +2283,7 @@ public class EnemyController : MonoBehaviour
 
                     }
                     UnityEngine.AudioSource.PlayClipAtPoint(SFXHitPlayer, transform.position);
-                    if (UnityEngine.Random.Range(0, Energy) < 1)
+                    if (UnityEngine.Random.Range(0, Energy) < 1 && PSEnergyLow != null && PSEnergyLow.Count() > 0)
                     {
                         try
                         {
@@ -2301,7 +2305,6 @@ public class EnemyController : MonoBehaviour
             // only if Energy was already at or below zero, because Die ignores repeats.
             if (Energy <= 0)
             {
-                Globals.DestroyedEnemiesCount++;
                 Die(player);
             }
             if (EnemyIndex == 55 || EnemyIndex == 56 || EnemyType == CutsceneInGameManager.EnemyTypes.BossLeviathan)
@@ -3059,8 +3062,11 @@ public class EnemyController : MonoBehaviour
         }
         else if (ActivePhase == UpdatePhases.Die)
         {
-            Debug.LogError("Unknown state in Boss: " + ActivePhase + " " + name);
-            ChangePhase();
+            if (!IsDead)
+            {
+                Debug.LogError("Unknown state in Boss: " + ActivePhase + " " + name);
+                ChangePhase();
+            }
         }
     }
 

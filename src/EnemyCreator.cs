@@ -122,7 +122,7 @@ public class EnemyCreator : MonoBehaviour
                 if (actualES.BodyID == -1)
                 {
                     // With no body, the cockpit part itself becomes the base that wings and
-                    // boosters attach to. The cockpit ID is looked up in the Bodies list here.
+                    // boosters attach to. The cockpit ID is looked up in the Cockpits list here.
                     actualAttachment = AttachBody(goObj, RaceParts[_raceIndex].Cockpits[0].ID, !Globals.IsSideScroller);
 
                     if (enemyIndex == 200 || enemyIndex == 210)
@@ -590,9 +590,10 @@ public class EnemyCreator : MonoBehaviour
     /// </summary>
     public GameObject AttachBody(GameObject prefab, int id, bool fromCockpit = false)
     {
-        for (int i = 0; i < RaceParts[_raceIndex].Bodies.Count; i++)
+        var parts = fromCockpit ? RaceParts[_raceIndex].Cockpits : RaceParts[_raceIndex].Bodies;
+        for (int i = 0; i < parts.Count; i++)
         {
-            if (RaceParts[_raceIndex].Bodies[i].ID == id)
+            if (parts[i].ID == id)
             {
                 GameObject attachedPart;
 

@@ -19,9 +19,9 @@ public class EnemyRealColliderForTriggerStuff : MonoBehaviour
     }
     private void OnCollisionEnter(Collision collision)
     {
-        // The parent.parent lookup assumes the other enemy has a parent; an unparented enemy would
-        // throw here.
-        if (collision.gameObject.tag == "PlayerBullet" || collision.gameObject.tag == "Rocket" || (collision.gameObject.tag == "Enemy" && (transform.parent == collision.transform || transform.parent == collision.transform.parent || transform.parent == collision.transform.parent.parent)))
+        // The parent.parent lookup is only made when the other enemy has a parent; an unparented
+        // enemy skips it.
+        if (collision.gameObject.tag == "PlayerBullet" || collision.gameObject.tag == "Rocket" || (collision.gameObject.tag == "Enemy" && (transform.parent == collision.transform || transform.parent == collision.transform.parent || (collision.transform.parent != null && transform.parent == collision.transform.parent.parent))))
         {
             // After the first touch the pair is ignored, so later contacts between the same
             // colliders are not reported again.
@@ -31,7 +31,7 @@ public class EnemyRealColliderForTriggerStuff : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (other.gameObject.tag == "PlayerBullet" || other.gameObject.tag == "Rocket" || (other.gameObject.tag == "Enemy" && (transform.parent == other.transform || transform.parent == other.transform.parent || transform.parent == other.transform.parent.parent)))
+        if (other.gameObject.tag == "PlayerBullet" || other.gameObject.tag == "Rocket" || (other.gameObject.tag == "Enemy" && (transform.parent == other.transform || transform.parent == other.transform.parent || (other.transform.parent != null && transform.parent == other.transform.parent.parent))))
         {
             Physics.IgnoreCollision(other.GetComponent<Collider>(), GetComponent<Collider>());
         }

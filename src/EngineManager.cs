@@ -153,9 +153,8 @@ public class EngineManager : MonoBehaviour
                         }
                         if (!part.Disactivated)
                         {
-                            // Play is called on the engine root's own ParticleSystem once per
-                            // child system; it throws if the root has none, which is caught below.
-                            part.EngineGO.GetComponent<ParticleSystem>().Play(true);
+                            // Each particle system found on the engine or its children is played.
+                            particle.Play(true);
                         }
 
                         // Out-of-game engines start hidden and use far higher rates; the values
@@ -443,9 +442,9 @@ public class EngineManager : MonoBehaviour
                     {
                         if (this.Engines[part].EngineGO != null)
                         {
-                            // The engine's world position is used as an impulse vector, so the
-                            // kick depends on where the engine is in the scene.
-                            this._rigidBody.AddForce(this.Engines[part].EngineGO.transform.position, ForceMode.Impulse);
+                            // The engine's offset from the ship is used as an impulse vector, so the
+                            // kick depends on where the engine sits on the ship.
+                            this._rigidBody.AddForce(this.Engines[part].EngineGO.transform.position - transform.position, ForceMode.Impulse);
                             TurnOnEngine(part);
                         }
                     }

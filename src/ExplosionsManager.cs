@@ -329,10 +329,10 @@ public class ExplosionsManager : MonoBehaviour
 
     /// <summary>
     /// The drain rate falls with quality. It is 420 per second at QualityLevel 0 and 294 per second
-    /// at QualityLevel 3, and nothing clamps the value at zero.
+    /// at QualityLevel 3, and the value never drops below zero.
     /// </summary>
     public void Update()
     {
-        _fireSpawnedRecently -=  Time.deltaTime * (420f - Globals.QualityLevel*42);
+        _fireSpawnedRecently = Math.Max(0f, _fireSpawnedRecently - Time.deltaTime * (420f - Globals.QualityLevel*42));
     }
 }

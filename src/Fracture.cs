@@ -23,7 +23,7 @@ public class Fracture : MonoBehaviour
             // side-scroller mode, each is pushed along negative x instead.
             if (!Globals.IsSideScroller)
             {
-                child.GetComponent<Rigidbody>().AddForceAtPosition(transform.position + Vector3.down * 32f, colliderPos, ForceMode.Impulse);
+                child.GetComponent<Rigidbody>().AddForceAtPosition(Vector3.down * 32f, colliderPos, ForceMode.Impulse);
             }
             else
             {

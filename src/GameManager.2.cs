@@ -176,9 +176,6 @@ public partial class GameManager : MonoBehaviour
                     QualitySettings.SetQualityLevel(1);
                     QualitySettings.globalTextureMipmapLimit = 1;
                 }
-                // This runs after the per-level branches and replaces their values, so levels 1, 2
-                // and 3 all end up with a mipmap limit of 1.
-                QualitySettings.globalTextureMipmapLimit = 1;
                 Camera.main.allowDynamicResolution = false;
                 // The "ManyLights" option turns shoot lights on only when its text equals "true",
                 // ignoring case. GetOptionValueByName must return a string that is not null, or

@@ -482,10 +482,10 @@ public partial class GameManager : MonoBehaviour
             else if (Globals.Players[Globals.ConfigurePlayerIndex].Modules.Count > 0)
             {
                 if ((Globals.Players[Globals.ConfigurePlayerIndex].OverallScore >= 5000 && Globals.Players[Globals.ConfigurePlayerIndex].Modules[0] < 1)
-                || (Globals.Players[Globals.ConfigurePlayerIndex].OverallScore >= 25000 && Globals.Players[Globals.ConfigurePlayerIndex].Modules[1] < 1)
-                || (Globals.Players[Globals.ConfigurePlayerIndex].OverallScore >= 50000 && Globals.Players[Globals.ConfigurePlayerIndex].Modules[2] < 1)
-                || (Globals.Players[Globals.ConfigurePlayerIndex].OverallScore >= 100000 && Globals.Players[Globals.ConfigurePlayerIndex].Modules[3] < 1)
-                || (Globals.Players[Globals.ConfigurePlayerIndex].OverallScore >= 250000 && Globals.Players[Globals.ConfigurePlayerIndex].Modules[4] < 1)
+                || (Globals.Players[Globals.ConfigurePlayerIndex].OverallScore >= 25000 && Globals.Players[Globals.ConfigurePlayerIndex].Modules.Count > 1 && Globals.Players[Globals.ConfigurePlayerIndex].Modules[1] < 1)
+                || (Globals.Players[Globals.ConfigurePlayerIndex].OverallScore >= 50000 && Globals.Players[Globals.ConfigurePlayerIndex].Modules.Count > 2 && Globals.Players[Globals.ConfigurePlayerIndex].Modules[2] < 1)
+                || (Globals.Players[Globals.ConfigurePlayerIndex].OverallScore >= 100000 && Globals.Players[Globals.ConfigurePlayerIndex].Modules.Count > 3 && Globals.Players[Globals.ConfigurePlayerIndex].Modules[3] < 1)
+                || (Globals.Players[Globals.ConfigurePlayerIndex].OverallScore >= 250000 && Globals.Players[Globals.ConfigurePlayerIndex].Modules.Count > 4 && Globals.Players[Globals.ConfigurePlayerIndex].Modules[4] < 1)
                 )
                 {
                     ButtonSettings.GetComponent<BlinkUI>().StartBlinking(10, Globals.FocusColor);

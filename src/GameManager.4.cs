@@ -408,7 +408,7 @@ public partial class GameManager : MonoBehaviour
             Globals.SetGUI(Globals.SelectControlPanel);
             _controlsSet = true;
         }
-        StartGameButton.gameObject.SetActive(Globals.ConfigurePlayerIndex >= Globals.HumanplayerCount - 1);
+        StartGameButton.gameObject.SetActive(Globals.GameMode != GameModes.Arcade && Globals.ConfigurePlayerIndex >= Globals.HumanplayerCount - 1);
 
         FillPlayerControls();
         TranslateGui(true);

@@ -461,6 +461,10 @@ public partial class GameManager : MonoBehaviour
             // save, sees the scaled value. Casting to int truncates; for example, 1.25 × 1001
             // gives 1251.
             Globals.Players[0].CurrentScore = (int)(Globals.ScoreFactor * Globals.Players[0].CurrentScore);
+            if (Globals.Players.Count == 2)
+            {
+                Globals.Players[1].CurrentScore = (int)(Globals.ScoreFactor * Globals.Players[1].CurrentScore);
+            }
             // Level 0 records no mission or planet score. Planets is indexed from 0, so planet
             // entry LevelIndex − 1 belongs to this level.
             if (Globals.LevelIndex > 0)

@@ -535,7 +535,7 @@ public partial class GameManager : MonoBehaviour
 			if (index == 0)
 			{
 				if (HangarHumanShip != null) { Destroy(HangarHumanShip); }
-				// Both hangar ships are built from ConfigurePlayerIndex, not from their own index.
+				// The first hangar ship is built from ConfigurePlayerIndex, the second from its own index.
 				// They are placed 60 units apart and have control disabled so they stay in place.
 				HangarHumanShip = PlayerCreator.instance.InitPlayerShip(Globals.ConfigurePlayerIndex, false, false, false,false, kidMode);//regardless of  CampaignBlueprintMode
 				HangarHumanShip.transform.position = new Vector3(0, 7, 0);
@@ -545,7 +545,7 @@ public partial class GameManager : MonoBehaviour
 			else
 			{
 				if (HangarHumanShip2 != null) { Destroy(HangarHumanShip2); }
-				HangarHumanShip2 = PlayerCreator.instance.InitPlayerShip(Globals.ConfigurePlayerIndex, false, false, false, false, false);
+				HangarHumanShip2 = PlayerCreator.instance.InitPlayerShip(index, false, false, false, false, false);
 				HangarHumanShip2.transform.position = new Vector3(60, 7, 0);
 				HangarHumanShip2.GetComponent<PlayerControl>().enabled = false;
 				return HangarHumanShip2;

@@ -164,13 +164,17 @@ public partial class GameManager : MonoBehaviour
         Globals.SaveGame();
     }
 
+    private GameObject[] _hangarBots;
+
     /// <summary>
     /// Rebuilds the hangar view from the first player's levels. It switches bots on, shows rocket
     /// parts, swaps building materials and reinitialises the abilities panel.
     /// </summary>
     public void RefreshHumanBase()
     {
-        GameObject[] Bots = GameObject.FindGameObjectsWithTag("HangarBot");
+        if (_hangarBots == null || _hangarBots.Length == 0 || _hangarBots.Any(b => b == null))
+            _hangarBots = GameObject.FindGameObjectsWithTag("HangarBot");
+        GameObject[] Bots = _hangarBots;
         int cntBots = 4;
         // These random levels are used only when there is no player. The assignments below
         // overwrite them otherwise.
@@ -195,7 +199,7 @@ public partial class GameManager : MonoBehaviour
             Bots[iBot].SetActive(iBot < cntBots + 1);
         }
 
-        if (Globals.Players[0].BuildRocketParts > 0)
+        if (Globals.Players.Count > 0 && Globals.Players[0].BuildRocketParts > 0)
         {
             // The rocket is spawned once on the platform and parented to the hangar menu. Later
             // calls only reuse it.
@@ -216,8 +220,8 @@ public partial class GameManager : MonoBehaviour
         // exists.
         var gORocket = GameObject.Find("Robot_EvasionRocket");
         if (gORocket != null)
-            gORocket.SetActive(Globals.Players[0].BuildRocketParts > 0);
-        if (gORocket != null && Globals.Players[0].BuildRocketParts > 0)
+            gORocket.SetActive(Globals.Players.Count > 0 && Globals.Players[0].BuildRocketParts > 0);
+        if (gORocket != null && Globals.Players.Count > 0 && Globals.Players[0].BuildRocketParts > 0)
         {
             gORocket.GetComponent<RandomFlying>().Target = EvasionRocket;
         }
@@ -274,7 +278,7 @@ public partial class GameManager : MonoBehaviour
             {
                 // The rocket platform's look follows the part count. Any count of 2 or more gives
                 // the shiny material.
-                baseMaterial = GetBaseMaterial(Globals.Players[0].BuildRocketParts);
+                baseMaterial = GetBaseMaterial(Globals.Players.Count > 0 ? Globals.Players[0].BuildRocketParts : 0);
                 ta.GetComponent<MeshRenderer>().material = baseMaterial;
                 SetSubMaterial(ta, "Steg", baseMaterial);
             }
@@ -552,7 +556,8 @@ public partial class GameManager : MonoBehaviour
         State = States.Menu;
         _dateLastBackground = DateTime.Now;
         // The current time scale is stored here, because SetPause(false) restores this value.
-        OriginalTimeScale = Time.timeScale;
+        if (Time.timeScale > 0)
+            OriginalTimeScale = Time.timeScale;
         CameraController.Instance.Unfokus = true;
 
         CutsceneInGameManager.Instance.HintLeft.transform.parent.gameObject.SetActive(false);

@@ -650,17 +650,11 @@ public partial class GameManager : MonoBehaviour
                     maxFps = FPSCounter.m_CurrentFps;
                 }
 
-                // minFps is not set to the reading. It only drops by one on every sixth reading
-                // below it. Starting from int.MaxValue it reaches int.MaxValue - 3 at most within
-                // 20 rounds, so the minFps thresholds below only pass or fail because of that
-                // start value.
+                // minFps follows the lowest reading seen since the last quality switch.
                 if (FPSCounter.m_CurrentFps < minFps)
                 {
-                    if (++minFPSTicks > 5)
-                    {
-                        minFps--;
-                        minFPSTicks = 0;
-                    }
+                    minFps = FPSCounter.m_CurrentFps;
+                    minFPSTicks = 0;
                 }
 
                 count++;

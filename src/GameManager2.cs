@@ -200,10 +200,12 @@ public partial class GameManager : MonoBehaviour
 
 
 
-                            // The value is set from the slider's world x plus its rect's right
-                            // edge minus the cursor x, so it grows as the cursor moves left of
-                            // that edge; stepWidth above is computed but not used here.
-                            _slider.value = _slider.transform.position.x + _slider.GetComponent<RectTransform>().rect.max.x - Mouse.current.position.x.value;
+                            // The value is set from the cursor x mapped across the slider's rect
+                            // into its min/max range; stepWidth above is computed but not used here.
+                            RectTransform sliderRect = _slider.GetComponent<RectTransform>();
+                            Vector2 localPoint;
+                            RectTransformUtility.ScreenPointToLocalPointInRectangle(sliderRect, Mouse.current.position.value, rr.module != null ? rr.module.eventCamera : null, out localPoint);
+                            _slider.value = Mathf.Lerp(_slider.minValue, _slider.maxValue, Mathf.InverseLerp(sliderRect.rect.xMin, sliderRect.rect.xMax, localPoint.x));
                             _slider.OnPointerDown(new PointerEventData(EventSystem.current) { position = Mouse.current.position.value, clickCount = 1 });
                             return;
                         }

@@ -40,5 +40,11 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
+        public BaseRaycaster module { get; set; }
+    }
+
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+        public virtual Camera eventCamera => null;
     }
 }

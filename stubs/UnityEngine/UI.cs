@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UI system: RectTransform, Canvas, Font and UnityEngine.UI
+// Stand-in for the Unity engine's UI system: RectTransform, RectTransformUtility, Canvas, Font and UnityEngine.UI
 // (Graphic, Text, Image, RawImage, Selectable, Button, Toggle, Slider, Dropdown, InputField, ScrollRect).
 // Values are held; controls fire their UnityEvents when their value changes; nothing is drawn.
 using System;
@@ -30,6 +30,16 @@ namespace UnityEngine
     }
 
     public sealed class Font : Object { }
+
+    public static class RectTransformUtility
+    {
+        // Screen-space overlay: the screen point is taken into the rect's local space; no camera projection.
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect.InverseTransformPoint(screenPoint);
+            return true;
+        }
+    }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 }

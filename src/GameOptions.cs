@@ -1214,7 +1214,7 @@ public class GameOptions : MonoBehaviour
                     FloatParameter tempFloat = new FloatParameter { value = val, overrideState = true };
                     if (postProcessing[i].GetSetting<MotionBlur>().shutterAngle != tempFloat)
                     {
-                        postProcessing[i].GetSetting<MotionBlur>().shutterAngle = tempFloat;
+                        postProcessing[i].GetSetting<MotionBlur>().shutterAngle.Override(val);
                     }
                 }
             }
@@ -1266,9 +1266,9 @@ public class GameOptions : MonoBehaviour
                 if (postProcessing[i].GetSetting<Bloom>() != null)
                 {
                     FloatParameter tempFloat = new FloatParameter { value = val, overrideState = false };
-                    if (postProcessing[i].GetSetting<Bloom>().threshold != tempFloat)
+                    if (postProcessing[i].GetSetting<Bloom>().intensity != tempFloat)
                     {
-                        postProcessing[i].GetSetting<Bloom>().threshold = tempFloat;
+                        postProcessing[i].GetSetting<Bloom>().intensity.Override(val);
                         if (EnableDebugging)
                         {
                             Debug.Log("[GameOptions] Set Bloom intensity: " + val);
@@ -1444,7 +1444,7 @@ public class GameOptions : MonoBehaviour
                     FloatParameter newVal = new FloatParameter { value = val, overrideState = true };
                     if (postProcessing[i].GetSetting<ColorGrading>().contrast != newVal)
                     {
-                        postProcessing[i].GetSetting<ColorGrading>().contrast = newVal;
+                        postProcessing[i].GetSetting<ColorGrading>().contrast.Override(val);
                     }
                 }
                 else
@@ -1467,7 +1467,7 @@ public class GameOptions : MonoBehaviour
                     FloatParameter newVal = new FloatParameter { value = val, overrideState = true };
                     if (postProcessing[i].GetSetting<ColorGrading>().saturation != newVal)
                     {
-                        postProcessing[i].GetSetting<ColorGrading>().saturation = newVal;
+                        postProcessing[i].GetSetting<ColorGrading>().saturation.Override(val);
                     }
                 }
                 else
@@ -1490,7 +1490,7 @@ public class GameOptions : MonoBehaviour
                     FloatParameter newVal = new FloatParameter { value = val, overrideState = true };
                     if (postProcessing[i].GetSetting<ColorGrading>().temperature != newVal)
                     {
-                        postProcessing[i].GetSetting<ColorGrading>().temperature = newVal;
+                        postProcessing[i].GetSetting<ColorGrading>().temperature.Override(val);
                         Debug.LogWarning("[GameOptions] Set ColorGrading Temperature: " + val);
                     }
                 }
@@ -1532,7 +1532,7 @@ public class GameOptions : MonoBehaviour
                     FloatParameter tempFloat = new FloatParameter { value = val, overrideState = false };
                     if (postProcessing[i].GetSetting<AmbientOcclusion>().intensity != tempFloat)
                     {
-                        postProcessing[i].GetSetting<AmbientOcclusion>().intensity = tempFloat;
+                        postProcessing[i].GetSetting<AmbientOcclusion>().intensity.Override(val);
                     }
                 }
             }

@@ -42,6 +42,7 @@ namespace UnityEngine.Rendering.PostProcessing
         public T value;
         public bool overrideState;
         public static implicit operator T(ParameterOverride<T> p) => p.value;
+        public void Override(T x) { overrideState = true; value = x; }
     }
 
     public sealed class FloatParameter : ParameterOverride<float> { }
@@ -56,7 +57,7 @@ namespace UnityEngine.Rendering.PostProcessing
 
     public sealed class Bloom : PostProcessEffectSettings
     {
-        public FloatParameter threshold = new FloatParameter { value = 1 };
+        public FloatParameter intensity = new FloatParameter();
     }
 
     public sealed class ColorGrading : PostProcessEffectSettings

@@ -22,7 +22,7 @@ public class HangarManager : MonoBehaviour
     {
         // Each light circles 25 degrees around straight down, one every 31 s and the other every
         // 44 s, so the two stay out of step.
-        SpotLight1.transform.rotation = Quaternion.Euler(90, Mathf.Cos(Time.realtimeSinceStartup / 5f) * 25f, Mathf.Sin(Time.realtimeSinceStartup / 5f) * 25f);
-        SpotLight2.transform.rotation = Quaternion.Euler(90, Mathf.Cos(Time.realtimeSinceStartup / 7f) * 25f, Mathf.Sin(Time.realtimeSinceStartup / 7f) * 25f);
+        SpotLight1.transform.rotation = Quaternion.Euler(Mathf.Cos(Time.realtimeSinceStartup / 5f) * 25f, 0f, Mathf.Sin(Time.realtimeSinceStartup / 5f) * 25f) * Quaternion.Euler(90, 0, 0);
+        SpotLight2.transform.rotation = Quaternion.Euler(Mathf.Cos(Time.realtimeSinceStartup / 7f) * 25f, 0f, Mathf.Sin(Time.realtimeSinceStartup / 7f) * 25f) * Quaternion.Euler(90, 0, 0);
     }
 }

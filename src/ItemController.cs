@@ -34,9 +34,9 @@ public class ItemController : MonoBehaviour
         // Light must be assigned or present on this object, otherwise setting enabled throws.
         Light.enabled = Globals.ShootLights;
         if(Globals.IsSideScroller)
-            _rigidbody.constraints = RigidbodyConstraints.FreezePositionY;
-        else
             _rigidbody.constraints = RigidbodyConstraints.FreezePositionX;
+        else
+            _rigidbody.constraints = RigidbodyConstraints.FreezePositionY;
     }
 
     /// <summary>
@@ -71,13 +71,13 @@ public class ItemController : MonoBehaviour
                 && ItemType != ItemManager.ItemTypes.EnergyUpLarge;
             
             // Player 1 is checked first, so when both players are in range, player 1's armour
-            // alone decides whether energy is pulled.
+            // and energy alone decide whether energy is pulled.
             if (ItemType == ItemManager.ItemTypes.EnergyUp || ItemType == ItemManager.ItemTypes.EnergyUpLarge)
             {
                 if(Globals.Player != null && Vector3.Distance(transform.position, Globals.Player.transform.position) < Globals.Players[0].ItemSuckDistance)
-                    moveTowards = Globals.Players[0].Armor < Globals.Players[0].MaxArmor;
+                    moveTowards = Globals.Players[0].Armor < Globals.Players[0].MaxArmor || Globals.Players[0].Energy < Globals.Players[0].MaxEnergy;
                 else if (Globals.Player2 != null && Vector3.Distance(transform.position, Globals.Player2.transform.position) < Globals.Players[1].ItemSuckDistance)
-                    moveTowards = Globals.Players[1].Armor < Globals.Players[1].MaxArmor;
+                    moveTowards = Globals.Players[1].Armor < Globals.Players[1].MaxArmor || Globals.Players[1].Energy < Globals.Players[1].MaxEnergy;
             }
             else if (ItemType == ItemManager.ItemTypes.EnduranceUp || ItemType == ItemManager.ItemTypes.EnduranceUpLarge)
             {

@@ -99,10 +99,14 @@ public class MusicPlayerManager : MonoBehaviour
     public AudioClip AmbientLevel3;
 
 	/// <summary>
-	/// Fade-out lowers the main source to a floor of 0.2 and then clears itself.
+	/// Fade-out lowers the main source to a floor of 0.2 (or the music volume if lower) and then clears itself.
 	/// </summary>
 	bool _doFadeOut = false; // Indicates if the AudioSource should gradually fade out.
 	bool _doFadeIn = false;
+
+	// Music volume before the current fade, restored by the fade-in.
+	float _musicVolume = 1f;
+	bool _faded = false;
 
 	/// <summary>
 	/// Time of the last interlude; its default value lets the first interlude always play.
@@ -204,6 +208,8 @@ public class MusicPlayerManager : MonoBehaviour
 	public void EnableMusic(bool isOn)
 	{
 		try {
+			// Set first, because PlayMusic returns early while the source is disabled.
+			MusixSource.enabled = isOn;
 			if (!isOn) {
 				if (MusixSource.clip != null) {
 					MusixSource.Stop();
@@ -212,8 +218,6 @@ public class MusicPlayerManager : MonoBehaviour
 				// Turning music on always switches back to the menu track.
 				PlayMusic(MusicMenu);
 			}
-			// Set last, because PlayMusic returns early while the source is disabled.
-			MusixSource.enabled = isOn;
 		}
 		catch {
 			Debug.LogWarning("EnableMusic Error");
@@ -227,6 +231,10 @@ public class MusicPlayerManager : MonoBehaviour
 	/// <param name="doFadeIn">If set to <c>true</c> do fade in.</param>
 	internal void FadeOut(float length, bool doFadeIn)
 	{
+		if (!_faded) {
+			_musicVolume = MusixSource.volume;
+			_faded = true;
+		}
 		_doFadeOut=true;
 		if(doFadeIn){
 			StartCoroutine(FadeIn(length));	
@@ -253,23 +261,24 @@ public class MusicPlayerManager : MonoBehaviour
 								MusixSource.volume -= _fadeSpeed * 4* 1 * Time.deltaTime; 
 
 
-								if (MusixSource.volume < 0.2f) { 
-										MusixSource.volume = 0.2f; 
-										// reset it back to 0.2
+								if (MusixSource.volume <= Mathf.Min(0.2f, _musicVolume)) { 
+										MusixSource.volume = Mathf.Min(0.2f, _musicVolume); 
+										// reset it back to the floor
 										_doFadeOut = false;// and stop calling this function
 								}
 
 						} 
 
 						if (_doFadeIn) {
-								// At 75 units per second the fade-in reaches 1 within about one
-								// frame.
+								// At 75 units per second the fade-in reaches the music volume within
+								// about one frame.
 								MusixSource.volume += _fadeSpeed * 1 * Time.deltaTime; 
 
-								if (MusixSource.volume >= 1f) { 
-										MusixSource.volume = 1f; // cap the volume
+								if (MusixSource.volume >= _musicVolume) { 
+										MusixSource.volume = _musicVolume; // cap the volume
 										
 									_doFadeIn = false; // and stop calling this function
+									_faded = false;
 								}
 						}
 				}

@@ -112,7 +112,7 @@ public class PlayerControl : MonoBehaviour
         }
 
         if (WeaponManager != null)
-            WeaponManager.InitializeWeapons(PlayerIndex, AudioSourceShoot);
+            WeaponManager.InitializeWeapons(playerIndex, AudioSourceShoot);
 
         // The spotlight is enabled only on levels 6, 12 and 15.
         SpotLightGo.SetActive(Globals.LevelIndex is 6 or 12 or 15);
@@ -829,9 +829,11 @@ public class PlayerControl : MonoBehaviour
             // Sidekicks hold fire for their first 3 s of life.
             if (_lifeTime > 3)
             {
-                StartCoroutine(WeaponManager.Shoot(false, DateTime.Now - _lastShoot < TimeSpan.FromMilliseconds(500), 0, 0, 0.4f,
+                var doShoot = DateTime.Now - _lastShoot > TimeSpan.FromMilliseconds(500);
+                StartCoroutine(WeaponManager.Shoot(false, doShoot, 0, 0, 0.4f,
                     null, null, false));
-                _lastShoot = DateTime.Now;
+                if (doShoot)
+                    _lastShoot = DateTime.Now;
             }
         }
         else if (!_doFlyIn && _fassRollenState == FassRollenStates.None)

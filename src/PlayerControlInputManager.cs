@@ -133,8 +133,12 @@ public class PlayerControlInputManager : MonoBehaviour
     }
     public void OnMoveGamepad2(InputValue value)
     {
-        // No state check at all: this moves a character even on the map screen.
-        if (Globals.Players[0].InputIndex == 3 || Globals.Players.Count == 1)
+        // On the map screen movement goes to the navigator, as for the first gamepad.
+        if (GameManager.Instance.State == GameManager.States.Map)
+        {
+            Navigator.Instance.Move(value);
+        }
+        else if (Globals.Players[0].InputIndex == 3 || Globals.Players.Count == 1)
         {
             P1Control.Move(value);
         }

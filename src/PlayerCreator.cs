@@ -145,8 +145,8 @@ public class PlayerCreator : MonoBehaviour
                 int engineRandom = GetLevelRandom(instance.Engines.Count);
                 GameObject leftEngineGO =
                     Instantiate(Engines[engineRandom].Part, Vector3.zero, Quaternion.identity, moduleGO.transform);
-                leftEngineGO.transform.localPosition = Creatorhelper.GetPositionSnapAt(moduleGO.transform, cockpitGO.transform, SnapEngineName, "no2ndsnap", SnapEngineOnModule);
-                leftEngineGO.transform.localRotation = Creatorhelper.GetRotationSnapAt(moduleGO.transform, cockpitGO.transform, SnapEngineName, "no2ndsnap", SnapEngineOnModule);
+                leftEngineGO.transform.localPosition = Creatorhelper.GetPositionSnapAt(moduleGO.transform, leftEngineGO.transform, SnapEngineName, "no2ndsnap", SnapEngineOnModule);
+                leftEngineGO.transform.localRotation = Creatorhelper.GetRotationSnapAt(moduleGO.transform, leftEngineGO.transform, SnapEngineName, "no2ndsnap", SnapEngineOnModule);
                 SetMaterial(leftEngineGO, Engines[engineRandom].Material);
                 Creatorhelper.AddCollider(leftEngineGO, "Player");
 
@@ -205,11 +205,12 @@ public class PlayerCreator : MonoBehaviour
 
                
                 // An index past the end falls back to player 0 for the PlayerData lookups here.
-                // _playerIndex keeps the value that was passed in, and the Attach methods and
+                // _playerIndex takes the same fallback, and the Attach methods and
                 // ContainsBody/ContainsWings/ContainsEngine read that value.
                 if (playerIndex > (Globals.Players.Count - 1))
                 {
                     playerIndex = 0;
+                    _playerIndex = 0;
                 }
                 
                 if (Globals.Players[playerIndex].Planets == null)
@@ -525,9 +526,10 @@ public class PlayerCreator : MonoBehaviour
                     id, 0, true);
                 }
 
-                // A body launcher is attached when its body slot holds the id or the id is active.
+                // A body launcher is attached when its body slot holds the id or the id is active,
+                // unless the fully equipped wing step below attaches it.
                 // WeaponBodySlots must have at least two entries whenever a body exists.
-                if (bodyGO != null)
+                if (bodyGO != null && !(instance.ContainsWings(_playerIndex) & fullEquipped))
                 {
                     if (Globals.Players[playerIndex].SpaceShips[0].WeaponBodySlots[0] == 901 ||
                         Globals.Players[playerIndex].SpaceShips[0].PartsActive.Contains(901))
@@ -584,6 +586,7 @@ public class PlayerCreator : MonoBehaviour
                     // 5 go to the right wing on snaps 1 to 3. For example, slot 4 becomes right
                     // holder 2. The angle comes from WeaponWingRotation at the same index, or 0
                     // when that list is missing or too short.
+                    if (!(instance.ContainsWings(_playerIndex) & fullEquipped))
                     for (int i = 0; i < Globals.Players[playerIndex].SpaceShips[0].WeaponWingSlots.Count; i++)
                     {
                         if (Globals.Players[playerIndex].SpaceShips[0].WeaponWingSlots[i] > 150)
@@ -919,6 +922,8 @@ instance.ClearSimilarParts(player.Index - 1, id);
             }
 
             GameObject newBody = Globals.FindChild("module0", playerGO.transform).gameObject;
+            GameObject newCockpit = instance.AttachCockpit(newBody, true, id);
+            Creatorhelper.AddCollider(newCockpit, "Player");
             Globals.CalcPlayerShip(player.Index - 1);
         }
 

@@ -158,9 +158,12 @@ public class PlayerHUD : MonoBehaviour
         // Divisors turn max stats into bar widths. Example: MaxArmor 36 gives an armor scale of 2,
         // MaxEnergy 28 gives 2, MaxEndurance 15 gives 2. The bar at full value is drawn at this
         // scale.
-        ScaleArmorBar = Globals.Players[PlayerIndex].MaxArmor / 18.0f;
-        ScaleEnergyBar = Globals.Players[PlayerIndex].MaxEnergy / 14.0f;
-        ScaleEnduranceBar = Globals.Players[PlayerIndex].MaxEndurance / 7.5f;
+        if (Globals.Players != null && PlayerIndex < Globals.Players.Count)
+        {
+            ScaleArmorBar = Globals.Players[PlayerIndex].MaxArmor / 18.0f;
+            ScaleEnergyBar = Globals.Players[PlayerIndex].MaxEnergy / 14.0f;
+            ScaleEnduranceBar = Globals.Players[PlayerIndex].MaxEndurance / 7.5f;
+        }
 
         // The combo badge is placed 190 units past the right edge of whichever of the armor or
         // energy max bars reaches further. Player 2 mirrors it with a negative x.
@@ -869,7 +872,7 @@ public class PlayerHUD : MonoBehaviour
                         WeaponManager.WeaponStatus status;
                         int salve;
                         Sprite sprite;
-                        GetWeaponSpriteAndState(i, out sprite, out status, out salve);
+                        GetWeaponSpriteAndState(i - _foundWeapons, out sprite, out status, out salve);
                         if (status == WeaponManager.WeaponStatus.MalFunction)
                         {
                             WeaponImages[i].color = GameManager.Instance.BlinkRed;
@@ -909,11 +912,10 @@ public class PlayerHUD : MonoBehaviour
                         }
                         else
                         {
-                            // This branch indexes by i - _foundWeapons, while the other branches
-                            // use i.
-                            WeaponImages[i - _foundWeapons].color = Color.white;
-                            WeaponImages[i - _foundWeapons].GetComponentInChildren<Text>().color = Color.white;
-                            WeaponImages[i - _foundWeapons].GetComponentInChildren<Text>().text = "";
+                            // This branch indexes by i, like the other branches.
+                            WeaponImages[i].color = Color.white;
+                            WeaponImages[i].GetComponentInChildren<Text>().color = Color.white;
+                            WeaponImages[i].GetComponentInChildren<Text>().text = "";
                         }
                     }
                 }

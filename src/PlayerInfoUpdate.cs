@@ -25,13 +25,13 @@ public class PlayerInfoUpdate : MonoBehaviour
         {
             Globals.WasAlreadySaved = true;
             TimeSpan t = Globals.Players[0].PlayTime + (DateTime.Now - Globals.PlayStartTime);
-            // The format wraps at 24 hours, so 25:10:00 of play shows as 01:10:00.
-            PlayerInfoPlayTimeText.text = t.ToString(@"hh\:mm\:ss");
+            // The hours do not wrap at 24, so 25:10:00 of play shows as 25:10:00.
+            PlayerInfoPlayTimeText.text = ((int)t.TotalHours).ToString("00") + t.ToString(@"\:mm\:ss");
         }
         else
         {
             TimeSpan t = Globals.Players[0].PlayTime + (DateTime.Now - Globals.LastSaveTime);
-            PlayerInfoPlayTimeText.text = t.ToString(@"hh\:mm\:ss");
+            PlayerInfoPlayTimeText.text = ((int)t.TotalHours).ToString("00") + t.ToString(@"\:mm\:ss");
         }
     }
 

@@ -105,8 +105,9 @@ public class RandomFlying : MonoBehaviour
         }
         else
         {
-            // _flyAwayTime is not lowered in this branch, so the -3 check holds only for a value
-            // left from an earlier state.
+            // _flyAwayTime keeps counting down in this branch, so the flyer turns again after about
+            // 3 seconds if it cannot get close to Middle.
+            _flyAwayTime -= Time.deltaTime;
             if (Vector3.Distance(transform.position, Middle) < 2 || _flyAwayTime < -3f)
                 PositionChange();
         }

@@ -24,6 +24,7 @@ public class RocketController : MonoBehaviour
     private Vector3 _oldPos;
     private Quaternion _oldRot;
     private bool _freeze;
+    private bool _expired;
 
     private void Start()
     {
@@ -180,8 +181,9 @@ public class RocketController : MonoBehaviour
             (IsPlayer && _lifeTime > 7 && Target == null))
         {
             // An expiring enemy rocket feeds the player's no-hit combo.
-            if (!IsPlayer)
+            if (!IsPlayer && !_expired)
                 Globals.IncPlayerNotHitCombo();
+            _expired = true;
             Destroy(gameObject, 0.2f);
         }
     }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Swings back and forth between MinDegree and MaxDegree. It turns about forward in side-scroller
-/// mode, checked on euler x, and about up otherwise, checked on euler y.
+/// mode, checked on euler z, and about up otherwise, checked on euler y.
 /// </summary>
 public class RotateFromTo : MonoBehaviour
 {
@@ -28,7 +28,7 @@ public class RotateFromTo : MonoBehaviour
             {
                 transform.Rotate(Vector3.forward, _rotateTime);
                 // eulerAngles reports 0 to 360, so the limits are compared in that range.
-                if (transform.localRotation.eulerAngles.x > MaxDegree)
+                if (transform.localRotation.eulerAngles.z > MaxDegree)
                 {
                     _rotUp = false;
                     _rotateTime = 0;
@@ -37,7 +37,7 @@ public class RotateFromTo : MonoBehaviour
             else
             {
                 transform.Rotate(Vector3.forward, -_rotateTime);
-                if (transform.localRotation.eulerAngles.x < MinDegree)
+                if (transform.localRotation.eulerAngles.z < MinDegree)
                 {
                     _rotUp = true;
                     _rotateTime = 0;

@@ -166,7 +166,7 @@ public class SpacewormController : MonoBehaviour
               Direction = Vector3.up;
             }else 
             if (_lifeTimeOverall > 5f && choose == 2
-            && Direction != Vector3.back)
+            && Direction.z >= 0f)
             {              
               Direction = Vector3.forward;
             }else 
@@ -194,7 +194,7 @@ public class SpacewormController : MonoBehaviour
               Direction = Vector3.left;
             }else 
             if (_lifeTimeOverall > 5f && choose == 2
-            && Direction != Vector3.back)
+            && Direction.z >= 0f)
             {              
               Direction = Vector3.forward;
             }else 

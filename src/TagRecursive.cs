@@ -5,7 +5,7 @@ public class TagRecursive : MonoBehaviour
 
   void Start()
   {
-    // Passes this GameObject's own tag property to AddTagRecursively.
-    Globals.AddTagRecursively(transform, this.tag);
+    // Passes the configured Tag (or this GameObject's own tag when none is set) to AddTagRecursively.
+    Globals.AddTagRecursively(transform, string.IsNullOrEmpty(Tag) ? this.tag : Tag);
   }
 }

@@ -32,14 +32,14 @@ public class TextClone : MonoBehaviour
   {
     _textClone.GetComponent<Text>().text = GetComponent<Text>().text;
     _textClone.GetComponent<RectTransform>().anchoredPosition = 
-        new Vector2(_rect.anchoredPosition.x - 1f 
+        new Vector2(-1f 
         - (Mathf.Sin(Time.realtimeSinceStartup) * wobbel)
         , -1f
         - (Mathf.Cos(Time.realtimeSinceStartup) * wobbel));
 
     _textClone2.GetComponent<Text>().text = GetComponent<Text>().text;
     _textClone2.GetComponent<RectTransform>().anchoredPosition = 
-        new Vector2(_rect.anchoredPosition.x + 1f 
+        new Vector2(1f 
         + (Mathf.Sin(Time.realtimeSinceStartup) * wobbel)
         , 1f
         + (Mathf.Cos(Time.realtimeSinceStartup) * wobbel));

@@ -206,9 +206,10 @@ public class TimeLineCamera : MonoBehaviour
             {
                 if (timeElapsed > _cameraPositions[i].TimeInSeconds)
                 {
-                    // NoLerping holds the camera on this waypoint; SimpleRotate then adds a slow
+                    // NoLerping holds the camera on this waypoint, and so does the last waypoint,
+                    // as lerping reads the next one; SimpleRotate then adds a slow
                     // sway of about one degree on X and 1.6 degrees on Y.
-                    if (_cameraPositions[i].NoLerping)
+                    if (_cameraPositions[i].NoLerping || i == _cameraPositions.Length - 1)
                     {
                         Camera.main.transform.position = _cameraPositions[i].Position;
                         if (_cameraPositions[i].SimpleRotate)
@@ -222,9 +223,6 @@ public class TimeLineCamera : MonoBehaviour
                     }
                     else
                     {
-                        // Lerping reads the next waypoint, so the last waypoint must have
-                        // NoLerping set or the index goes out of range and the catch logs it every
-                        // frame.
                         var duration = _cameraPositions[i + 1].TimeInSeconds - _cameraPositions[i].TimeInSeconds;
                         var passed = timeElapsed - _cameraPositions[i].TimeInSeconds;
                         // Lerp clamps t, so after the next waypoint's time the camera holds that

@@ -192,7 +192,7 @@ public class TimeLineGameObject : MonoBehaviour
                 foreach (var child in childs)
                 {
                     // Only weight index 0 of each skinned mesh under the target is set.
-                    float blendValue = Mathf.Lerp(BlendShapesWithTime[i].Value, BlendShapesWithTime[i + 1].Value, (timeElapsed - BlendShapesWithTime[i].TimeInSeconds) / (BlendShapesWithTime[i + 1].TimeInSeconds - timeElapsed));
+                    float blendValue = Mathf.Lerp(BlendShapesWithTime[i].Value, BlendShapesWithTime[i + 1].Value, (timeElapsed - BlendShapesWithTime[i].TimeInSeconds) / (BlendShapesWithTime[i + 1].TimeInSeconds - BlendShapesWithTime[i].TimeInSeconds));
                     child.SetBlendShapeWeight(0, blendValue);
                 }
             }

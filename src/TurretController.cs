@@ -427,7 +427,7 @@ public class TurretController : MonoBehaviour
 
                 Destroy(collision.gameObject);
             }
-            else if (collision.gameObject.CompareTag("Rocket"))
+            else if (collision.gameObject.CompareTag("Rocket") && !this.IsPlayer)
             {
                 if (this.PSImpact != null)
 				{

@@ -298,8 +298,8 @@ public class WeaponManager : MonoBehaviour
 			}
 			else if (weapon.CanRotateShootingOnly)
 			{
-				Vector3 vector = Globals.Player.transform.position;
-				if (_targetIndex == 1 && Globals.Player2 != null)
+				Vector3 vector = (Globals.Player != null) ? Globals.Player.transform.position : Vector3.zero;
+				if ((_targetIndex == 1 || Globals.Player == null) && Globals.Player2 != null)
 				{
 					vector = Globals.Player2.transform.position;
 				}
@@ -449,7 +449,7 @@ public class WeaponManager : MonoBehaviour
 						LaserGO = UnityEngine.Object.Instantiate(LaserPrefab, position, Quaternion.identity, base.transform);
 						LaserGO.transform.localPosition = position;
 						UnityEngine.Object.Instantiate(LaserParticle, LaserGO.transform).transform.position = Weapons[0].WeaponGO.transform.position;
-						LaserPrefab.GetComponent<LaserController>().PlayerIndex = PlayerIndex;
+						LaserGO.GetComponent<LaserController>().PlayerIndex = PlayerIndex;
 						if (AudioSource != null && sfxShoot != null)
 						{
 							AudioSource.clip = sfxShoot;

@@ -83,8 +83,8 @@ public class QuestTests
     }
 
     // An arcade run ends when the ship is destroyed (no input: after 80 s or more): the game-over panel
-    // tells the new arcade high score, which enters the local arcade table (4th behind the three
-    // seeds) shown by the leaderboard. A second start reads the score back, and in its next run
+    // tells the new arcade high score, which enters the local arcade table (in its place among the
+    // three seeds) shown by the leaderboard. A second start reads the score back, and in its next run
     // CheckQuestsForInfo alerts once the score comes within 100 of that high score (or beats it).
     [Fact]
     public void ArcadeRunEntersTheHighScoreTablesAndTheNextRunAlertsNearIt()
@@ -99,13 +99,16 @@ public class QuestTests
         Assert.Contains("state GameOver", first);
         Assert.Contains("[GameOverPanel] Congratulations! | Your arcade score is | New arcade high score!: " + hiscore, s[0]);
         Assert.Contains("[ScoreInfoPanel] Local arcade top score: " + hiscore, s[0]);
-        Assert.Contains("[LeaderBoardPanel] Magic Storm | Magic Storm | Magic Storm | P1 | - |", s[1]);
-        Assert.Contains("[LeaderBoardPanel] 2500 | 1000 | 500 | " + hiscore + " | ", s[1]);
+        var seeds = new[] { "2500", "1000", "500" };
+        int place = seeds.Count(seed => int.Parse(seed) >= int.Parse(hiscore));
+        Assert.Contains("[LeaderBoardPanel] " + string.Join(" | ", Enumerable.Repeat("Magic Storm", place).Append("P1").Concat(Enumerable.Repeat("Magic Storm", 3 - place))) + " | - |", s[1]);
+        var scores = "[LeaderBoardPanel] " + string.Join(" | ", seeds.Take(place).Append(hiscore).Concat(seeds.Skip(place))) + " | ";
+        Assert.Contains(scores, s[1]);
 
         var second = HostRun.Run("key F12\nseconds 3\nget Globals.PlayerBinary.ArcadeHiscore\n" + board + "click CloseLeaderboard\n" + arcade +
             string.Concat(Enumerable.Repeat("seconds 10\nget AchievmentsTrophies.Instance.WonTrophyText.text\n", 20)), data);
         Assert.Contains("Globals.PlayerBinary.ArcadeHiscore = " + hiscore, second);
-        Assert.Contains("[LeaderBoardPanel] 2500 | 1000 | 500 | " + hiscore + " | ", HostRun.Shows(second)[0]);
+        Assert.Contains(scores, HostRun.Shows(second)[0]);
         Assert.Matches("WonTrophyText.text = (New high score!|You got a new high score!)", second);
         foreach (var o in new[] { first, second }) { Assert.DoesNotContain("EXCEPTION", o); Assert.DoesNotContain("\nerror:", o); }
     }

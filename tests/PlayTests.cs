@@ -115,7 +115,11 @@ public class PlayTests
     public void EscapePausesAndResumesAndXWhilePausedAbandonsTheMission()
     {
         var output = Play("action PlayerMove 1,0;key X;state;key Escape;get GameManager.Instance._isPaused;where Player1;seconds 1;where Player1;" +
-            "key Escape;get GameManager.Instance._isPaused;seconds 1;where Player1;key Escape;key X;seconds 2;state");
+            "key Escape;get GameManager.Instance._isPaused;seconds 1;where Player1;key Escape;key X;seconds 2;state;" +
+            // Back to the start panel from a pause, then the next level is paused and resumed.
+            "call GameManager.NewGameArcade;call GameManager.ChoosePlayers 1;call GameManager.StartGame;seconds 3;key Escape;call GameManager.BackToStartClick;state;" +
+            "call GameManager.NewGameArcade;call GameManager.ChoosePlayers 1;call GameManager.StartGame;seconds 3;key Escape;key Escape;seconds 1;" +
+            "action PlayerMove 1,0;where Player1;seconds 1;where Player1");
         Assert.Equal("True", Regex.Matches(output, "_isPaused = (\\w+)")[0].Groups[1].Value);
         var p = Where(output, "Player1");
         Assert.Equal(p[0][0], p[1][0]);   // frozen while paused
@@ -123,6 +127,8 @@ public class PlayTests
         Assert.Equal("False", Regex.Matches(output, "_isPaused = (\\w+)")[1].Groups[1].Value);
         Assert.True(p[2][0] > p[1][0], "flies on after resuming");
         Assert.Equal("state Menu", Regex.Matches(output, "state \\w+")[1].Value);
+        Assert.Equal("state Menu", Regex.Matches(output, "state \\w+")[2].Value);
+        Assert.True(p[4][0] > p[3][0], "the next level flies on after its pause");
         NoException(output);
     }
 

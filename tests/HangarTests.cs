@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class HangarTests
@@ -206,8 +207,8 @@ public class HangarTests
     public void BaseBuildingsAreRepairedForTheirCostAndTheRocketGrowsWithFoundSpecials()
     {
         var data = SavedGame(p => { p.Metal = 100; p.Plasma = 30; p.Admantium = 3; p.Planets[0].HasCollectedSpecial = true; });
-        var run = HostRun.Run(Load + "call GameManager.OpenAbilities\nstate\nshow\nclick BuildHangar\nclick BuildHangar\nclick BuildLanding\nclick BuildFactory\n" +
-            "click BuildRocket\nclick BuildRocket\nshow\n", data);
+        var run = HostRun.Run(Load + "call GameManager.OpenAbilities\nstate\nshow\nwhere Robot\nclick BuildHangar\nclick BuildHangar\nclick BuildLanding\nclick BuildFactory\n" +
+            "click BuildRocket\nclick BuildRocket\nshow\nwhere Robot\n", data);
         AssertClean(run);
         Assert.Contains("state Hangar", run);
         var s = HostRun.Shows(run);
@@ -224,6 +225,9 @@ public class HangarTests
         Assert.Contains("[AbilitiesPanel] Repair laboratory", s[1]);
         Assert.Contains("[AbilitiesPanel] Rocket parts built: 1/14", s[1]);
         Assert.Contains("click refused: BuildRocket", run);
+        // One station bot for each repaired building: bots switched off before come back on.
+        var bots = run.Split("> where Robot").Skip(1).Select(w => Regex.Matches(w, "  Robot\\d ").Count).ToArray();
+        Assert.Equal(new[] { 1, 3 }, bots);
         var after = HostRun.Run(Load + "call GameManager.OpenAbilities\nshow\n", data);
         AssertClean(after);
         Assert.Equal(Panel(s[1], "AbilitiesPanel"), Panel(HostRun.Shows(after)[0], "AbilitiesPanel"));

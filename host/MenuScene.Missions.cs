@@ -1,5 +1,5 @@
 // What the new-game setup, the mission map, level start and end and the cutscenes need in the
-// menu scene (issue 7).
+// menu scene.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// What a running level needs (issue 8): the player's control and input on the ship prefab, and
+// What a running level needs: the player's control and input on the ship prefab, and
 // blank prefabs with the components and tags their code expects — bullets, rockets, the static
 // enemies of GalaxySpawner (asteroids 0-14, bugs 15-20, the worm 22, towers 23 and 24, glow field
 // 47-49, the rest mines), the ships of EnemyCreator, the items and the explosion effects.

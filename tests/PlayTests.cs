@@ -154,7 +154,7 @@ public class PlayTests
     }
 }
 
-// What is left of issue 8: enemies shoot back, the arcade's waves, combos, the other specials, the two HUDs.
+// More of play: enemies shoot back, the arcade's waves, combos, the other specials, the two HUDs.
 public class PlayTests2
 {
     static float Dist(float[] a, float[] b) => (float)Math.Sqrt((a[0] - b[0]) * (a[0] - b[0]) + (a[2] - b[2]) * (a[2] - b[2]));

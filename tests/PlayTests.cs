@@ -155,7 +155,7 @@ public class PlayTests
 }
 
 // More of play: enemies shoot back, the arcade's waves, combos, the other specials, the two HUDs.
-public class PlayTests2
+public class EnemyAndSpecialPlayTests
 {
     static float Dist(float[] a, float[] b) => (float)Math.Sqrt((a[0] - b[0]) * (a[0] - b[0]) + (a[2] - b[2]) * (a[2] - b[2]));
 
@@ -206,7 +206,7 @@ public class PlayTests2
 }
 
 // Story levels reached from the map: a saved story game whose save marks the first three missions free to play.
-public class PlayTests3
+public class StoryLevelPlayTests
 {
     static readonly Lazy<string> Saved = new Lazy<string>(() =>
     {

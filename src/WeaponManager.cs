@@ -176,7 +176,7 @@ public class WeaponManager : MonoBehaviour
 			}
 			else if (Globals.Player != null)
 			{
-				if (Globals.Player2 == null || Vector3.Distance(base.transform.position, Globals.Player.transform.position) < Vector3.Distance(base.transform.position, Globals.Player2.transform.position))
+				if (Globals.Player2 == null || Vector3.Distance(transform.position, Globals.Player.transform.position) < Vector3.Distance(transform.position, Globals.Player2.transform.position))
 				{
 					_targetIndex = 0;
 				}
@@ -187,40 +187,40 @@ public class WeaponManager : MonoBehaviour
 			}
 		}
 		_targetChangeTime += Time.deltaTime;
-		foreach (WeaponPart weapon2 in Weapons)
+		foreach (WeaponPart weapon in Weapons)
 		{
-			weapon2.ShootTime += Time.deltaTime;
-			weapon2.LifeTime += Time.deltaTime;
+			weapon.ShootTime += Time.deltaTime;
+			weapon.LifeTime += Time.deltaTime;
 			// Timed weapons fire once per SwitchShootDelay, and only within the [SwitchTimeStart,
 			// SwitchTimeEnd) window of a cycle that restarts after SwitchTimeReset seconds.
-			if (weapon2.SwitchTimeStart > 0 && !weapon2.IsDead && !(weapon2.ShootTime < weapon2.SwitchShootDelay))
+			if (weapon.SwitchTimeStart > 0 && !weapon.IsDead && !(weapon.ShootTime < weapon.SwitchShootDelay))
 			{
-				weapon2.ShootTime = 0f;
-				if (weapon2.LifeTime >= (float)weapon2.SwitchTimeStart && weapon2.LifeTime < (float)weapon2.SwitchTimeEnd)
+				weapon.ShootTime = 0f;
+				if (weapon.LifeTime >= weapon.SwitchTimeStart && weapon.LifeTime < weapon.SwitchTimeEnd)
 				{
-					SingleShoot(weapon2, false);
+					SingleShoot(weapon, false);
 				}
-				if (weapon2.LifeTime > (float)weapon2.SwitchTimeReset)
+				if (weapon.LifeTime > weapon.SwitchTimeReset)
 				{
-					weapon2.LifeTime = 0f;
+					weapon.LifeTime = 0f;
 				}
 			}
-			if (weapon2.CanRotateY && !weapon2.IsDead)
+			if (weapon.CanRotateY && !weapon.IsDead)
 			{
 				Vector3 targetPosition;
 				if (_targetIndex == 1 && Globals.Player2 != null)
 				{
 					targetPosition = Globals.Player2.transform.position;
-					weapon2.WeaponGO.transform.LookAt(targetPosition);
+					weapon.WeaponGO.transform.LookAt(targetPosition);
 					// The extra -90 degree yaw and XRotation line up the model's barrel with the
 					// LookAt forward axis.
-					weapon2.WeaponGO.transform.rotation *= Quaternion.Euler(weapon2.XRotation, -90f, 0f);
+					weapon.WeaponGO.transform.rotation *= Quaternion.Euler(weapon.XRotation, -90f, 0f);
 				}
 				else if (Globals.Player != null)
 				{
 					targetPosition = Globals.Player.transform.position;
-					weapon2.WeaponGO.transform.LookAt(targetPosition);
-					weapon2.WeaponGO.transform.rotation *= Quaternion.Euler(weapon2.XRotation, -90f, 0f);
+					weapon.WeaponGO.transform.LookAt(targetPosition);
+					weapon.WeaponGO.transform.rotation *= Quaternion.Euler(weapon.XRotation, -90f, 0f);
 				}
 			}
 		}
@@ -232,7 +232,7 @@ public class WeaponManager : MonoBehaviour
 		// otherwise it falls through to the bullet branch at the end.
 		if (weapon.WeaponType == Globals.WeaponTypes.RocketLauncher && (!doShoot || weaponType == Globals.WeaponTypes.RocketLauncher))
 		{
-			UnityEngine.Object.Instantiate(Rocket, weapon.WeaponPS.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
+			Instantiate(Rocket, weapon.WeaponPS.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
 			AudioSource.clip = SFXRocket;
 			AudioSource.Play();
 			return;
@@ -241,11 +241,11 @@ public class WeaponManager : MonoBehaviour
 		{
 			if (weapon.WeaponPS != null)
 			{
-				UnityEngine.Object.Instantiate(SlowBullet, weapon.WeaponPS.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
+				Instantiate(SlowBullet, weapon.WeaponPS.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
 			}
 			else
 			{
-				UnityEngine.Object.Instantiate(SlowBullet, weapon.WeaponGO.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform).GetComponent<BulletController>().IsRandomRotation = weapon.IsRandomRotation;
+				Instantiate(SlowBullet, weapon.WeaponGO.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform).GetComponent<BulletController>().IsRandomRotation = weapon.IsRandomRotation;
 			}
 			AudioSource.clip = SFXSlowBullet;
 			AudioSource.Play();
@@ -253,33 +253,33 @@ public class WeaponManager : MonoBehaviour
 		}
 		if (weapon.WeaponType == Globals.WeaponTypes.MineBullet)
 		{
-			GameObject gameObject;
+			GameObject mine;
 			if (weapon.WeaponGO != null)
 			{
 				if (weapon.WeaponPS != null)
 				{
-					gameObject = UnityEngine.Object.Instantiate(MineBullet, weapon.WeaponPS.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
+					mine = Instantiate(MineBullet, weapon.WeaponPS.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
 				}
 				else
 				{
 					if (Globals.IsSideScroller)
 					{
-						gameObject = UnityEngine.Object.Instantiate(MineBullet, weapon.WeaponGO.transform.position + weapon.Offset, weapon.WeaponGO.transform.rotation * Quaternion.Euler(0f, weapon.YRotation + xRotation * 4f, 0f), GalaxySpawner.Instance.transform);
+						mine = Instantiate(MineBullet, weapon.WeaponGO.transform.position + weapon.Offset, weapon.WeaponGO.transform.rotation * Quaternion.Euler(0f, weapon.YRotation + xRotation * 4f, 0f), GalaxySpawner.Instance.transform);
 					}
 					else
 					{
-						gameObject = UnityEngine.Object.Instantiate(MineBullet, weapon.WeaponGO.transform.position + weapon.Offset, weapon.WeaponGO.transform.rotation * Quaternion.Euler(0f, 0f, weapon.YRotation), GalaxySpawner.Instance.transform);
+						mine = Instantiate(MineBullet, weapon.WeaponGO.transform.position + weapon.Offset, weapon.WeaponGO.transform.rotation * Quaternion.Euler(0f, 0f, weapon.YRotation), GalaxySpawner.Instance.transform);
 					}
 					if (TargetPlayerRandam)
 					{
-						GameObject target2 = Globals.GetPlayerTarget();
-						gameObject.GetComponent<BulletController>().Init2dBullet(target2);
+						GameObject playerTarget = Globals.GetPlayerTarget();
+						mine.GetComponent<BulletController>().Init2dBullet(playerTarget);
 					}
 				}
 			}
 			else
 			{
-				gameObject = UnityEngine.Object.Instantiate(MineBullet, weapon.WeaponPS.transform.position, weapon.WeaponPS.transform.rotation, GalaxySpawner.Instance.transform);
+				mine = Instantiate(MineBullet, weapon.WeaponPS.transform.position, weapon.WeaponPS.transform.rotation, GalaxySpawner.Instance.transform);
 			}
 			// Only the weapon with Index 0 plays the mine sound, so several mine launchers don't
 			// stack the same clip.
@@ -291,46 +291,46 @@ public class WeaponManager : MonoBehaviour
 		}
 		else
 		{
-			GameObject gameObject2;
+			GameObject bullet;
 			if (weapon.WeaponPS != null)
 			{
-				gameObject2 = UnityEngine.Object.Instantiate(Bullet, weapon.WeaponPS.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
+				bullet = Instantiate(Bullet, weapon.WeaponPS.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
 			}
 			else if (weapon.CanRotateShootingOnly)
 			{
-				Vector3 vector = (Globals.Player != null) ? Globals.Player.transform.position : Vector3.zero;
+				Vector3 targetPosition = (Globals.Player != null) ? Globals.Player.transform.position : Vector3.zero;
 				if ((_targetIndex == 1 || Globals.Player == null) && Globals.Player2 != null)
 				{
-					vector = Globals.Player2.transform.position;
+					targetPosition = Globals.Player2.transform.position;
 				}
-				Vector3 vector2 = (vector - base.transform.position).normalized;
+				Vector3 direction = (targetPosition - transform.position).normalized;
 				// X is mirrored to match how bullet models are oriented; the bullet is then
 				// re-aimed below for the current view mode.
-				vector2 = new Vector3(0f - vector2.x, vector2.y, vector2.z);
-				gameObject2 = UnityEngine.Object.Instantiate(Bullet, weapon.WeaponGO.transform.position, Quaternion.LookRotation(vector2), GalaxySpawner.Instance.transform);
-				gameObject2.transform.LookAt(vector);
-				gameObject2.GetComponent<BulletController>().IsForwarding = true;
+				direction = new Vector3(0f - direction.x, direction.y, direction.z);
+				bullet = Instantiate(Bullet, weapon.WeaponGO.transform.position, Quaternion.LookRotation(direction), GalaxySpawner.Instance.transform);
+				bullet.transform.LookAt(targetPosition);
+				bullet.GetComponent<BulletController>().IsForwarding = true;
 				if (!Globals.IsSideScroller)
 				{
-					gameObject2.transform.RotateAround(Vector3.up, -(float)Math.PI / 2f);
+					bullet.transform.RotateAround(Vector3.up, -(float)Math.PI / 2f);
 				}
 				else
 				{
-					gameObject2.transform.rotation = Quaternion.LookRotation(-vector2);
+					bullet.transform.rotation = Quaternion.LookRotation(-direction);
 				}
 			}
 			else
 			{
-				gameObject2 = UnityEngine.Object.Instantiate(Bullet, weapon.WeaponGO.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
+				bullet = Instantiate(Bullet, weapon.WeaponGO.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
 			}
 			// Aimed shots copy the gun's orientation and record the owner, so the bullet can't hit
 			// the ship that fired it.
 			if (target && !weapon.CanRotateShootingOnly)
 			{
-				gameObject2.transform.eulerAngles = weapon.WeaponGO.transform.eulerAngles;
-				if (gameObject2.GetComponent<BulletController>() != null)
+				bullet.transform.eulerAngles = weapon.WeaponGO.transform.eulerAngles;
+				if (bullet.GetComponent<BulletController>() != null)
 				{
-					gameObject2.GetComponent<BulletController>().OwnerGo = base.gameObject;
+					bullet.GetComponent<BulletController>().OwnerGo = gameObject;
 				}
 			}
 		}
@@ -349,7 +349,7 @@ public class WeaponManager : MonoBehaviour
 			PlayerIndex = playerIndex;
 			// Enemies in two-player games start on a random player; players and single-player
 			// games always use index 0.
-			_targetIndex = ((IsPlayer || Globals.Players.Count <= 1) ? 0 : UnityEngine.Random.Range(0, 2));
+			_targetIndex = (IsPlayer || Globals.Players.Count <= 1) ? 0 : UnityEngine.Random.Range(0, 2);
 			// One malfunction per weapon plus one spare for the whole life of this manager; it is
 			// never refilled.
 			_maxMalfunctions = Weapons.Count + 1;
@@ -379,13 +379,13 @@ public class WeaponManager : MonoBehaviour
 					Bullet = bullet;
 				}
 			}
-			foreach (WeaponPart weapon2 in Weapons)
+			foreach (WeaponPart weapon in Weapons)
 			{
-				if (weapon2.WeaponPS != null)
+				if (weapon.WeaponPS != null)
 				{
-					weapon2.WeaponPS.gameObject.SetActive(value: false);
+					weapon.WeaponPS.gameObject.SetActive(value: false);
 				}
-				weapon2.LastDate = DateTime.Now;
+				weapon.LastDate = DateTime.Now;
 			}
 		}
 		catch (Exception ex)
@@ -409,13 +409,13 @@ public class WeaponManager : MonoBehaviour
 					return Vector3.zero;
 				}
 			}
-			foreach (Transform item in weaponGO.transform)
+			foreach (Transform child in weaponGO.transform)
 			{
-				if (item.name.ToLower().Contains("bullet") || item.name.ToLower().Contains("rocket"))
+				if (child.name.ToLower().Contains("bullet") || child.name.ToLower().Contains("rocket"))
 				{
-					if (item.name.ToLower().Contains("snap"))
+					if (child.name.ToLower().Contains("snap"))
 					{
-						return item.localPosition;
+						return child.localPosition;
 					}
 				}
 			}
@@ -446,9 +446,9 @@ public class WeaponManager : MonoBehaviour
 						{
 							position = new Vector3(25f, 0f, 0f);
 						}
-						LaserGO = UnityEngine.Object.Instantiate(LaserPrefab, position, Quaternion.identity, base.transform);
+						LaserGO = Instantiate(LaserPrefab, position, Quaternion.identity, transform);
 						LaserGO.transform.localPosition = position;
-						UnityEngine.Object.Instantiate(LaserParticle, LaserGO.transform).transform.position = Weapons[0].WeaponGO.transform.position;
+						Instantiate(LaserParticle, LaserGO.transform).transform.position = Weapons[0].WeaponGO.transform.position;
 						LaserGO.GetComponent<LaserController>().PlayerIndex = PlayerIndex;
 						if (AudioSource != null && sfxShoot != null)
 						{
@@ -459,65 +459,65 @@ public class WeaponManager : MonoBehaviour
 					}
 					else if (weapon.WeaponType == Globals.WeaponTypes.RocketLauncher && weapon.SwitchTimeStart == 0)
 					{
-						GameObject gameObject = UnityEngine.Object.Instantiate(Rocket, weapon.WeaponPS.transform.position + weapon.Offset, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
-						gameObject.GetComponent<RocketController>().PlayerIndex = PlayerIndex;
-						gameObject.GetComponent<RocketController>().OwnerGo = base.gameObject;
-						gameObject.GetComponent<RocketController>().Hurt = weapon.Damage;
+						GameObject rocket = Instantiate(Rocket, weapon.WeaponPS.transform.position + weapon.Offset, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
+						rocket.GetComponent<RocketController>().PlayerIndex = PlayerIndex;
+						rocket.GetComponent<RocketController>().OwnerGo = gameObject;
+						rocket.GetComponent<RocketController>().Hurt = weapon.Damage;
 					}
 				}
 			}
 			yield break;
 		}
 		WeaponEndurance = 0f;
-		bool flag = false;
-		foreach (WeaponPart weapon2 in Weapons)
+		bool fired = false;
+		foreach (WeaponPart weapon in Weapons)
 		{
-			float num = weapon2.Damage;
-			if (IsPlayer && !weapon2.IsDead)
+			float damage = weapon.Damage;
+			if (IsPlayer && !weapon.IsDead)
 			{
 				// Player damage is base damage plus the slot's per-level upgrade times the part's
 				// level; Gatling reads the small-weapon table, every other type the big one.
 				// Example: base 10, upgrade 2, level 3 gives 16.
-				num = ((weapon2.WeaponType != Globals.WeaponTypes.Gatling) ? (num + PlayerCreator.instance.WeaponsBig[PlayerCreator.instance.GetSlotIndexById(weapon2.ID)].DamageUpdate * (float)Globals.GetLevelFromPart(PlayerIndex, weapon2.ID)) : (num + PlayerCreator.instance.WeaponsSmall[PlayerCreator.instance.GetSlotIndexById(weapon2.ID)].DamageUpdate * (float)Globals.GetLevelFromPart(PlayerIndex, weapon2.ID)));
-				if (weapon2.Status == WeaponStatus.MalFunction && PlayerIndex < Globals.Players.Count && Globals.Players[PlayerIndex].CancelMalfunction)
+				damage = (weapon.WeaponType != Globals.WeaponTypes.Gatling) ? (damage + PlayerCreator.instance.WeaponsBig[PlayerCreator.instance.GetSlotIndexById(weapon.ID)].DamageUpdate * Globals.GetLevelFromPart(PlayerIndex, weapon.ID)) : (damage + PlayerCreator.instance.WeaponsSmall[PlayerCreator.instance.GetSlotIndexById(weapon.ID)].DamageUpdate * Globals.GetLevelFromPart(PlayerIndex, weapon.ID));
+				if (weapon.Status == WeaponStatus.MalFunction && PlayerIndex < Globals.Players.Count && Globals.Players[PlayerIndex].CancelMalfunction)
 				{
-					weapon2.Status = WeaponStatus.Ready;
+					weapon.Status = WeaponStatus.Ready;
 					Globals.Players[PlayerIndex].CancelMalfunction = false;
 				}
-				if (weapon2.WeaponType == Globals.WeaponTypes.RocketLauncher && weapon2.Status == WeaponStatus.Ready)
+				if (weapon.WeaponType == Globals.WeaponTypes.RocketLauncher && weapon.Status == WeaponStatus.Ready)
 				{
 					WeaponEndurance += 1f;
-					GameObject gameObject2 = UnityEngine.Object.Instantiate(Rocket, weapon2.WeaponPS.transform.position + weapon2.Offset, weapon2.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
-					gameObject2.GetComponent<RocketController>().PlayerIndex = PlayerIndex;
-					gameObject2.GetComponent<RocketController>().OwnerGo = base.gameObject;
-					// addDamage is a percentage on top of the upgraded damage: num 16 with
+					GameObject rocket = Instantiate(Rocket, weapon.WeaponPS.transform.position + weapon.Offset, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
+					rocket.GetComponent<RocketController>().PlayerIndex = PlayerIndex;
+					rocket.GetComponent<RocketController>().OwnerGo = gameObject;
+					// addDamage is a percentage on top of the upgraded damage: damage 16 with
 					// addDamage 25 gives 16 + 4 = 20.
-					gameObject2.GetComponent<RocketController>().Hurt = num + num * ((float)addDamage / 100f);
-					weapon2.Status = WeaponStatus.Reloading;
+					rocket.GetComponent<RocketController>().Hurt = damage + damage * (addDamage / 100f);
+					weapon.Status = WeaponStatus.Reloading;
 					// addShootSpeed / 250 is integer division, so the reload only drops by whole
 					// seconds: 0 to 249 gives 2.5 s, 250 to 499 gives 1.5 s.
-					weapon2.StatusRemainingTime = 2.5f - (float)(addShootSpeed / 250);
-					flag = true;
+					weapon.StatusRemainingTime = 2.5f - (addShootSpeed / 250);
+					fired = true;
 				}
-				else if ((weapon2.WeaponType == Globals.WeaponTypes.Electro) & doShoot)
+				else if ((weapon.WeaponType == Globals.WeaponTypes.Electro) & doShoot)
 				{
 					WeaponEndurance += 1f;
-					BulletController component = UnityEngine.Object.Instantiate(Electro, weapon2.WeaponPS.transform.position, weapon2.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform).GetComponent<BulletController>();
-					component.PlayerIndex = PlayerIndex;
-					component.IsHeavy = weapon2.IsHeavy;
-					component.IsComboRelevant = weapon2.IsCockpit;
-					component.OwnerGo = base.gameObject;
-					component.Hurt = num + num * ((float)addDamage / 100f);
-					flag = true;
+					BulletController electroBullet = Instantiate(Electro, weapon.WeaponPS.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform).GetComponent<BulletController>();
+					electroBullet.PlayerIndex = PlayerIndex;
+					electroBullet.IsHeavy = weapon.IsHeavy;
+					electroBullet.IsComboRelevant = weapon.IsCockpit;
+					electroBullet.OwnerGo = gameObject;
+					electroBullet.Hurt = damage + damage * (addDamage / 100f);
+					fired = true;
 				}
-				if (weapon2.WeaponType == Globals.WeaponTypes.Gatling && (weapon2.Status == WeaponStatus.Ready || weapon2.Status == WeaponStatus.Shooting) && DateTime.Now - weapon2.LastDate > TimeSpan.FromMilliseconds(60 - addShootSpeed / 2))
+				if (weapon.WeaponType == Globals.WeaponTypes.Gatling && (weapon.Status == WeaponStatus.Ready || weapon.Status == WeaponStatus.Shooting) && DateTime.Now - weapon.LastDate > TimeSpan.FromMilliseconds(60 - addShootSpeed / 2))
 				{
 					WeaponEndurance += 0.1f;
-					weapon2.Status = WeaponStatus.Shooting;
-					weapon2.StatusRemainingTime = 0.05f;
+					weapon.Status = WeaponStatus.Shooting;
+					weapon.StatusRemainingTime = 0.05f;
 					// Only weapon ID 104 can jam on this path, a 1 in 200 chance per bullet; a jam
 					// costs the shot and locks the gun for 4.2 s.
-					if (!noMalfunction && _maxMalfunctions > 0 && weapon2.ID == 104 && UnityEngine.Random.Range(0, 200) == 0)
+					if (!noMalfunction && _maxMalfunctions > 0 && weapon.ID == 104 && UnityEngine.Random.Range(0, 200) == 0)
 					{
 						if (AudioSource != null && sfxMalfunction != null)
 						{
@@ -525,51 +525,51 @@ public class WeaponManager : MonoBehaviour
 							AudioSource.Play();
 						}
 						_maxMalfunctions--;
-						weapon2.Status = WeaponStatus.MalFunction;
-						weapon2.StatusRemainingTime = 4.2f;
+						weapon.Status = WeaponStatus.MalFunction;
+						weapon.StatusRemainingTime = 4.2f;
 					}
-					else if (weapon2.Status != WeaponStatus.MalFunction)
+					else if (weapon.Status != WeaponStatus.MalFunction)
 					{
-						GameObject gameObject3 = UnityEngine.Object.Instantiate(BulletGatling, weapon2.WeaponPS.transform.position, weapon2.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
-						gameObject3.GetComponent<BulletController>().PlayerIndex = PlayerIndex;
-						gameObject3.GetComponent<BulletController>().OwnerGo = base.gameObject;
-						gameObject3.GetComponent<BulletController>().IsComboRelevant = weapon2.IsCockpit;
-						gameObject3.GetComponent<BulletController>().Hurt = num + num * ((float)addDamage / 100f);
+						GameObject gatlingBullet = Instantiate(BulletGatling, weapon.WeaponPS.transform.position, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
+						gatlingBullet.GetComponent<BulletController>().PlayerIndex = PlayerIndex;
+						gatlingBullet.GetComponent<BulletController>().OwnerGo = gameObject;
+						gatlingBullet.GetComponent<BulletController>().IsComboRelevant = weapon.IsCockpit;
+						gatlingBullet.GetComponent<BulletController>().Hurt = damage + damage * (addDamage / 100f);
 						// Non-cockpit, non-heavy player guns deal two thirds of the damage at two
 						// thirds of the size, so side guns don't outclass the cockpit.
-						if (!weapon2.IsCockpit && IsPlayer && !weapon2.IsHeavy)
+						if (!weapon.IsCockpit && IsPlayer && !weapon.IsHeavy)
 						{
-							gameObject3.GetComponent<BulletController>().Hurt *= 0.66f;
-							gameObject3.transform.localScale *= 0.66f;
+							gatlingBullet.GetComponent<BulletController>().Hurt *= 0.66f;
+							gatlingBullet.transform.localScale *= 0.66f;
 						}
-						weapon2.LastDate = DateTime.Now;
-						weapon2.SalveShot++;
+						weapon.LastDate = DateTime.Now;
+						weapon.SalveShot++;
 						// After 43 bullets the Gatling takes a 4 s reload, because the counter is
 						// checked after the increment.
-						if (weapon2.SalveShot > 42)
+						if (weapon.SalveShot > 42)
 						{
-							weapon2.SalveShot = 0;
-							weapon2.Status = WeaponStatus.Reloading;
-							weapon2.StatusRemainingTime = 4f;
+							weapon.SalveShot = 0;
+							weapon.Status = WeaponStatus.Reloading;
+							weapon.StatusRemainingTime = 4f;
 						}
-						flag = true;
+						fired = true;
 					}
 				}
-				if (doShoot && weapon2.Status == WeaponStatus.Ready && (weapon2.WeaponType == Globals.WeaponTypes.Default || weapon2.WeaponType == Globals.WeaponTypes.Triple))
+				if (doShoot && weapon.Status == WeaponStatus.Ready && (weapon.WeaponType == Globals.WeaponTypes.Default || weapon.WeaponType == Globals.WeaponTypes.Triple))
 				{
-					if (weapon2.WeaponPS == null)
+					if (weapon.WeaponPS == null)
 					{
-						weapon2.WeaponPS = weapon2.WeaponGO.GetComponent<ParticleSystem>();
-						if (weapon2.WeaponPS == null)
+						weapon.WeaponPS = weapon.WeaponGO.GetComponent<ParticleSystem>();
+						if (weapon.WeaponPS == null)
 						{
-							weapon2.WeaponPS = weapon2.WeaponGO.GetComponentInChildren<ParticleSystem>();
+							weapon.WeaponPS = weapon.WeaponGO.GetComponentInChildren<ParticleSystem>();
 						}
 					}
-					weapon2.Status = WeaponStatus.Shooting;
-					weapon2.StatusRemainingTime = 0.05f;
+					weapon.Status = WeaponStatus.Shooting;
+					weapon.StatusRemainingTime = 0.05f;
 					// Only weapon ID 101 can jam here, with a 1 in 50 chance per shot, and only
 					// while the malfunction budget lasts.
-					if (!noMalfunction && _maxMalfunctions > 0 && weapon2.ID == 101 && UnityEngine.Random.Range(0, 50) == 0)
+					if (!noMalfunction && _maxMalfunctions > 0 && weapon.ID == 101 && UnityEngine.Random.Range(0, 50) == 0)
 					{
 						if (AudioSource != null && sfxMalfunction != null)
 						{
@@ -585,117 +585,117 @@ public class WeaponManager : MonoBehaviour
 							AudioSource.clip = sfxMalfunction;
 							AudioSource.Play();
 						}
-						weapon2.Status = WeaponStatus.MalFunction;
-						weapon2.StatusRemainingTime = 4.2f;
+						weapon.Status = WeaponStatus.MalFunction;
+						weapon.StatusRemainingTime = 4.2f;
 					}
-					Vector3 position2 = ((!(weapon2.WeaponPS != null)) ? FindBulletSnap(weapon2.WeaponGO) : weapon2.WeaponPS.transform.position);
+					Vector3 spawnPosition = (weapon.WeaponPS == null) ? FindBulletSnap(weapon.WeaponGO) : weapon.WeaponPS.transform.position;
 					WeaponEndurance += 1f;
-					if (weapon2.WeaponType != Globals.WeaponTypes.Triple)
+					if (weapon.WeaponType != Globals.WeaponTypes.Triple)
 					{
-						GameObject gameObject4 = UnityEngine.Object.Instantiate(Bullet, position2, weapon2.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
-						BulletController component2 = gameObject4.GetComponent<BulletController>();
-						component2.PlayerIndex = PlayerIndex;
-						component2.OwnerGo = base.gameObject;
-						component2.IsComboRelevant = weapon2.IsCockpit;
-						component2.IsHeavy = weapon2.IsHeavy;
-						gameObject4.GetComponent<BulletController>().Hurt = num + num * ((float)addDamage / 100f);
-						if (!weapon2.IsCockpit && IsPlayer && !weapon2.IsHeavy)
+						GameObject bullet = Instantiate(Bullet, spawnPosition, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
+						BulletController bulletController = bullet.GetComponent<BulletController>();
+						bulletController.PlayerIndex = PlayerIndex;
+						bulletController.OwnerGo = gameObject;
+						bulletController.IsComboRelevant = weapon.IsCockpit;
+						bulletController.IsHeavy = weapon.IsHeavy;
+						bullet.GetComponent<BulletController>().Hurt = damage + damage * (addDamage / 100f);
+						if (!weapon.IsCockpit && IsPlayer && !weapon.IsHeavy)
 						{
-							gameObject4.GetComponent<BulletController>().Hurt *= 0.6f;
-							gameObject4.transform.localScale *= 0.64f;
+							bullet.GetComponent<BulletController>().Hurt *= 0.6f;
+							bullet.transform.localScale *= 0.64f;
 						}
-						weapon2.SalveShot++;
-						flag = true;
+						weapon.SalveShot++;
+						fired = true;
 					}
 					// Triple fires only while the caller's endurance is above 0.15; the two side
 					// bullets are turned 6 degrees either way and shifted 0.25 up or down, around
 					// Y in top-down mode and around Z in side-scroller mode.
-					if (weapon2.WeaponType == Globals.WeaponTypes.Triple && endurance > 0.15f)
+					if (weapon.WeaponType == Globals.WeaponTypes.Triple && endurance > 0.15f)
 					{
-						GameObject gameObject5 = UnityEngine.Object.Instantiate(Bullet, position2, weapon2.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
-						BulletController component3 = gameObject5.GetComponent<BulletController>();
-						component3.PlayerIndex = PlayerIndex;
-						component3.OwnerGo = base.gameObject;
-						gameObject5.GetComponent<BulletController>().Hurt = num + num * ((float)addDamage / 100f);
+						GameObject middleBullet = Instantiate(Bullet, spawnPosition, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
+						BulletController middleBulletController = middleBullet.GetComponent<BulletController>();
+						middleBulletController.PlayerIndex = PlayerIndex;
+						middleBulletController.OwnerGo = gameObject;
+						middleBullet.GetComponent<BulletController>().Hurt = damage + damage * (addDamage / 100f);
 						if (IsPlayer)
 						{
-							gameObject5.GetComponent<BulletController>().Hurt *= 0.6f;
-							gameObject5.transform.localScale *= 0.6f;
+							middleBullet.GetComponent<BulletController>().Hurt *= 0.6f;
+							middleBullet.transform.localScale *= 0.6f;
 						}
-						Quaternion quaternion = weapon2.WeaponGO.transform.rotation;
+						Quaternion upperRotation = weapon.WeaponGO.transform.rotation;
 						if (!Globals.IsSideScroller)
 						{
-							quaternion *= Quaternion.Euler(Vector3.up * 6f);
+							upperRotation *= Quaternion.Euler(Vector3.up * 6f);
 						}
 						else
 						{
-							quaternion *= Quaternion.Euler(Vector3.forward * 6f);
+							upperRotation *= Quaternion.Euler(Vector3.forward * 6f);
 						}
-						GameObject gameObject6 = UnityEngine.Object.Instantiate(Bullet, position2 + Vector3.up * 0.25f, quaternion, GalaxySpawner.Instance.transform);
-						gameObject6.GetComponent<BulletController>().PlayerIndex = PlayerIndex;
-						gameObject6.GetComponent<BulletController>().OwnerGo = base.gameObject;
-						gameObject6.GetComponent<BulletController>().Hurt = num + num * ((float)addDamage / 100f);
+						GameObject upperBullet = Instantiate(Bullet, spawnPosition + Vector3.up * 0.25f, upperRotation, GalaxySpawner.Instance.transform);
+						upperBullet.GetComponent<BulletController>().PlayerIndex = PlayerIndex;
+						upperBullet.GetComponent<BulletController>().OwnerGo = gameObject;
+						upperBullet.GetComponent<BulletController>().Hurt = damage + damage * (addDamage / 100f);
 						if (IsPlayer)
 						{
-							gameObject6.GetComponent<BulletController>().Hurt *= 0.6f;
-							gameObject6.transform.localScale *= 0.6f;
+							upperBullet.GetComponent<BulletController>().Hurt *= 0.6f;
+							upperBullet.transform.localScale *= 0.6f;
 						}
-						Quaternion quaternion2 = weapon2.WeaponGO.transform.rotation;
+						Quaternion lowerRotation = weapon.WeaponGO.transform.rotation;
 						if (!Globals.IsSideScroller)
 						{
-							quaternion2 *= Quaternion.Euler(-Vector3.up * 6f);
+							lowerRotation *= Quaternion.Euler(-Vector3.up * 6f);
 						}
 						else
 						{
-							quaternion2 *= Quaternion.Euler(-Vector3.forward * 6f);
+							lowerRotation *= Quaternion.Euler(-Vector3.forward * 6f);
 						}
-						GameObject gameObject7 = UnityEngine.Object.Instantiate(Bullet, position2 - Vector3.up * 0.25f, quaternion2, GalaxySpawner.Instance.transform);
-						gameObject7.GetComponent<BulletController>().PlayerIndex = PlayerIndex;
-						gameObject7.GetComponent<BulletController>().OwnerGo = base.gameObject;
-						gameObject7.GetComponent<BulletController>().Hurt = num + num * ((float)addDamage / 100f);
+						GameObject lowerBullet = Instantiate(Bullet, spawnPosition - Vector3.up * 0.25f, lowerRotation, GalaxySpawner.Instance.transform);
+						lowerBullet.GetComponent<BulletController>().PlayerIndex = PlayerIndex;
+						lowerBullet.GetComponent<BulletController>().OwnerGo = gameObject;
+						lowerBullet.GetComponent<BulletController>().Hurt = damage + damage * (addDamage / 100f);
 						if (IsPlayer)
 						{
-							gameObject7.GetComponent<BulletController>().Hurt *= 0.6f;
-							gameObject7.transform.localScale *= 0.6f;
+							lowerBullet.GetComponent<BulletController>().Hurt *= 0.6f;
+							lowerBullet.transform.localScale *= 0.6f;
 						}
 						// Resetting SalveShot here is what lets the block below fire again
 						// straight after the spread.
-						weapon2.SalveShot = 0;
-						weapon2.Status = WeaponStatus.Reloading;
-						weapon2.StatusRemainingTime = 1f;
+						weapon.SalveShot = 0;
+						weapon.Status = WeaponStatus.Reloading;
+						weapon.StatusRemainingTime = 1f;
 					}
 					// SalveShot is zero both on a fresh Default weapon and right after a Triple
 					// volley resets it, so this block adds one more bullet in those cases; a
 					// Default weapon's first call therefore spawns two bullets.
-					if (weapon2.SalveShot == 0)
+					if (weapon.SalveShot == 0)
 					{
-						GameObject gameObject8 = UnityEngine.Object.Instantiate(Bullet, position2, weapon2.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
-						BulletController component4 = gameObject8.GetComponent<BulletController>();
-						component4.PlayerIndex = PlayerIndex;
-						component4.OwnerGo = base.gameObject;
-						component4.IsComboRelevant = weapon2.IsCockpit;
-						component4.IsHeavy = weapon2.IsHeavy;
-						gameObject8.GetComponent<BulletController>().Hurt = num + num * ((float)addDamage / 100f);
-						if (!weapon2.IsCockpit && IsPlayer && !weapon2.IsHeavy)
+						GameObject extraBullet = Instantiate(Bullet, spawnPosition, weapon.WeaponGO.transform.rotation, GalaxySpawner.Instance.transform);
+						BulletController extraBulletController = extraBullet.GetComponent<BulletController>();
+						extraBulletController.PlayerIndex = PlayerIndex;
+						extraBulletController.OwnerGo = gameObject;
+						extraBulletController.IsComboRelevant = weapon.IsCockpit;
+						extraBulletController.IsHeavy = weapon.IsHeavy;
+						extraBullet.GetComponent<BulletController>().Hurt = damage + damage * (addDamage / 100f);
+						if (!weapon.IsCockpit && IsPlayer && !weapon.IsHeavy)
 						{
-							gameObject8.GetComponent<BulletController>().Hurt *= 0.6f;
-							gameObject8.transform.localScale *= 0.64f;
+							extraBullet.GetComponent<BulletController>().Hurt *= 0.6f;
+							extraBullet.transform.localScale *= 0.64f;
 						}
-						weapon2.SalveShot++;
-						flag = true;
+						weapon.SalveShot++;
+						fired = true;
 					}
 				}
 				// Low endurance (below 0.1) forces every non-jammed weapon into a 0.2 s overheat,
 				// even one that just fired this call; a jam is never downgraded to an overheat.
-				if (endurance < 0.1 && weapon2.Status != WeaponStatus.MalFunction)
+				if (endurance < 0.1 && weapon.Status != WeaponStatus.MalFunction)
 				{
-					weapon2.Status = WeaponStatus.Overheated;
-					weapon2.StatusRemainingTime = 0.2f;
+					weapon.Status = WeaponStatus.Overheated;
+					weapon.StatusRemainingTime = 0.2f;
 				}
 			}
-			else if (weapon2.SwitchTimeStart == 0 && !weapon2.IsDead)
+			else if (weapon.SwitchTimeStart == 0 && !weapon.IsDead)
 			{
-				if (weapon2.WeaponType == Globals.WeaponTypes.Laser)
+				if (weapon.WeaponType == Globals.WeaponTypes.Laser)
 				{
 					// A boss may re-fire the laser every 8 s even if the beam still exists; other
 					// enemies fire only once no beam exists.
@@ -705,46 +705,46 @@ public class WeaponManager : MonoBehaviour
 						WeaponEndurance += 1f;
 						if (!IsBoss)
 						{
-							if (weapon2.RotateWeaponPrewarm != null)
+							if (weapon.RotateWeaponPrewarm != null)
 							{
-								weapon2.RotateWeaponPrewarm.enabled = true;
+								weapon.RotateWeaponPrewarm.enabled = true;
 							}
-							LaserGO = UnityEngine.Object.Instantiate(LaserPrefab, new Vector3(0f, 0f, 22f), Quaternion.identity, base.transform);
+							LaserGO = Instantiate(LaserPrefab, new Vector3(0f, 0f, 22f), Quaternion.identity, transform);
 							LaserGO.transform.localPosition = new Vector3(0f, 0f, -22f);
-							UnityEngine.Object.Instantiate(LaserParticle, LaserGO.transform).transform.position = Weapons[0].WeaponGO.transform.position;
+							Instantiate(LaserParticle, LaserGO.transform).transform.position = Weapons[0].WeaponGO.transform.position;
 						}
 						else if (UnityEngine.Random.Range(0, Weapons.Count) == 0)
 						{
-							Rotate componentInChildren = weapon2.WeaponGO.GetComponentInChildren<Rotate>();
+							Rotate rotator = weapon.WeaponGO.GetComponentInChildren<Rotate>();
 							// A rotator that already carries a spawned child keeps that beam, so a
 							// boss weapon never stacks two lasers.
-							if (componentInChildren.SpawnChild == null)
+							if (rotator.SpawnChild == null)
 							{
-								Vector3 position3 = weapon2.WeaponGO.transform.Find("mega-laser-front-SNAP-BULLET").localPosition + Vector3.right * 25f;
-								LaserGO = UnityEngine.Object.Instantiate(LaserPrefab, position3, Quaternion.identity, weapon2.WeaponGO.transform);
-								LaserGO.transform.localPosition = position3;
+								Vector3 laserPosition = weapon.WeaponGO.transform.Find("mega-laser-front-SNAP-BULLET").localPosition + Vector3.right * 25f;
+								LaserGO = Instantiate(LaserPrefab, laserPosition, Quaternion.identity, weapon.WeaponGO.transform);
+								LaserGO.transform.localPosition = laserPosition;
 								LaserGO.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
-								UnityEngine.Object.Instantiate(LaserParticle, LaserGO.transform).transform.position = Weapons[0].WeaponGO.transform.position;
-								componentInChildren.AddSpawnChild(LaserGO);
-								if (weapon2.RotateWeaponPrewarm != null)
+								Instantiate(LaserParticle, LaserGO.transform).transform.position = Weapons[0].WeaponGO.transform.position;
+								rotator.AddSpawnChild(LaserGO);
+								if (weapon.RotateWeaponPrewarm != null)
 								{
-									weapon2.RotateWeaponPrewarm.enabled = true;
+									weapon.RotateWeaponPrewarm.enabled = true;
 								}
 							}
 						}
-						flag = true;
+						fired = true;
 					}
 				}
 				else
 				{
 					WeaponEndurance += 1f;
-					SingleShoot(weapon2, target, xRotation, weaponType, doShoot);
-					flag = true;
+					SingleShoot(weapon, target, xRotation, weaponType, doShoot);
+					fired = true;
 				}
 			}
-			// flag is never cleared inside the loop, so once one weapon fires, every later weapon
+			// fired is never cleared inside the loop, so once one weapon fires, every later weapon
 			// also plays the sound and shows its muzzle flash.
-			if (flag && weapon2.Status != WeaponStatus.MalFunction)
+			if (fired && weapon.Status != WeaponStatus.MalFunction)
 			{
 				if (AudioSource != null && sfxShoot != null)
 				{
@@ -752,20 +752,20 @@ public class WeaponManager : MonoBehaviour
 					AudioSource.pitch = UnityEngine.Random.Range(0.95f, 1.15f);
 					AudioSource.Play();
 				}
-				if (weapon2.WeaponPS != null)
+				if (weapon.WeaponPS != null)
 				{
-					weapon2.WeaponPS.gameObject.SetActive(value: true);
+					weapon.WeaponPS.gameObject.SetActive(value: true);
 				}
 			}
 		}
 		// Muzzle flashes stay on for 0.1 s and are then switched off for all weapons, including
 		// ones that didn't fire.
 		yield return new WaitForSeconds(0.1f);
-		foreach (WeaponPart weapon3 in Weapons)
+		foreach (WeaponPart weapon in Weapons)
 		{
-			if (weapon3.WeaponPS != null)
+			if (weapon.WeaponPS != null)
 			{
-				weapon3.WeaponPS.gameObject.SetActive(value: false);
+				weapon.WeaponPS.gameObject.SetActive(value: false);
 			}
 		}
 	}
@@ -811,11 +811,11 @@ public class WeaponManager : MonoBehaviour
 			LaserGO.SetActive(value: false);
 			// The parent rotator is stopped before the beam is destroyed, so the spinning prewarm
 			// doesn't keep running without a laser.
-			if ((bool)LaserGO.transform.parent.GetComponent<Rotate>())
+			if (LaserGO.transform.parent.GetComponent<Rotate>())
 			{
 				LaserGO.transform.parent.GetComponent<Rotate>().enabled = false;
 			}
-			UnityEngine.Object.Destroy(LaserGO);
+			Destroy(LaserGO);
 		}
 	}
 

@@ -79,7 +79,7 @@ public class TurretController : MonoBehaviour
 		{
 			// Outside side-scroller mode an enemy tower gets a tall collider, so hits register
 			// across the whole column and not only near its base.
-			base.GetComponent<CapsuleCollider>().height = 80f;
+			GetComponent<CapsuleCollider>().height = 80f;
 		}
 
 		Globals.SetReflections(gameObject);
@@ -101,15 +101,15 @@ public class TurretController : MonoBehaviour
 
 		if (!GameManager.Instance._isPaused)
 		{
-			float b;
+			float cameraDistance;
 			// Distance to the camera is measured in the plane of the view: y/z for side-scroller
 			// mode, x/z otherwise.
 			if (Globals.IsSideScroller)
-				b = Vector2.Distance(new Vector2(base.transform.position.y, base.transform.position.z), new Vector2(Camera.main.transform.position.y, Camera.main.transform.position.z));
+				cameraDistance = Vector2.Distance(new Vector2(transform.position.y, transform.position.z), new Vector2(Camera.main.transform.position.y, Camera.main.transform.position.z));
 			else
-				b = Vector2.Distance(new Vector2(base.transform.position.x, base.transform.position.z), new Vector2(Camera.main.transform.position.x, Camera.main.transform.position.z));
+				cameraDistance = Vector2.Distance(new Vector2(transform.position.x, transform.position.z), new Vector2(Camera.main.transform.position.x, Camera.main.transform.position.z));
 			// The tower only acts within 36 units of the camera.
-			if (b < 36f)
+			if (cameraDistance < 36f)
 			{
 				// Static towers never look for a target of their own, so they aim only if one was
 				// set on them.
@@ -118,7 +118,7 @@ public class TurretController : MonoBehaviour
 					if (!this.IsPlayer)
 						this.target = Globals.GetPlayerTarget();
 					else
-						this.target = Globals.GetNearestEnemy(base.transform.position);
+						this.target = Globals.GetNearestEnemy(transform.position);
 				}
 				if (this.target != null)
 				{
@@ -130,7 +130,7 @@ public class TurretController : MonoBehaviour
 					{
 						// Tilt drops as the target comes closer: at a distance of 30 the holder
 						// sits at 20 degrees, and past 50 units the tilt turns negative.
-						this.TurretWeaponHolder.transform.localRotation = Quaternion.Euler(0f, 0f, 50f - Vector3.Distance(this.target.transform.position, base.transform.position));
+						this.TurretWeaponHolder.transform.localRotation = Quaternion.Euler(0f, 0f, 50f - Vector3.Distance(this.target.transform.position, transform.position));
 					}
 				}
 				if (this.TurretType == TurretController.TurretTypes.Rocket)
@@ -144,9 +144,9 @@ public class TurretController : MonoBehaviour
 					// target, which then leaves Target null.
 					if (DateTime.Now - this.lastRocketDate > TimeSpan.FromMilliseconds(3600.0))
 					{
-						foreach (GameObject original in this.FirePoints)
+						foreach (GameObject firePoint in this.FirePoints)
 						{
-							GameObject newSmoke = UnityEngine.Object.Instantiate(this.SmokePS, original.transform.position, Quaternion.identity, this.ShootFlarePS.transform);
+							GameObject newSmoke = Instantiate(this.SmokePS, firePoint.transform.position, Quaternion.identity, this.ShootFlarePS.transform);
 							StartCoroutine(DestroySmoke(2f, newSmoke));
 
 							this.ShootFlarePS.SetActive(true);
@@ -154,19 +154,19 @@ public class TurretController : MonoBehaviour
 
 							// Rockets are parented to the spawner and not to the tower, so they
 							// survive the tower being destroyed.
-							GameObject gameObject = UnityEngine.Object.Instantiate(this.Rocket, original.transform.position, this.TurretWeapon.transform.rotation, GalaxySpawner.Instance.transform);
-							gameObject.transform.position = original.transform.position;
+							GameObject rocket = Instantiate(this.Rocket, firePoint.transform.position, this.TurretWeapon.transform.rotation, GalaxySpawner.Instance.transform);
+							rocket.transform.position = firePoint.transform.position;
 							if (this.IsPlayer)
 							{
-								gameObject.GetComponent<RocketController>().IsPlayer = this.IsPlayer;
-								gameObject.GetComponent<RocketController>().IsTurret = true;
+								rocket.GetComponent<RocketController>().IsPlayer = this.IsPlayer;
+								rocket.GetComponent<RocketController>().IsTurret = true;
 								// Only player-side rockets are retagged; enemy rockets keep the
 								// tag set on the prefab.
-								gameObject.tag = "Rocket";
+								rocket.tag = "Rocket";
 							}
-							gameObject.GetComponent<RocketController>().Target = this.target;
-							gameObject.GetComponent<RocketController>().PlayerIndex = -1;
-							gameObject.GetComponent<RocketController>().OwnerGo = base.gameObject;
+							rocket.GetComponent<RocketController>().Target = this.target;
+							rocket.GetComponent<RocketController>().PlayerIndex = -1;
+							rocket.GetComponent<RocketController>().OwnerGo = gameObject;
 						}
 						this.lastRocketDate = DateTime.Now;
 					}
@@ -178,12 +178,12 @@ public class TurretController : MonoBehaviour
 					this._bullets++;
 					if (this._bullets > 16)
 						this._doShoot = !this._doShoot;
-					foreach (GameObject original in this.FirePoints)
+					foreach (GameObject firePoint in this.FirePoints)
 					{
 						// Smoke puffs come only on shots 5 and 10 of a burst.
 						if (this._bullets < 12 && ((this._bullets % 5) == 0) && GalaxySpawner.Instance != null)
 						{
-							GameObject newSmoke = UnityEngine.Object.Instantiate(this.SmokePS, original.transform.position, this.TurretWeapon.transform.rotation, GalaxySpawner.Instance.transform);
+							GameObject newSmoke = Instantiate(this.SmokePS, firePoint.transform.position, this.TurretWeapon.transform.rotation, GalaxySpawner.Instance.transform);
 							StartCoroutine(DestroySmoke(1.5f, newSmoke));
 						}
 						PlaySFXShoot(this.SFXBaseShot);
@@ -193,16 +193,16 @@ public class TurretController : MonoBehaviour
 
 						if (GalaxySpawner.Instance != null)
 						{
-							GameObject gameObject2 = UnityEngine.Object.Instantiate(this.Bullet, original.transform.position, this.TurretWeapon.transform.rotation, GalaxySpawner.Instance.transform);
-							gameObject2.GetComponent<BulletController>().IsPlayer = this.IsPlayer;
+							GameObject bullet = Instantiate(this.Bullet, firePoint.transform.position, this.TurretWeapon.transform.rotation, GalaxySpawner.Instance.transform);
+							bullet.GetComponent<BulletController>().IsPlayer = this.IsPlayer;
 							if (this.IsPlayer)
-								gameObject2.tag = "PlayerBullet";
+								bullet.tag = "PlayerBullet";
 							else
-								gameObject2.GetComponent<BulletController>().PlayerIndex = -1;
-							gameObject2.GetComponent<BulletController>().IsTurret = true;
-							gameObject2.GetComponent<BulletController>().Hurt = 1.5f;
-							gameObject2.GetComponent<BulletController>().Target = this.target;
-							gameObject2.GetComponent<BulletController>().OwnerGo = base.gameObject;
+								bullet.GetComponent<BulletController>().PlayerIndex = -1;
+							bullet.GetComponent<BulletController>().IsTurret = true;
+							bullet.GetComponent<BulletController>().Hurt = 1.5f;
+							bullet.GetComponent<BulletController>().Target = this.target;
+							bullet.GetComponent<BulletController>().OwnerGo = gameObject;
 						}
 					}
 					this.lastGatlingDate = DateTime.Now;
@@ -221,18 +221,18 @@ public class TurretController : MonoBehaviour
 		// zero; side-scroller mode checks z against XMax.
 		if (!Globals.IsSideScroller)
 		{
-			if (base.transform.position.z < -Globals.ZMax - 1f)
+			if (transform.position.z < -Globals.ZMax - 1f)
 			{
 				Globals.ComboDestroyP1 = 0;
 				Globals.IncPlayerNotHitCombo();
-				UnityEngine.Object.Destroy(base.gameObject);
+				Destroy(gameObject);
 			}
 		}
-		else if (base.transform.position.z < -Globals.XMax - 3)
+		else if (transform.position.z < -Globals.XMax - 3)
 		{
 			Globals.ComboDestroyP1 = 0;
 			Globals.IncPlayerNotHitCombo();
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 
@@ -280,9 +280,9 @@ public class TurretController : MonoBehaviour
             {
 				if (this.PSImpact != null)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(this.PSImpact, other.transform.position, base.transform.rotation, base.transform);
-					float num = UnityEngine.Random.Range(1.2f, 2f);
-					gameObject.transform.localScale = new Vector3(num, num, num);
+					GameObject impact = Instantiate(this.PSImpact, other.transform.position, transform.rotation, transform);
+					float scale = UnityEngine.Random.Range(1.2f, 2f);
+					impact.transform.localScale = new Vector3(scale, scale, scale);
 				}
 
 				PlaySFXImpact(SFXGotHit);
@@ -328,18 +328,18 @@ public class TurretController : MonoBehaviour
             {
                 if(this.PSImpact != null)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(this.PSImpact, other.transform.position, base.transform.rotation, base.transform);
-					float num = UnityEngine.Random.Range(1.2f, 2f);
-					gameObject.transform.localScale = new Vector3(num, num, num);
+					GameObject impact = Instantiate(this.PSImpact, other.transform.position, transform.rotation, transform);
+					float scale = UnityEngine.Random.Range(1.2f, 2f);
+					impact.transform.localScale = new Vector3(scale, scale, scale);
 				}
 				PlaySFXImpact(SFXGotHit);
 
 				playerIndex = other.GetComponent<RocketController>().PlayerIndex;
 
                 this.Energy -= 4f;
-				Globals.PlayerHUDLeft.AddScore(3f, base.transform.position);
+				Globals.PlayerHUDLeft.AddScore(3f, transform.position);
 
-				GameObject explosionGo = UnityEngine.Object.Instantiate<GameObject>(this.PSExplosion, other.transform.position, base.transform.rotation, GalaxySpawner.Instance.transform);
+				GameObject explosionGo = Instantiate<GameObject>(this.PSExplosion, other.transform.position, transform.rotation, GalaxySpawner.Instance.transform);
 				float size = UnityEngine.Random.Range(1.5f, 2.5f);
 				explosionGo.transform.localScale = new Vector3(size, size, size);
 
@@ -378,9 +378,9 @@ public class TurretController : MonoBehaviour
 				{
 					if (this.PSImpact != null)
 					{
-						GameObject gameObject = UnityEngine.Object.Instantiate(this.PSImpact, collision.transform.position, base.transform.rotation, base.transform);
-						float num = UnityEngine.Random.Range(1.2f, 2f);
-						gameObject.transform.localScale = new Vector3(num, num, num);
+						GameObject impact = Instantiate(this.PSImpact, collision.transform.position, transform.rotation, transform);
+						float scale = UnityEngine.Random.Range(1.2f, 2f);
+						impact.transform.localScale = new Vector3(scale, scale, scale);
 					}
 
 					Hashtable hashtable = new Hashtable();
@@ -389,19 +389,19 @@ public class TurretController : MonoBehaviour
 					GameManager.Instance.AudioManager.Play("DEMOLISH_Metal_Quick_stereo", hashtable);
 
 					if (UnityEngine.Random.Range(0f, Energy) == 0f)
-						Instantiate(this.PSEnergyLow, collision.contacts[0].point, base.transform.rotation, base.transform);
+						Instantiate(this.PSEnergyLow, collision.contacts[0].point, transform.rotation, transform);
 				}
                 
                 if (collision.gameObject.GetComponent<PlayerControl>() != null)
-                    collision.gameObject.GetComponent<PlayerControl>().Hit(Time.deltaTime * 250f, base.gameObject);
+                    collision.gameObject.GetComponent<PlayerControl>().Hit(Time.deltaTime * 250f, gameObject);
             }
             else if (collision.gameObject.CompareTag("PlayerBullet") && !this.IsPlayer)
             {
                 if (this.PSImpact != null)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(this.PSImpact, collision.transform.position, base.transform.rotation, base.transform);
-					float num = UnityEngine.Random.Range(1.2f, 2f);
-					gameObject.transform.localScale = new Vector3(num, num, num);
+					GameObject impact = Instantiate(this.PSImpact, collision.transform.position, transform.rotation, transform);
+					float scale = UnityEngine.Random.Range(1.2f, 2f);
+					impact.transform.localScale = new Vector3(scale, scale, scale);
 				}
 				PlaySFXImpact(SFXGotHit);
 
@@ -412,7 +412,7 @@ public class TurretController : MonoBehaviour
 					Globals.ComboBulletsP2++;
 
                 Energy --;
-				Globals.PlayerHUDLeft.AddScore(1f, base.transform.position);
+				Globals.PlayerHUDLeft.AddScore(1f, transform.position);
 
 				if (Energy > 0)
 				{
@@ -431,18 +431,18 @@ public class TurretController : MonoBehaviour
             {
                 if (this.PSImpact != null)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(this.PSImpact, collision.transform.position, base.transform.rotation, base.transform);
-					float num = UnityEngine.Random.Range(1.2f, 2f);
-					gameObject.transform.localScale = new Vector3(num, num, num);
+					GameObject impact = Instantiate(this.PSImpact, collision.transform.position, transform.rotation, transform);
+					float scale = UnityEngine.Random.Range(1.2f, 2f);
+					impact.transform.localScale = new Vector3(scale, scale, scale);
 				}
 				PlaySFXImpact(SFXGotHit);
 
 				playerIndex = collision.gameObject.GetComponent<RocketController>().PlayerIndex;
 
                 this.Energy -= 4f;
-				Globals.PlayerHUDLeft.AddScore(3f, base.transform.position);
+				Globals.PlayerHUDLeft.AddScore(3f, transform.position);
 
-				GameObject explosionGo =  UnityEngine.Object.Instantiate<GameObject>(this.PSExplosion, collision.transform.position, base.transform.rotation, GalaxySpawner.Instance.transform);
+				GameObject explosionGo =  Instantiate<GameObject>(this.PSExplosion, collision.transform.position, transform.rotation, GalaxySpawner.Instance.transform);
 				float size = UnityEngine.Random.Range(1.5f, 2.5f);
 				explosionGo.transform.localScale = new Vector3(size, size, size);
 
@@ -480,25 +480,25 @@ public class TurretController : MonoBehaviour
 			Globals.Players[playerIndex].TempEnemiesDestroyed++;
 			Globals.Players[playerIndex].EnemiesDestroyed++;
 
-			Globals.PlayerHUDLeft.AddScore(this.Score, base.transform.position);
+			Globals.PlayerHUDLeft.AddScore(this.Score, transform.position);
 
 			Globals.DestroyedEnemiesCount++;
 
 			Hashtable hashtable = new Hashtable();
-			hashtable.Add("Position", base.transform.position);
+			hashtable.Add("Position", transform.position);
 
 			GameManager.Instance.AudioManager.Play("EXPLOSION_Medium_Little_Debris_Burning_Tail_stereo", hashtable);
 
-			ExplosionsManager.Instance.Explode(base.gameObject, ExplosionsManager.ExplosionTypes.Turret);
+			ExplosionsManager.Instance.Explode(gameObject, ExplosionsManager.ExplosionTypes.Turret);
 
 			Globals.QuestOfDayPanel.GetComponent<Assets.Scripts.QuestOfThe>().CheckQuestsForInfo(true);
 
-			base.GetComponent<ItemDropManager>().DoDropItem(base.transform.position);
+			GetComponent<ItemDropManager>().DoDropItem(transform.position);
 
 			// The debris piece is placed at the hit point at a fixed height of -0.75, not at the
 			// tower.
-			UnityEngine.Object.Instantiate<GameObject>(this.MetalBigItemPrefab, new Vector3(position.x, -0.75f, position.z), Quaternion.Euler(270f, 0f, 90f), GalaxySpawner.Instance.transform);
-			UnityEngine.Object.Destroy(base.gameObject);
+			Instantiate<GameObject>(this.MetalBigItemPrefab, new Vector3(position.x, -0.75f, position.z), Quaternion.Euler(270f, 0f, 90f), GalaxySpawner.Instance.transform);
+			Destroy(gameObject);
         }
 	}
 

@@ -15,10 +15,10 @@ public class WallController : MonoBehaviour
 
 	private void Start()
 	{
-		this._rigidbody = base.GetComponent<Rigidbody>();
+		this._rigidbody = GetComponent<Rigidbody>();
 		if (this._rigidbody == null)
 		{
-			this._rigidbody = base.GetComponentInChildren<Rigidbody>();
+			this._rigidbody = GetComponentInChildren<Rigidbody>();
 		}
 	}
 
@@ -37,11 +37,11 @@ public class WallController : MonoBehaviour
 			velocity = Vector3.up * this.LeftRightSpeed / 10f + Vector3.back * this.DownSpeed / 10f;
 			// The sign check flips the direction only once per crossing, so a wall past the edge
 			// cannot keep toggling and stick there.
-			if (base.transform.position.y > 16f && this.LeftRightSpeed > 0f)
+			if (transform.position.y > 16f && this.LeftRightSpeed > 0f)
 			{
 				this.LeftRightSpeed = -this.LeftRightSpeed;
 			}
-			else if (base.transform.position.y < -16f && this.LeftRightSpeed < 0f)
+			else if (transform.position.y < -16f && this.LeftRightSpeed < 0f)
 			{
 				this.LeftRightSpeed = -this.LeftRightSpeed;
 			}
@@ -49,11 +49,11 @@ public class WallController : MonoBehaviour
 		else
 		{
 			velocity = Vector3.right * this.LeftRightSpeed / 10f + Vector3.back * this.DownSpeed / 10f;
-			if (base.transform.position.x > 20f && this.LeftRightSpeed > 0f)
+			if (transform.position.x > 20f && this.LeftRightSpeed > 0f)
 			{
 				this.LeftRightSpeed = -this.LeftRightSpeed;
 			}
-			else if (base.transform.position.x < -20f && this.LeftRightSpeed < 0f)
+			else if (transform.position.x < -20f && this.LeftRightSpeed < 0f)
 			{
 				this.LeftRightSpeed = -this.LeftRightSpeed;
 			}
@@ -68,7 +68,7 @@ public class WallController : MonoBehaviour
 		{
 			// Damage is applied every physics contact step, scaled by frame time: about 32 per
 			// second of contact.
-			collision.gameObject.GetComponent<PlayerControl>().Hit(Time.deltaTime * 32f, base.gameObject);
+			collision.gameObject.GetComponent<PlayerControl>().Hit(Time.deltaTime * 32f, gameObject);
 		}
 	}
 

@@ -633,7 +633,6 @@ public partial class GameManager : MonoBehaviour
         var jumps = 0;
         var maxFps = 0;
         var minFps = int.MaxValue;
-        var minFPSTicks = 0;
         count = 0;
         var fallbackCount = 0;
         // A round counts only when no switch is in progress. The loop stops after 10 counted
@@ -654,7 +653,6 @@ public partial class GameManager : MonoBehaviour
                 if (FPSCounter.m_CurrentFps < minFps)
                 {
                     minFps = FPSCounter.m_CurrentFps;
-                    minFPSTicks = 0;
                 }
 
                 count++;

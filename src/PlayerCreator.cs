@@ -526,10 +526,12 @@ public class PlayerCreator : MonoBehaviour
                     id, 0, true);
                 }
 
+                bool fullyEquippedWings = instance.ContainsWings(_playerIndex) & fullEquipped;
+
                 // A body launcher is attached when its body slot holds the id or the id is active,
                 // unless the fully equipped wing step below attaches it.
                 // WeaponBodySlots must have at least two entries whenever a body exists.
-                if (bodyGO != null && !(instance.ContainsWings(_playerIndex) & fullEquipped))
+                if (bodyGO != null && !fullyEquippedWings)
                 {
                     if (Globals.Players[playerIndex].SpaceShips[0].WeaponBodySlots[0] == 901 ||
                         Globals.Players[playerIndex].SpaceShips[0].PartsActive.Contains(901))
@@ -586,7 +588,7 @@ public class PlayerCreator : MonoBehaviour
                     // 5 go to the right wing on snaps 1 to 3. For example, slot 4 becomes right
                     // holder 2. The angle comes from WeaponWingRotation at the same index, or 0
                     // when that list is missing or too short.
-                    if (!(instance.ContainsWings(_playerIndex) & fullEquipped))
+                    if (!fullyEquippedWings)
                     for (int i = 0; i < Globals.Players[playerIndex].SpaceShips[0].WeaponWingSlots.Count; i++)
                     {
                         if (Globals.Players[playerIndex].SpaceShips[0].WeaponWingSlots[i] > 150)
@@ -662,7 +664,7 @@ public class PlayerCreator : MonoBehaviour
                     // indices alternate between wings: 0, 2 and 4 are left holders 1 to 3, and 1,
                     // 3 and 5 are right holders 1 to 3. WeaponWingSlots needs at least six entries
                     // and WeaponBodySlots at least two.
-                    if (instance.ContainsWings(_playerIndex) & fullEquipped)
+                    if (fullyEquippedWings)
                     {
                         GameObject wingWeaponHolderGO = AttachWeaponHolderToWing(leftWing, 1, leftWing.GetComponentInChildren<Renderer>().material);
                         weaponGO = AttachWeapon(wingWeaponHolderGO, 103);

@@ -140,12 +140,11 @@ public class EnemyMineController : MonoBehaviour
 
             if (_animStarted)
             {
-                // Blend shape 0 runs down from 100 at 25 per second; once _animFrame passes 10
-                // (about 0.4 s after first coming in range) the mine blows itself up with no
-                // player credit.
+                // Blend shape 0 runs down from 100 at 25 per second; once it has run out (about
+                // 4 s after first coming in range) the mine blows itself up with no player credit.
                 _skinedMeshRenderer.SetBlendShapeWeight(0, Mathf.Max(0f, 100 - _animFrame));
                 _animFrame += (Time.deltaTime * 25);
-                if (_animFrame > 10)
+                if (_animFrame > 100)
                 {
                     ReduceEnergy(1, -1);
                 }

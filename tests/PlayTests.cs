@@ -275,6 +275,11 @@ public class StoryLevelPlayTests
         Assert.Equal(7, PlayTests.WhereOf(worm[0], "SpacewormPart(Clone)").Length);
         Assert.True(Z("StaticEnemy22(Clone)").Max() - Z("StaticEnemy22(Clone)").Min() > 3, "the worm moves");
         PlayTests.NoExceptionIn(output);
+
+        // Held fire: the mines in range home on the ship, and the first goes off at it (3 armour) before any blows itself up.
+        var unshot = Mission(2, "seconds 17;get Globals.Players.0.Armor;get Globals.EnemyDestroyed");
+        Assert.Equal(22f, PlayTests.ValuesOf(unshot, "Globals.Players.0.Armor")[0]);
+        Assert.Equal(0f, PlayTests.ValuesOf(unshot, "Globals.EnemyDestroyed")[0]);
     }
 
     // The kills in a row are kept as the player's record; an enemy let through starts the count again.

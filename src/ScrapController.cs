@@ -60,26 +60,26 @@ public class ScrapController : MonoBehaviour
 
         if (collision.gameObject.CompareTag("Terrain"))
         {
-            _addLife += Random.Range(4, 6 + Globals.QualityLevel * 2);
             // Reparenting makes the scrap move with the terrain it landed on; that is why
-            // parenting, lifetime and freezing run once per new parent.
+            // parenting and lifetime run once per new parent.
             if (transform.parent != collision.transform)
             {
+                _addLife += Random.Range(4, 6 + Globals.QualityLevel * 2);
                 transform.parent = collision.transform;
                 foreach (var destroyWhileInSpace in GetComponentsInChildren<DestroyWhileInSpace>())
                 {
                     // Child lifetimes grow but are capped at 16 seconds.
                     destroyWhileInSpace.MaxLifeTime = Mathf.Min(16, destroyWhileInSpace.MaxLifeTime + Random.Range(8, 16) + Globals.QualityLevel * 2);
                 }
+            }
 
-                _timeFreeze += Time.deltaTime;
-                // Freezes when slow after 0.5 s, or unconditionally after 1.5 s. The "Terrain" tag
-                // lets other scrap settle on this one.
-                if (_timeFreeze > 0.5f && _rigidBody.velocity.magnitude < 0.16f || _timeFreeze > 1.5f)
-                {
-                    _rigidBody.isKinematic = true;
-                    tag = "Terrain";
-                }
+            _timeFreeze += Time.deltaTime;
+            // Freezes when slow after 0.5 s, or unconditionally after 1.5 s. The "Terrain" tag
+            // lets other scrap settle on this one.
+            if (_timeFreeze > 0.5f && _rigidBody.velocity.magnitude < 0.16f || _timeFreeze > 1.5f)
+            {
+                _rigidBody.isKinematic = true;
+                tag = "Terrain";
             }
 
             foreach (var light in GetComponentsInChildren<Light>())

@@ -289,9 +289,10 @@ public class GalaxySpawner : MonoBehaviour
                             try
                             {
                                 // SpawnFromWave has already moved _enemyIndex, and may have
-                                // wrapped it to 0 and moved to the next wave. The bounds test
-                                // keeps the cooldown lookup inside the current wave's list.
-                                if (_enemyIndex < LevelDatas[Globals.LevelIndex].EnemyWaves[_waveIndex].Enemies.Count) { SetTimeSinceLastArcadeSpawn(LevelDatas[Globals.LevelIndex].EnemyWaves[_waveIndex].Enemies[_enemyIndex]); }
+                                // wrapped it to 0 and moved to the next wave, or past the last
+                                // one. The bounds tests keep the cooldown lookup inside the
+                                // level's waves and the current wave's list.
+                                if (_waveIndex < LevelDatas[Globals.LevelIndex].EnemyWaves.Count && _enemyIndex < LevelDatas[Globals.LevelIndex].EnemyWaves[_waveIndex].Enemies.Count) { SetTimeSinceLastArcadeSpawn(LevelDatas[Globals.LevelIndex].EnemyWaves[_waveIndex].Enemies[_enemyIndex]); }
                             }
                             catch
                             {
@@ -317,10 +318,11 @@ public class GalaxySpawner : MonoBehaviour
                 else
                 {
                     // Every wave of this level has been played, so arcade moves on to the next
-                    // level's timetable and starts again at its first wave.
+                    // level's timetable and starts again at its first wave; past the last level
+                    // it plays the last one again.
                     _enemyIndex = 0;
                     this._waveIndex = 0;
-                    Globals.LevelIndex++;
+                    Globals.LevelIndex = Math.Min(Globals.LevelIndex + 1, LevelDatas.Count - 1);
                 }
             }
 
@@ -764,6 +766,8 @@ public class GalaxySpawner : MonoBehaviour
 
     private IEnumerator InstantiateAfterSeconds(float seconds, GameObject enemyPrefab, Quaternion spawnQ, Transform transform, Vector3 lookAt, int enemyTypeIndex)
     {
+        // Taken before the wait, while _waveIndex is still the spawning wave.
+        FlightPattern[] flightPatterns = LevelDatas[Globals.LevelIndex].EnemyWaves[_waveIndex].FlightPatterns;
         yield return new WaitForSeconds(seconds);
 
         int direction = 0;
@@ -847,7 +851,7 @@ public class GalaxySpawner : MonoBehaviour
 
         GameObject spawned = Instantiate(enemyPrefab, position, spawnQ, this.transform);
         spawned.transform.LookAt(lookAt);
-        spawned.GetComponent<EnemyController>().Init(false, LevelDatas[Globals.LevelIndex].EnemyWaves[_waveIndex].FlightPatterns, enemyTypeIndex);
+        spawned.GetComponent<EnemyController>().Init(false, flightPatterns, enemyTypeIndex);
     }
 
     private float GetSpawnPosX(Patterns pattern, out bool noXMove)
@@ -1145,6 +1149,8 @@ public class GalaxySpawner : MonoBehaviour
     public IEnumerator InstantiateSwarmSteer(int howMany, int index)
     {
         Vector3 position = GetSpawnPos(0, 0, true);
+        // Taken before the first frame passes, while _waveIndex is still the spawning wave.
+        FlightPattern[] flightPatterns = LevelDatas[Globals.LevelIndex].EnemyWaves[_waveIndex].FlightPatterns;
 
         for (int i = 0; i < howMany; i++)
         {
@@ -1157,12 +1163,12 @@ public class GalaxySpawner : MonoBehaviour
             if (Globals.IsSideScroller)
             {
                 glow.transform.position = position + Vector3.forward * UnityEngine.Random.Range(0f, 20f) * i / 3 + Vector3.up * UnityEngine.Random.Range(0.6f, 4) * i / 8;
-                glow.GetComponent<EnemyController>().Init(false, LevelDatas[Globals.LevelIndex].EnemyWaves[_waveIndex].FlightPatterns, index2, i, true);
+                glow.GetComponent<EnemyController>().Init(false, flightPatterns, index2, i, true);
             }
             else
             {
                 glow.transform.position = position + Vector3.right * UnityEngine.Random.Range(-6f, 6f) * i / 4 + Vector3.forward * (30f + UnityEngine.Random.Range(-4f, 8f) * i / 4);
-                glow.GetComponent<EnemyController>().Init(false, LevelDatas[Globals.LevelIndex].EnemyWaves[_waveIndex].FlightPatterns, index2, i, true);
+                glow.GetComponent<EnemyController>().Init(false, flightPatterns, index2, i, true);
             }
         }
     }

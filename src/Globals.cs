@@ -687,7 +687,7 @@ public static class Globals
 			{
 				Debug.LogError("Load Game Error: " + e);
 				_loadorsave = false;
-				LoadGame(filename, true);
+				return LoadGame(filename, true);
 			}
 			else
 			{
@@ -1433,9 +1433,18 @@ public static class Globals
 	{
 		if (File.Exists(file))
 		{
-			Stream originalStream = File.Open(file, FileMode.Open, FileAccess.Read);
+			using Stream originalStream = File.Open(file, FileMode.Open, FileAccess.Read);
 			var bmFormat = new BinaryFormatter();
-			var playersLocal = (List<PlayerManager.PlayerData>) bmFormat.Deserialize(originalStream);
+			List<PlayerManager.PlayerData> playersLocal;
+			try
+			{
+				playersLocal = (List<PlayerManager.PlayerData>) bmFormat.Deserialize(originalStream);
+			}
+			catch (Exception)
+			{
+				// A save that cannot be read shows its backup, which LoadGame falls back to.
+				return file.EndsWith(".sav") ? GetGameData(file.Replace(".sav", ".backup")) : string.Empty;
+			}
 			originalStream.Close();
 			if (playersLocal.Count == 1)
 			{

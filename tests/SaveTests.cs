@@ -46,6 +46,13 @@ public class SaveTests
         Assert.Contains("Load Game Successful", output);
         Assert.Contains("state Map", output);
         Assert.DoesNotContain("EXCEPTION", output);
+
+        // A save that cannot be read: the start reaches the menu, and its slot shows and loads its backup.
+        File.WriteAllText(Path.Combine(data, "Players2.sav"), "broken");
+        output = HostRun.Run(Start + "state\nclick LoadGameButton\nshow\nclick Slot2\nstate\n", data);
+        Assert.Contains("state Menu", output);
+        Assert.Contains("[GameDataPanel] 2 Load |  | 1Player,  | P1", HostRun.Shows(output)[0]);
+        Assert.Contains("state Map", output);
     }
 
     // The save is from two days ago: loading it resets the daily quest counters (a day's best combo here).

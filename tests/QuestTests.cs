@@ -21,10 +21,11 @@ public class QuestTests
     const string Continue = "key F12\nseconds 3\ncall GameManager.Continue\nstate\n";
 
     // The map's quest panel shows today's two quests and the week's with the time left. With no
-    // goal met the claim button is off and a claim gives nothing. With every goal met each click
-    // pays one quest (day 5/5/2/2/2, week 10/10/5/5/5), saves, and the tenth day and third week
-    // quest unlock the "Quest Hunter" trophy once (alert once, kept in the profile); a second
-    // start reads the claimed quests, the resources and the trophy back.
+    // goal met the claim button is off and a claim gives nothing. With every goal met that needs no
+    // finished level (counters and the four keys) each click pays one quest (day 5/5/2/2/2, week
+    // 10/10/5/5/5), saves, and the tenth day and third week quest unlock the "Quest Hunter" trophy
+    // once (alert once, kept in the profile); a second start reads the claimed quests, the
+    // resources and the trophy back.
     [Fact]
     public void QuestsOfTheDayOnTheMapPayMetQuestsOnceAndUnlockTheQuestTrophy()
     {
@@ -44,6 +45,9 @@ public class QuestTests
         var metal = int.Parse(Value(unmet, "Globals.Players.0.Metal"));
         var week = CultureInfo.CurrentCulture.Calendar.GetWeekOfYear(DateTime.Now, CultureInfo.CurrentCulture.DateTimeFormat.CalendarWeekRule,
             CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek);
+        // Today's day quests, as the game picks them by the day of the year: on a day when both need a
+        // finished level, none can be paid on the map, and the tenth day quest is taken as paid before.
+        int dayOfYear = DateTime.Now.DayOfYear, daySolved = new[] { dayOfYear % 19, (dayOfYear + 17) % 19 }.All(new[] { 6, 9, 10, 11, 16, 17, 18 }.Contains) ? 10 : 9;
         // The day's and week's counters come only from playing levels; the test writes them into the
         // saved game (save slot 0), dated today so loading keeps them.
         HostRun.ChangeSavedPlayer(data, 0, p =>
@@ -54,7 +58,7 @@ public class QuestTests
             (p.DayBossesDestroyed, p.DayPassedAsteroids, p.DayPassedEnemyMines, p.MaxDayComboBullets, p.MaxDayComboDestroy) = (2, 250, 8, 32, 16);
             p.WeekBossDestroyed1 = p.WeekBossDestroyed2 = p.WeekBossDestroyed3 = 1;
             (p.WeekCollectedMetal, p.WeekAsteroidsDestroyed, p.WeekBoughtShipparts) = (64, 666, 8);
-            (p.QuestsDaySolved, p.QuestsWeekSolved) = (9, 2);
+            (p.QuestsDaySolved, p.QuestsWeekSolved, p.TemporaryKeys) = (daySolved, 2, 4);
         });
         var met = HostRun.Run(Continue + "show\nclick ButtonQuest\nshow\nclick ButtonQuest\nclick ButtonQuest\nshow\nget Globals.Players.0.QuestsDaySolved\n" +
             "get Globals.Players.0.QuestsWeekSolved\nget Globals.Players.0.Metal\nget Globals.PlayerBinary.PlayerTrophy.5\nseconds 9\n" +
@@ -62,7 +66,7 @@ public class QuestTests
         s = HostRun.Shows(met);
         Assert.Contains("[QuestOfDayPanel] Collect your reward", s[0]);
         Assert.Contains("[SolvedQuestPanel] You get: | Metal: ", s[1]);
-        int day = int.Parse(Value(met, "Globals.Players.0.QuestsDaySolved")) - 9;
+        int day = int.Parse(Value(met, "Globals.Players.0.QuestsDaySolved")) - daySolved;
         Assert.Equal("3", Value(met, "Globals.Players.0.QuestsWeekSolved"));
         Assert.Equal((metal + 5 * day + 10).ToString(), Value(met, "Globals.Players.0.Metal"));
         Assert.Contains("[WonTrophyPanel] Quest Hunter", s[2]);
